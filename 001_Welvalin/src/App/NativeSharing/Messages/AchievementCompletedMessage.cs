@@ -1,0 +1,12 @@
+using I2.Loc;
+using Welvalin.Shared.Scripts.Game;
+
+namespace Welvalin.App.NativeSharing.Messages {
+    public class AchievementCompletedMessage : IBaseMessage {
+        public MessageType MessageType => MessageType.AchievementCompleted;
+
+        public string BuildMessage() {
+            return string.Format(ScriptLocalization.Main.native_sharing_message_new_ach_no_link, ScriptLocalization.Main.App_name) + " " + Config.AppLink;
+        }
+    }
+}

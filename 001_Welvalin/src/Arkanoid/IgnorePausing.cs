@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Welvalin.Arkanoid
+{
+    public class IgnorePausing : MonoBehaviour { }
+}

@@ -1,0 +1,8 @@
+namespace Welvalin.Bricks.Animations
+{
+    public class FirstSimpleBrickAnimator : BrickAnimator
+    {
+        
+
+    }
+}

@@ -1,0 +1,13 @@
+using Welvalin.Enums;
+using UnityEngine;
+
+namespace Welvalin.BuffsDebuffs.Bonuses
+{
+	public class ShootingPaddleBuff : BaseBonus
+	{
+		public override BonusMode BonusMode
+		{
+			get { return BonusMode.ShootingPaddle; }
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Welvalin.Map.CookingSlots.Json
+{
+	[System.Serializable]
+	public class EnergyRecoverySettings
+	{		
+		public int MaxAmount;
+		public int CookingTime;
+	}
+}

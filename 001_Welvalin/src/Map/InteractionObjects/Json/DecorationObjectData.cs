@@ -1,0 +1,9 @@
+using System;
+
+namespace Welvalin.Map.InteractionObjects.Json
+{
+    [Serializable]
+    public class DecorationObjectData : InteractionObjectBaseData
+    {
+    }
+}

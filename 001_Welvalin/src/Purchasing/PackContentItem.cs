@@ -1,0 +1,7 @@
+namespace Welvalin.Purchasing {
+    public abstract class PackContentItem {
+        public int Count { get; set; }
+
+        public abstract PackItemType Type { get; }
+    }
+}

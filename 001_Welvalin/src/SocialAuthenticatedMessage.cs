@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SocialAuthenticatedMessage : MonoBehaviour
+{
+	void Start ()
+    {
+        
+	}
+
+    void Update()
+    {
+       
+    }
+}

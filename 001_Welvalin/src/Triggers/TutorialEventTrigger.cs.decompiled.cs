@@ -1,0 +1,54 @@
+using System;
+using Welvalin.EventSystem;
+using Welvalin.EventSystem.Messages;
+using Welvalin.EventSystem.Messages.Tutorial;
+using Welvalin.Shared.Utils;
+using Welvalin.Tutorial;
+
+namespace Welvalin.Triggers
+{
+	public sealed class TutorialEventTrigger : Trigger
+	{
+		private const string TutorialTypeKey = "TutorialType";
+
+		public TutorialType TutorialType;
+
+		public TutorialEventTrigger()
+		{
+			Type = TriggerType.TutorialEvent;
+		}
+
+		public override JSONObject ToJson()
+		{
+			JSONObject jSONObject = base.ToJson();
+			jSONObject.AddField("TutorialType", (int)TutorialType);
+			return jSONObject;
+		}
+
+		protected override void FromJson(JSONObject @object)
+		{
+			base.FromJson(@object);
+			TutorialType = (TutorialType)(int)@object["TutorialType"].i;
+		}
+
+		public override void BindListener()
+		{
+			MonoSingleton<MessagingSystem>.Instance.AddListener(MessageType.TutorialEvent, HandleMessage, ListenerPriority.HighLevel);
+		}
+
+		private bool HandleMessage(IMessage msg)
+		{
+			if (IsTriggered)
+			{
+				return false;
+			}
+			TutorialEventMessage tutorialEventMessage = msg as TutorialEventMessage;
+			if (tutorialEventMessage.TutorialType == TutorialType)
+			{
+				IsTriggered = true;
+				MonoSingleton<MessagingSystem>.Instance.RemoveListener(MessageType.TutorialEvent, HandleMessage, ListenerPriority.HighLevel);
+			}
+			return false;
+		}
+	}
+}

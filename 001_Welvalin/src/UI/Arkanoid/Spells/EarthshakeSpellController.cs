@@ -1,0 +1,12 @@
+using Welvalin.BuffsDebuffs.Spells;
+using UnityEngine;
+
+namespace Welvalin.UI.Arkanoid.Spells
+{
+    public class EarthshakeSpellController : AbstractSpellController
+    {
+        private BaseSpell _spell;
+
+        public override BaseSpell Spell => _spell ? _spell : _spell = FindObjectOfType<EarthshakeSpell>();
+    }
+}

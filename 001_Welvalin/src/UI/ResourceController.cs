@@ -1,0 +1,8 @@
+using Welvalin.Shared.Scripts.Settings;
+
+namespace Welvalin.UI
+{
+    public class ResourceController : BaseResourceController
+    {
+    }
+}

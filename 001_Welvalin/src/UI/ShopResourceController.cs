@@ -1,0 +1,8 @@
+using Welvalin.Shared.Scripts.Game;
+
+namespace Welvalin.UI
+{
+    public class ShopResourceController : BaseResourceController
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VoxelBusters.UnityEngineUtils
+{
+    public interface ISaveAssetCallback
+    {
+        void OnBeforeSave();
+    }
+}

@@ -1,0 +1,8 @@
+namespace VoxelBusters.Utility
+{
+	public enum eInspectorButtonPosition
+    {
+        TOP,
+        BOTTOM
+    }
+}
