@@ -26,7 +26,7 @@ using Welvalin.Services.DevToDevStatistic.Enums;
 using Welvalin.Shared.Library;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Save.Configs;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;

@@ -54,7 +54,7 @@ namespace Welvalin.Arkanoid
 		{
 			GoalsPanel goalsPanel =
 				(GoalsPanel)PanelsManager.Instance
-					.GetPanel(ModalPanelType.GoalsPanel);
+					.GetPanel(ModalPanelType.LevelGoal);
 			goalsPanel.Init(_level.GetGoalType(), _level.BricksLeftToWin, () =>
 			{
 				if (_level.HouseModel.HasBossOnCurrentLevel())
@@ -131,7 +131,7 @@ namespace Welvalin.Arkanoid
 		{
 			EndLevelPanel.EndLevelPanel endLevel =
 				(EndLevelPanel.EndLevelPanel)PanelsManager.Instance.GetPanel(
-					ModalPanelType.EndLevelPanel);
+					ModalPanelType.EndLevel);
 			CoroutineManager.RunWithDelay(() =>
 			{
 				endLevel.Init(true);

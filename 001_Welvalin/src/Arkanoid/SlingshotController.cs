@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Lean.Touch;
 using Welvalin.Arkanoid.UI;
-using Welvalin.Assets.Scripts.Arkanoid.Graphics;
 using Welvalin.Balls.Enums;
 using Welvalin.BuffsDebuffs.Spells;
 using Welvalin.Dialogs;

@@ -170,7 +170,7 @@ namespace Welvalin.Bricks
 		{
 			IsAppeared = false;
 			if (BrickAnimator != null && Health > 0) 
-				BrickAnimator.SetAnimation(BrickArmor != null && BrickArmor.IsUnderArmor() ? BrickAnimator.BrickAnimationType.ArmoredDamaged : BrickAnimator.BrickAnimationType.BrickDamaged);
+				BrickAnimator.SetAnimation(BrickArmor != null && BrickArmor.IsUnderArmor() ? BrickAnimator.BrickAnimationType.BrickDamagedUnderArmor : BrickAnimator.BrickAnimationType.BrickDamaged);
 			
 			View.HealthBar.SetValue(prevHealth, Health);
 			OnDamaged.Invoke(this);

@@ -8,7 +8,7 @@ using Welvalin.Level.Balls.Scripts;
 using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;
@@ -23,7 +23,7 @@ using I2.Loc;
 namespace Welvalin.BuyBallPanel
 {
     using Level = Welvalin.Arkanoid.Level;
-    using AdvertisingManager = Welvalin.Shared.Scripts.Game.AdvertisingManager;
+    using static Welvalin.Shared.Scripts.Game;
 
     public class BuyTurnPanel : ModalPanel
     {
@@ -220,7 +220,7 @@ namespace Welvalin.BuyBallPanel
                     SuccessfullyGetAdditionalStep(BuyExtraStepCost, ResourceType.Coin);
                     ContinueGame();
                     Level.LevelMessagesManager.Run();
-                }, callback: result =>
+                }, openResultCallback: result =>
                 {
                     if (!result)
                         _denyCallback();

@@ -5,7 +5,7 @@ using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Purchasing;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
@@ -23,7 +23,7 @@ using Welvalin.App.Advertising;
 namespace Welvalin.BuySpellPanel
 {
 	using Level = Welvalin.Arkanoid.Level;
-	using AdvertisingManager = Welvalin.Shared.Scripts.Game.AdvertisingManager;
+	using static Welvalin.Shared.Scripts.Game;
 
 	public class BuySpellPanel : ModalPanel
 	{
@@ -82,7 +82,7 @@ namespace Welvalin.BuySpellPanel
 				foreach (var spellController in spellControllers)
 				{
 					var setGrayColor = _currentSpellCategory == spellController.Spell.SpellCategory;
-					spellController.View.Refresh(showAdditionalCountText: setGrayColor);
+					spellController.View.Refresh(setGrayColor);
 				}
 
 				var currentSpellController = Level.GetSpellControllerByCategory(_currentSpellCategory);
@@ -94,7 +94,7 @@ namespace Welvalin.BuySpellPanel
 			{
 				base.Close();
 				ShopPanel.Show(ShopPanel.ContentType.Coins, () => { MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance.ShowPanel(this); },
-					callback: result =>
+					openResultCallback: result =>
 					{
 						if (!result)
 						{

@@ -1,6 +1,5 @@
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages.Dialogs;
-using Welvalin.Shared.Scripts.Save.JsonStructures.Dialog;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using Welvalin.Shared.Scripts.Save.JsonStructures.Dialog;
 using UnityEngine;
 
 namespace Welvalin.Dialogs

@@ -10,7 +10,7 @@ using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
@@ -107,7 +107,7 @@ namespace Welvalin.EndLevelPanel
                 oldPoints = 0;
             }
 
-            if (SceneManager.IsEditorSceneLoaded())
+            if (Game.SceneManager.IsEditorSceneLoaded())
             {
                 oldPoints = 0;
             }
@@ -129,7 +129,7 @@ namespace Welvalin.EndLevelPanel
             _exitButton.onClick.RemoveAllListeners();
             _exitButton.onClick.AddListener(OnCloseButtonClick);
 
-            _levelNumberWinText.text = SceneManager.CurrentLevelId.ToString();
+            _levelNumberWinText.text = Game.SceneManager.CurrentLevelId.ToString();
 
             ManageReplayPreviewButton(isWin);
             
@@ -186,7 +186,7 @@ namespace Welvalin.EndLevelPanel
                             }
                         }
 
-                        reward.LevelId = SceneManager.CurrentLevelId;
+                        reward.LevelId = Game.SceneManager.CurrentLevelId;
                         reward.Rewards = rewards.ToArray();
 
                         Shared.Scripts.Game.Player.SetNextReward(reward);
@@ -294,7 +294,7 @@ namespace Welvalin.EndLevelPanel
             RuntimeManager.PlayOneShot(ButtonClickEvent);
             MonoSingleton<Music.MusicController>.Instance.ExitFromArkanoid();
             base.Close(isSuccessClose);
-            SceneManager.LoadEpisode(SceneManager.CurrentEpisodeId);
+            Game.SceneManager.LoadEpisode(Game.SceneManager.CurrentEpisodeId);
         }
 
         private void OnCloseButtonClick()

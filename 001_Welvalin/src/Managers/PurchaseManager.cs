@@ -161,7 +161,7 @@ namespace Welvalin.Managers
 				ProductId = bundleId,
 				InAppCurrencyIsoCode = payCurrency
 			};
-			if (!SceneManager.IsGameStarted)
+			if (!Game.SceneManager.IsGameStarted)
 			{
 				_pendingSucessPurchase = purchaseData;
 			}
@@ -359,7 +359,7 @@ namespace Welvalin.Managers
 			var result = 0;
 			foreach (var content in resourcesInChest)
 			{
-				if (content.Type != PackContentType.Resource)
+				if (content.Type != PackItemType.Resource)
 					continue;
 
 				ResourceContentItem resource = (ResourceContentItem) content;

@@ -6,7 +6,6 @@ using STOP_MODE = FMOD.Studio.STOP_MODE;
 using AudioType = Welvalin.Shared.Scripts.Enums.AudioType;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Environments.Enums;
 
 namespace Welvalin.Music {
     [RequireComponent(typeof(StudioListener))]

@@ -5,6 +5,7 @@ using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Shared.Scripts.Save.Controllers;
+using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Utils;
 
 namespace Welvalin.Triggers

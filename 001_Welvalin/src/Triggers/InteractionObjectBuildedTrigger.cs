@@ -2,6 +2,7 @@ using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.Map.InteractionObjects.Enums;
+using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Utils;
 
 namespace Welvalin.Triggers

@@ -2,6 +2,7 @@ using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Map.Houses.Models;
+using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Utils;
 
 namespace Welvalin.Triggers

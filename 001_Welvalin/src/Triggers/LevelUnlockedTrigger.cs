@@ -1,6 +1,7 @@
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.Levels;
+using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Utils;
 
 namespace Welvalin.Triggers

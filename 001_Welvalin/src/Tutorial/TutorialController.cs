@@ -1,27 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Welvalin.Codex;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
-using Welvalin.MergeEvent;
-using Welvalin.Placeholder;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Player;
-using Welvalin.Shared.Scripts.Save.Managers;
-using Welvalin.Shared.Services;
 using Welvalin.Shared.Utils;
-using Welvalin.Sound;
-using Welvalin.Store;
-using Welvalin.Track;
 using Welvalin.Triggers;
 using Welvalin.Tutorial.Behaviour;
 using Welvalin.Tutorial.Interactable;
 using Welvalin.UI;
 using UnityEngine;
-using UserCommunication.Panel;
 using Random = UnityEngine.Random;
+using Messages = Welvalin.EventSystem.Messages;
 
 namespace Welvalin.Tutorial
 {

@@ -4,7 +4,7 @@ using FMODUnity;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.UI.ResourcePanel;
 using Welvalin.UI.ResourceInfoPopup;
 using Welvalin.UI.Shop;
@@ -152,7 +152,7 @@ namespace Welvalin.UI
             var targetItem = _items.First(x => x.ResourceType == resourceType);
             if (_popup == null)
             {
-                _popup = (ResourcesInfoPopupPanel) PanelsManager.Instance.GetPanel(PopUpPanelType.ResourceInfo);
+                _popup = (ResourcesInfoPopupPanel) PanelsManager.Instance.GetPanel(PopUpPanelType.ResourcesPanelInfo);
             }
             
             Vector3 uiPosition = UiCamera.WorldToScreenPoint(targetItem.IconTransform.position);

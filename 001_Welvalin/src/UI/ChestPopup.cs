@@ -7,7 +7,8 @@ using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Purchasing;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;
@@ -89,7 +90,7 @@ namespace Welvalin.UI
                             },
                         };
 
-                        AdvertisingManager.ShowVideoOnEpisode(callbacks, EpisodeAdvPlacement.AdvChest);
+                        Game.AdvertisingManager.ShowVideoOnEpisode(callbacks, EpisodeAdvPlacement.AdvChest);
                     });
                 }
                 else

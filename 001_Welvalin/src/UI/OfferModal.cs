@@ -5,7 +5,7 @@ using Welvalin.EventSystem.Messages;
 using Welvalin.Purchasing;
 using Welvalin.Purchasing.Offers;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
 using Welvalin.UI.Shop;
@@ -43,7 +43,7 @@ namespace Welvalin.UI
             
             var offer = (OfferModal) panel;
             offer.Init(itemData);
-            MonoSingleton<PanelsManager>.Instance.ShowPanel(offer, needRemovePanelFromList: false);            
+            MonoSingleton<PanelsManager>.Instance.ShowPanel(offer);            
             
         }
         

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.Achievments
 {

@@ -6,7 +6,7 @@ namespace Welvalin.App.Achievments
 	using Welvalin.Enums;
 	using Server.Managers;
 	using Shared.Scripts.Enums;
-	using Shared.Scripts.Game;
+	using static Shared.Scripts.Game;
 	using Shared.Utils;
 	using System.Collections.Generic;
 	using UnityEngine;

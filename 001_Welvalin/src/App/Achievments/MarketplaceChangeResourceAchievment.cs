@@ -1,5 +1,5 @@
 using Welvalin.EventSystem.Messages;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.Achievments
 {

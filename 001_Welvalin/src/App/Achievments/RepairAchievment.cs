@@ -1,7 +1,7 @@
 using Welvalin.EventSystem.Messages;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.Achievments
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
 using UnityEngine;
 
 namespace Welvalin.App.Advertising
@@ -94,7 +94,7 @@ namespace Welvalin.App.Advertising
         {
             if (GetCooldownTimeLeft() > 0)
             {
-                return false;
+                return true;
             }
 
             UpdateWatchStatisticList();

@@ -1,5 +1,5 @@
 using Welvalin.App.Server.Managers;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 using VoxelBusters.NativePlugins;

@@ -3,7 +3,7 @@ using Welvalin.App.NativeSharing.Messages;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.UI.Share;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using Welvalin.ArkanoidLevel.InfoCard;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using I2.Loc;
 using TMPro;

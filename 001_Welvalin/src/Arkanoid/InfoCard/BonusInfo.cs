@@ -5,7 +5,7 @@ using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Arkanoid.LevelMessages.Enums;
 using Welvalin.ArkanoidLevel.InfoCard;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

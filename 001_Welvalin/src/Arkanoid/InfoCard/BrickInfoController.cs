@@ -6,7 +6,7 @@ using Welvalin.ArkanoidLevel.InfoCard;
 using Welvalin.Bricks;
 using Welvalin.Bricks.Enums;
 using Welvalin.Services.DevToDevStatistic;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ using Welvalin.EventSystem.Messages;
 using Welvalin.Enums;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.EventSystem;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

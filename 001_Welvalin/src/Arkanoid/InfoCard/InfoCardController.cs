@@ -4,7 +4,7 @@ using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

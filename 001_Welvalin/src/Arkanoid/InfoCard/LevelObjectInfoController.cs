@@ -1,7 +1,7 @@
 using System;
 using Welvalin.Arkanoid.LevelMessages.Enums;
 using Welvalin.ArkanoidLevel.InfoCard;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.Arkanoid.InfoCard

@@ -2,7 +2,7 @@ using System;
 using Welvalin.Arkanoid.LevelMessages.Enums;
 using Welvalin.ArkanoidLevel.InfoCard;
 using Welvalin.Services.DevToDevStatistic;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

@@ -3,15 +3,15 @@ using UnityEngine;
 
 namespace Welvalin.Arkanoid.UI
 {
-    [RequireComponent(typeof(Camera))]
+    [RequireComponent(typeof(UnityEngine.Camera))]
     public class ShakeController : MonoBehaviour
     {
         private Tween _shakeTween;
 
 
-        private Camera _camera;
+        private UnityEngine.Camera _camera;
 
-        private Camera Camera => _camera ?? (_camera = GetComponent<Camera>());
+        private UnityEngine.Camera Camera => _camera ?? (_camera = GetComponent<UnityEngine.Camera>());
 
         public void PlayEarthshakeSpellShake(float duration)
         {

@@ -8,7 +8,6 @@ using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
-using Welvalin.Shared.Utils.Extensions;
 using Shared.Scripts.Panels;
 using UnityEngine;
 
@@ -55,7 +54,7 @@ namespace Welvalin.Arkanoid.UI
                 GamePhasePanel.Close();
             }
 
-            var buySpellPanel = (BuySpellPanel.BuySpellPanel) PanelsManager.Instance.GetPanel(ModalPanelType.BuySpellPanel);
+            var buySpellPanel = (BuySpellPanel.BuySpellPanel) PanelsManager.Instance.GetPanel(ModalPanelType.BuySpell);
             buySpellPanel.Init(category, () =>
             {
                 if (callback != null)
@@ -157,7 +156,7 @@ namespace Welvalin.Arkanoid.UI
 
         private void OpenBuyTurnPanel()
         {
-            var panel = (BuyTurnPanel) PanelsManager.Instance.GetPanel(ModalPanelType.BuyTurnPanel);
+            var panel = (BuyTurnPanel) PanelsManager.Instance.GetPanel(ModalPanelType.BuyTurn);
             panel.Init(BuyBallPanelSuccessCallback, BuyBallPanelDenyCallback);
             PanelsManager.Instance.ShowPanel(panel, null, true);
         }
@@ -174,7 +173,7 @@ namespace Welvalin.Arkanoid.UI
             _level.Pause();
             _level.LevelPhase = LevelPhase.Loose;
 
-            var panel = (EndLevelPanel.EndLevelPanel) PanelsManager.Instance.GetPanel(ModalPanelType.EndLevelPanel);
+            var panel = (EndLevelPanel.EndLevelPanel) PanelsManager.Instance.GetPanel(ModalPanelType.EndLevel);
             panel.Init(false);
 
             PanelsManager.Instance.ShowPanel(panel, null, true);

@@ -4,7 +4,7 @@ using Welvalin.Bricks;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using Welvalin.Level.Scenes.Scripts;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.BuffsDebuffs.Spells

@@ -159,9 +159,9 @@ namespace Welvalin.Quests.Behaviour
 			quest.GoToTarget();
 		}
 
-		public void TakeQuestReward(Quest quest)
+		public void TakeQuestReward(Quest quest, int rewardModifier = 1)
 		{
-			QuestManager.TakeQuestReward(quest);
+			QuestManager.TakeQuestReward(quest, rewardModifier);
             MessagingSystem.Instance.EnqueueMessage(new QuestTakeMessage(quest.SortId, quest.Type), 0);
 
         }

@@ -5,7 +5,8 @@ using Welvalin.EventSystem.Messages;
 using Welvalin.FlyingResources;
 using Welvalin.Shared.Library;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
 using Welvalin.Map.CookingSlots.UI;
@@ -21,6 +22,8 @@ namespace Welvalin.Quests.Behaviour
 		public QAction<Quest, QuestItem> OnTakeQuest = new QAction<Quest, QuestItem>();
 		
 		public Quest Quest { get; private set; }
+
+		public int RewardModifier { get; private set; } = 1;
 
         private const int AdvRewardModifier = 2;
 
@@ -218,8 +221,8 @@ namespace Welvalin.Quests.Behaviour
             if (!questIsFinished)
                 return;
 
-            var isAdvButtonAvailable = AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.QuestDoubleReward) &&
-                                       !AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.QuestDoubleReward);
+            var isAdvButtonAvailable = Game.AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.QuestDoubleReward) &&
+                                       !Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.QuestDoubleReward);
 		    if (!isAdvButtonAvailable)
 		    {
 			    _advButton.gameObject.SetActive(false);
@@ -233,7 +236,7 @@ namespace Welvalin.Quests.Behaviour
 				    OnSuccessShowed = TakeBoostedReward,
 				    OnFailed = () => { _advButton.InitNotAvailable(); }
 			    };
-			    AdvertisingManager.ShowVideoOnEpisode(advCallbacks, EpisodeAdvPlacement.QuestDoubleReward);
+			    Game.AdvertisingManager.ShowVideoOnEpisode(advCallbacks, EpisodeAdvPlacement.QuestDoubleReward);
 		    }, I2.Loc.ScriptLocalization.Main.modal_end_level_double_bonus);
         }
 
@@ -263,6 +266,7 @@ namespace Welvalin.Quests.Behaviour
 				MonoSingleton<FlyingResourcesManager>.Instance.Spawn(amount, type, creationPoint);
 			}
 			
+			RewardModifier = rewardModifier;
 			OnTakeQuest.Invoke(Quest, this);
 		}
 

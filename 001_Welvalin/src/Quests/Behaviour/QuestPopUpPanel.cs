@@ -157,7 +157,7 @@ namespace Welvalin.Quests.Behaviour
                 if (quest.QuestState == QuestState.Started)
                     item.OpenQuests();
 
-                quest.QuestState = quest.QuestState == QuestState.Finished ? QuestState.Finished : QuestState.Opened;
+                quest.QuestState = quest.QuestState == QuestState.Finished ? QuestState.Finished : QuestState.Opening;
                 if (quest.QuestState == QuestState.Started || quest.QuestState == QuestState.Finished)
                     count++;
             }
@@ -186,7 +186,7 @@ namespace Welvalin.Quests.Behaviour
             {
                 if (q1.Type == q2.Type)
                 {
-                    if (q1.Type == QuestType.SmallTimeQuest)
+                    if (q1.Type == QuestType.SmallTime)
                     {
                         var smallTimeQuest = (SmallTimeQuests.SmallTimeQuest) q1;
                         var secondSmallTimeQuest = (SmallTimeQuests.SmallTimeQuest) q2;
@@ -296,7 +296,7 @@ namespace Welvalin.Quests.Behaviour
             item.gameObject.SetActive(false);
             _buffer.Enqueue(item);
 
-            MonoSingleton<QuestManager>.Instance.TakeQuestReward(quest);
+            MonoSingleton<QuestManager>.Instance.TakeQuestReward(quest, item.RewardModifier);
             Init(MonoSingleton<QuestManager>.Instance.GetActiveQuests());
         }
 

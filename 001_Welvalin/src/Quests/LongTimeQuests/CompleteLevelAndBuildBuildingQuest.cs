@@ -17,7 +17,8 @@ using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Quests.Behaviour;
 using Welvalin.Quests.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;
 using UnityEngine;
@@ -144,14 +145,14 @@ namespace Welvalin.Quests.LongTimeQuests
             // empty. After the load nothing else runs, and SelectedQuest is left as it is.
             if (!episode.LevelControllers.ContainsKey(LevelsList[0].LevelId))
             {
-                SceneManager.LoadEpisode(MapManager.GetHouseById(LevelsList[0].LevelId).Settings.EpisodeId);
+                SceneManager.LoadEpisode(Game.MapManager.GetHouseById(LevelsList[0].LevelId).Settings.EpisodeId);
                 return;
             }
 
             var targetLevels = LevelsList.Where(l => !l.IsComplete).ToArray();
             if (targetLevels.Length == 0) //если нету уровней для прохождения, значит осталось только найти необходимое строение на карте
             {
-                var targettedInteractionObject = MapManager.FindInteractionObjectBaseControllerByAlias(ObjectAlias);
+                var targettedInteractionObject = Game.MapManager.FindInteractionObjectBaseControllerByAlias(ObjectAlias);
                 if (targettedInteractionObject != null)
                 {
                     var camera = Object.FindObjectOfType<ScrollableCamera>();

@@ -107,7 +107,7 @@ namespace Welvalin.Quests.LongTimeQuests
         {
             // Only an Inactive quest reacts, so a repeated tutorial message cannot move an Opening
             // or Finished quest back.
-            if (QuestState != QuestState.Inactive)
+            if (QuestState != QuestState.Pending)
             {
                 return false; 
             }
@@ -132,7 +132,7 @@ namespace Welvalin.Quests.LongTimeQuests
         {
             // A connection made before the tutorial opened the quest, or after it ended, is
             // ignored here.
-            if (QuestState == QuestState.Inactive ||
+            if (QuestState == QuestState.Pending ||
                 QuestState == QuestState.Finished ||
                 QuestState == QuestState.Closed)
             {

@@ -14,7 +14,8 @@ namespace Welvalin.Quests.LongTimeQuests
     using Welvalin.Map.Scripts.Controllers;
     using Welvalin.Quests.Behaviour;
     using Welvalin.Quests.Enums;
-    using Welvalin.Shared.Scripts.Game;
+    using Welvalin.Shared.Scripts;
+    using static Welvalin.Shared.Scripts.Game;
     using UnityEngine;
     using Welvalin.Shared.Utils;
 
@@ -74,7 +75,7 @@ namespace Welvalin.Quests.LongTimeQuests
         public override void GoToTarget()
         {
             // With the limit for the Quest placement reached, nothing happens: no ad is shown.
-            if (AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.Quest))
+            if (Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.Quest))
             {
                 return;
             }
@@ -82,7 +83,7 @@ namespace Welvalin.Quests.LongTimeQuests
             // A fresh AdvCallbacks is passed; the quest counts views only through the
             // RewardedAdvWatched message handled below.
             AdvCallbacks callbacks = new AdvCallbacks();
-            AdvertisingManager.ShowVideoOnEpisode(callbacks, EpisodeAdvPlacement.Quest);
+            Game.AdvertisingManager.ShowVideoOnEpisode(callbacks, EpisodeAdvPlacement.Quest);
         }
 
         public override void GoToTarget(EpisodeSceneController episode)
@@ -97,7 +98,7 @@ namespace Welvalin.Quests.LongTimeQuests
 
         public override void BindListener()
         {
-            if (QuestState == QuestState.Inactive ||
+            if (QuestState == QuestState.Pending ||
                 QuestState == QuestState.Finished ||
                 QuestState == QuestState.Closed)
             {

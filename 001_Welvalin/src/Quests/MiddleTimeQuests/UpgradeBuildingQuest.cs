@@ -19,7 +19,7 @@ namespace Welvalin.Quests.MiddleTimeQuests
     using Map.InteractionObjects.Controllers;
     using Map.InteractionObjects.Enums;
     using Quests.Behaviour;
-    using Shared.Scripts.Game;
+    using static Shared.Scripts.Game;
     using UI;
     using EventSystem;
     using EventSystem.Messages;
@@ -282,7 +282,7 @@ namespace Welvalin.Quests.MiddleTimeQuests
         // Private methods     
         private bool HandleLevelCompleteMessage(IMessage msg)
         {
-            if (QuestState == QuestState.Inactive ||
+            if (QuestState == QuestState.Pending ||
                 QuestState == QuestState.Finished ||
                 QuestState == QuestState.Closed)
             {

@@ -20,7 +20,8 @@ using Welvalin.Map.Scripts.Views;
 using Welvalin.Quests.Behaviour;
 using Welvalin.Quests.Enums;
 using Welvalin.Quests.Rewards;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;
 using UnityEngine;
@@ -102,7 +103,7 @@ namespace Welvalin.Quests.SmallTimeQuests
             // Looks up the house whose settings id equals the level id to get its episode. First
             // throws if no house matches, and FindIndex below gives -1 when no reward entry has
             // that episode, which makes the next line throw.
-            var episodeId = MapManager.Houses.Values.First(h => h.Settings.Id == CurrentQuestLevel.LevelId).Settings.EpisodeId;
+            var episodeId = Game.MapManager.Houses.Values.First(h => h.Settings.Id == CurrentQuestLevel.LevelId).Settings.EpisodeId;
             _currentRewardIndex1 = RewardsFromEpisodes.FindIndex(reward => reward.EpisodeId == episodeId);
             // The upper bound of Next is exclusive, so an entry with 3 reward lists yields 0, 1 or
             // 2.
@@ -310,7 +311,7 @@ namespace Welvalin.Quests.SmallTimeQuests
             // house looked up by that level id instead of moving the camera.
             if (!episode.LevelControllers.ContainsKey(CurrentQuestLevel.LevelId))
             {
-                SceneManager.LoadEpisode(MapManager.GetHouseById(CurrentQuestLevel.LevelId).Settings.EpisodeId);
+                SceneManager.LoadEpisode(Game.MapManager.GetHouseById(CurrentQuestLevel.LevelId).Settings.EpisodeId);
             }
             else
             {
@@ -365,7 +366,7 @@ namespace Welvalin.Quests.SmallTimeQuests
         private bool HandleLevelCompleteMessage(IMessage msg)
         {
             // Completion messages are ignored while the quest is not active.
-            if (QuestState == QuestState.None || QuestState == QuestState.Finished || QuestState == QuestState.Closed)
+            if (QuestState == QuestState.Pending || QuestState == QuestState.Finished || QuestState == QuestState.Closed)
             {
                 return false;
             }

@@ -7,6 +7,8 @@ using UnityEngine.EventSystems;
 
 namespace Welvalin.Shared.Utils
 {
+    using EventSystem = UnityEngine.EventSystems.EventSystem;
+
     public class DragThresholdUtil : MonoBehaviour
     {
         private const float MediumDpi = 160f;

@@ -9,7 +9,7 @@ using Welvalin.Map.InteractionObjects.Controllers;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Quests.Behaviour;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.Tutorial.Interactable;
 using Welvalin.UI;

@@ -8,7 +8,6 @@ using Welvalin.EventSystem.Messages.Tutorial;
 using Welvalin.Managers;
 using Welvalin.Map.InteractionObjects.Controllers;
 using Welvalin.Map.InteractionObjects.Enums;
-using Welvalin.Map.InteractionObjects.Models.Settings;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts;
@@ -105,7 +104,7 @@ namespace Welvalin.Tutorial.Behaviour
 		private void ShowTutorialMaskAndStartDialog()
 		{
 			var cleanLevelModal = (CleanLevelModal)PanelsManager.Instance.GetPanel(ModalPanelType.CleanLevelPanel);
-			cleanLevelModal.ShowTutorialMask();
+			cleanLevelModal.ShowTutorialMask(true);
 			cleanLevelModal.CloseOnBackgroundClick = false;
 			CoroutineManager.RunWithDelay(() =>
 			{

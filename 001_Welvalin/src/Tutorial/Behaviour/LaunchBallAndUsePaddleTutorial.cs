@@ -3,7 +3,7 @@ using Welvalin.App;
 using Welvalin.Arkanoid;
 using Welvalin.Arkanoid.FingerPaddle;
 using Welvalin.Arkanoid.LevelMessages.Enums;
-using Welvalin.Balls.Scripts.Enums;
+using Welvalin.Balls.Enums;
 using Welvalin.Bricks;
 using Welvalin.Dialogs;
 using Welvalin.EventSystem;

@@ -1,7 +1,7 @@
 using Welvalin.Arkanoid;
 using Welvalin.Arkanoid.LevelMessages.Enums;
-using Welvalin.Arkanoid.Spells;
-using Welvalin.Balls.Scripts.Enums;
+using Welvalin.UI.Arkanoid.Spells;
+using Welvalin.Balls.Enums;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.LevelMessages;

@@ -11,7 +11,7 @@ using Welvalin.Quests.Enums;
 using Welvalin.Quests.MiddleTimeQuests;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.Tutorial.Interactable;
 using Welvalin.UI;
@@ -53,7 +53,7 @@ namespace Welvalin.Tutorial.Behaviour
             
             if (_tutorialInfo.Close.IsResetableTrigger && _tutorialInfo.Close.IsTriggered)
             {
-                _tutorialInfo.Close.SetTriggerStateFromSave();
+                _tutorialInfo.Close.SetTriggerStateFromSave(false);
             }
 
             MonoSingleton<MessagingSystem>.Instance.AddListener(MessageType.ModalPanelStartShow, OnModalPanelOpened);
@@ -173,7 +173,7 @@ namespace Welvalin.Tutorial.Behaviour
                 if (middleTimeQuest == null)
                     continue;
 
-                if (middleTimeQuest.Category != MiddleTimeQuestCategory.Building)
+                if (middleTimeQuest.Category != MiddleTimeQuestCategory.UpgradeBuilding)
                     continue;
 
                 var upgradeBuildingQuest = (UpgradeBuildingQuest)middleTimeQuest;

@@ -2,10 +2,11 @@ using System;
 using Welvalin.Dialogs;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages.Tutorial;
-using Welvalin.Map.InteractionObjects.Behaviour;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Services.DevToDevStatistic;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.Tutorial.Interactable;
 using Welvalin.UI;
@@ -40,7 +41,7 @@ namespace Welvalin.Tutorial.Behaviour
         {
             _tutorialInfo = info;
 
-            var houseModel = MapManager.GetHouseById(LevelToRepair);
+            var houseModel = Game.MapManager.GetHouseById(LevelToRepair);
             if (houseModel == null || houseModel.IsOpened())
             {
                 _tutorialInfo.ForceFinish();

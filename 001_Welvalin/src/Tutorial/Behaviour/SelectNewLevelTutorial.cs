@@ -6,7 +6,8 @@ using Welvalin.EventSystem.Messages.Tutorial;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.Tutorial.Interactable;
 using Welvalin.UI;
@@ -46,7 +47,7 @@ namespace Welvalin.Tutorial.Behaviour
                 return;
             }
 
-            var houseModel = MapManager.GetHouseById(1);
+            var houseModel = Game.MapManager.GetHouseById(1);
             if (houseModel == null)
             {
                 return;
@@ -54,7 +55,7 @@ namespace Welvalin.Tutorial.Behaviour
 
             PanelsManager.Instance.ForceCloseAll();
             houseModel.Clean();
-            MapManager.RecalculateHouseStatuses();
+            Game.MapManager.RecalculateHouseStatuses();
             MonoSingleton<MessagingSystem>.Instance.AddListener(MessageType.EnterToEpisode, EnterToEpisodeMessageHandler);
             MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new TutorialActivatedMessage(Type));
         }

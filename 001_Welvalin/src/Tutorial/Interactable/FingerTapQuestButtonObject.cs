@@ -31,7 +31,7 @@ namespace Welvalin.Tutorial.Interactable
                 return false;
             }
 
-            if (_background == null || _transform == null ||  CloseCallback == null)
+            if (_background == null || this._transform == null ||  CloseCallback == null)
             {
                 Debug.LogError($"[{GetType().Name}]: is not initialized");
                 return false;

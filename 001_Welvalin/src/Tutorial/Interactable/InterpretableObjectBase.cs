@@ -5,6 +5,7 @@ using Welvalin.EventSystem.Messages;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Utils;
 using UnityEngine;
+using Messages = Welvalin.EventSystem.Messages;
 
 namespace Welvalin.Tutorial.Interactable
 {

@@ -8,9 +8,8 @@ namespace Welvalin.UI.CleanLevelModal
 	using Map.InteractionObjects.Controllers;
 	using Map.InteractionObjects.Enums;
 	using Map.InteractionObjects.UI;
-	using Shared.Scripts.AssetProvider.Tutorials.TutorialsModalData;
 	using Shared.Scripts.Enums;
-	using Shared.Scripts.Game;
+	using static Shared.Scripts.Game;
 	using Shared.Scripts.Panels;
 	using Shared.Scripts.Settings;
 	using Shared.Utils;
@@ -49,7 +48,7 @@ namespace Welvalin.UI.CleanLevelModal
 		
 		public static void Open(HouseModel houseModel, Action onSuccesfullCleaning)
 		{
-			var modal = (CleanLevelModal) MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance.GetPanel(ModalPanelType.CleanLevelModal);
+			var modal = (CleanLevelModal) MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance.GetPanel(ModalPanelType.CleanLevelPanel);
 			if (modal.PanelState != PanelState.Closed)
 				return;
 
@@ -87,7 +86,7 @@ namespace Welvalin.UI.CleanLevelModal
 			if (!hasEnoughRes)
 			{
 				_shopItem.gameObject.SetActive(true);
-				_choosenPack = PurchaseManager.GetAppropriatePack(_houseModel.Settings.CleanPrice, true);
+				_choosenPack = Managers.PurchaseManager.GetAppropriatePack(_houseModel.Settings.CleanPrice, true);
 				_shopItem.ClearOnBuy();
 				_shopItem.OnBuy += _purchaseHelper.OnBuyItem;
 				_shopItem.Init(_choosenPack);

@@ -1,7 +1,7 @@
 namespace Welvalin.UI.CleanLevelModal
 {
 	using Shared.Scripts.Enums;
-	using Shared.Scripts.Game;
+	using static Shared.Scripts.Game;
 	using TMPro;
 	using UnityEngine;
 

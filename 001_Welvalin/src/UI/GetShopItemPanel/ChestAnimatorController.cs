@@ -3,7 +3,6 @@ namespace Welvalin.UI.GetShopItemPanel
 	using System;
 	using RuntimeManager = FMODUnity.RuntimeManager;
 	using Shop.Enums;
-	using Shared.Scripts.AssetProvider.FmodEvents;
 	using UnityEngine;
 
 	public class ChestAnimatorController : MonoBehaviour 

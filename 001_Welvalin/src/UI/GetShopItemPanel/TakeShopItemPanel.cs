@@ -13,12 +13,11 @@ using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Purchasing;
 using Welvalin.Purchasing.Offers;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
-using Welvalin.Shared.Scripts.Settings.Skins;
 using Welvalin.Shared.Utils;
-using Welvalin.UI.PopUps;
 using Welvalin.UI.Shop;
 using Welvalin.UI.Shop.Enums;
 using Shared.Scripts.Panels;
@@ -60,12 +59,12 @@ namespace Welvalin.UI.GetShopItemPanel
 
         private void InitAdvButton()
         {
-            var needShow = _needAdvButton && AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.DoubleChestReward) && !AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.DoubleChestReward);
+            var needShow = _needAdvButton && Game.AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.DoubleChestReward) && !Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.DoubleChestReward);
 
             if (!needShow)
                 return;
             
-            _advButton.Init(() => AdvertisingManager.ShowVideoOnEpisode(
+            _advButton.Init(() => Game.AdvertisingManager.ShowVideoOnEpisode(
                     new AdvCallbacks
                     {
                         OnSuccessShowed = BoostReward,

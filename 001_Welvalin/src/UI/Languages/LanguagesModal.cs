@@ -55,7 +55,7 @@ namespace Welvalin.UI.Languages
 
         public override void Close(bool isSuccessClose = true)
         {
-            var settings = (SettingsModal)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.SettingsModal);
+            var settings = (SettingsModal)MonoSingleton<PanelsManager>.Instance.GetPanel(Welvalin.Shared.Scripts.Enums.ModalPanelType.SettingsModal);
             MonoSingleton<PanelsManager>.Instance.ShowPanel(settings);
             base.Close(isSuccessClose); 
         }

@@ -1,7 +1,7 @@
 using System;
 using Lean.Touch;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using UnityEngine;
 

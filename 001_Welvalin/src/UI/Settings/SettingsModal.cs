@@ -2,7 +2,7 @@ using FMODUnity;
 using Welvalin.App.Achievments;
 using Welvalin.App.LeaderBoard;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
 using Welvalin.UI.Languages;

@@ -1,6 +1,6 @@
 using System;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
 using Shared.Scripts.Panels;
@@ -24,7 +24,7 @@ namespace Welvalin.UI.Share
             if (SceneManager.IsStartSceneLoaded())
                 return;
 
-            var panel = PanelsManager.Instance.GetPanel(ModalPanelType.CompletedAchievementPanel);
+            var panel = PanelsManager.Instance.GetPanel(ModalPanelType.ShareCompletedAchievementPanel);
 
             if (panel == null)
                 return;

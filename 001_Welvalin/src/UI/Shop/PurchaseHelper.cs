@@ -1,10 +1,10 @@
 using System;
 using Welvalin.Managers;
 using Welvalin.Purchasing;
-using Welvalin.Scripts.Achivments;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;
 using Welvalin.UI.GetShopItemPanel;
@@ -30,15 +30,15 @@ namespace Welvalin.UI.Shop
 
         protected void OnEnable()
         {
-            PurchaseManager.OnPurchaseCompleted += PurchaseManagerOnOnPurchaseCompleted;
-            PurchaseManager.OnPurchaseError += PurchaseManagerOnOnPurchaseError;
-            _isPurchaseAllowed = PurchaseManager.PackItems.Length > 0 && PurchaseManager.IsPurchasingInitialized();
+            Game.PurchaseManager.OnPurchaseCompleted += PurchaseManagerOnOnPurchaseCompleted;
+            Game.PurchaseManager.OnPurchaseError += PurchaseManagerOnOnPurchaseError;
+            _isPurchaseAllowed = Game.PurchaseManager.PackItems.Length > 0 && Game.PurchaseManager.IsPurchasingInitialized();
         }
 
         protected void OnDisable()
         {
-            PurchaseManager.OnPurchaseCompleted -= PurchaseManagerOnOnPurchaseCompleted;
-            PurchaseManager.OnPurchaseError -= PurchaseManagerOnOnPurchaseError;
+            Game.PurchaseManager.OnPurchaseCompleted -= PurchaseManagerOnOnPurchaseCompleted;
+            Game.PurchaseManager.OnPurchaseError -= PurchaseManagerOnOnPurchaseError;
             _isPurchaseAllowed = false;
 
             if (_waitingIndicator != null)
@@ -132,7 +132,7 @@ namespace Welvalin.UI.Shop
 
             _waitingIndicator.SetActive(true);
 
-            PurchaseManager.BuyPack(packItemData);
+            Game.PurchaseManager.BuyPack(packItemData);
         }
     }
 }

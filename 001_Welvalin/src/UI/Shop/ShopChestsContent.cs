@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Welvalin.Purchasing;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.UI.Shop.Enums;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using System;
 using Welvalin.Purchasing;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.UI.Shop

@@ -4,7 +4,7 @@ using Welvalin.App.Advertising.Interfaces;
 using Welvalin.App.Server.Managers;
 using Welvalin.Purchasing;
 using Welvalin.Shared.Library;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
 using Welvalin.UI.Shop.Enums;

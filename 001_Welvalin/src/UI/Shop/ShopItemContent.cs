@@ -37,7 +37,7 @@ namespace Welvalin.UI.Shop
             _time = 1;
             _duration = 1;
 
-            if (item.Type == PackContentItemType.Resource)
+            if (item.Type == PackItemType.Resource)
             {
                 _resourceImage.gameObject.SetActive(true);
                 _spellGameObject.SetActive(false);

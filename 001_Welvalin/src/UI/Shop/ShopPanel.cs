@@ -10,7 +10,7 @@ using Shared.Scripts.Panels;
 using UnityEngine;
 using UnityEngine.Events;
 using Welvalin.Shared.Utils;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.UI.Shop
 {
@@ -49,7 +49,7 @@ namespace Welvalin.UI.Shop
                 }
             }
             
-           ShopPanel shopPanel = (ShopPanel)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.ChestShopPanel);
+           ShopPanel shopPanel = (ShopPanel)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.Shop);
            shopPanel.Init(onBuyOkCallback, onCancel, selectedChestType);
            shopPanel._startPanel = ContentType.Chests;
            MonoSingleton<PanelsManager>.Instance.ShowPanel(shopPanel, openResultCallback, true);
@@ -57,7 +57,7 @@ namespace Welvalin.UI.Shop
 
         public static void Show(ContentType shopPanel, Action onBuyOkCallback = null, Action onCancel = null, Action<bool> openResultCallback = null)
         {
-            ShopPanel panel = (ShopPanel)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.ChestShopPanel);
+            ShopPanel panel = (ShopPanel)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.Shop);
             panel.Init(onBuyOkCallback, onCancel, ChestType.None);
             panel._startPanel = shopPanel;
             MonoSingleton<PanelsManager>.Instance.ShowPanel(panel, openResultCallback, true);

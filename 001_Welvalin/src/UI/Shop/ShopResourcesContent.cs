@@ -1,7 +1,7 @@
 using Welvalin.FlyingResources;
 using Welvalin.Purchasing;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;
 using System;

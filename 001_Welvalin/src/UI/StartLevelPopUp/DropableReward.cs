@@ -1,4 +1,4 @@
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Arkanoid.InfoCard;
 using Welvalin.Map.Houses.Models;

@@ -8,15 +8,13 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Shared.Scripts.Panels;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Map.CookingSlots.UI.Modals;
 using Welvalin.Map.Houses.Models;
 using Welvalin.Map.CookingSlots.Controllers;
 using Welvalin.App.Advertising;
 using Welvalin.Tutorial;
-using Welvalin.Commands.Abstract;
-using Welvalin.Level.Scripts;
-using AppScripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Utils;
 
@@ -83,16 +81,16 @@ namespace Welvalin.UI.StartLevelPopUp
 
             if (allowSkipByAdv
                 && selectedHouse.TimesCompleted == 0 && selectedHouse.Level == 0 && selectedHouse.TimesLost >= unsuccessAttemptCount
-                && AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.SkipLevel)
-                && !AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.SkipLevel))
+                && Game.AdvertisingManager.IsPlacementEnabledOnEpisode(EpisodeAdvPlacement.SkipLevel)
+                && !Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.SkipLevel))
             {
-                TooDifficultPopup tooDifficultPopup = (TooDifficultPopup)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.TooDifficult);
+                TooDifficultPopup tooDifficultPopup = (TooDifficultPopup)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.TooDifficultModal);
                 tooDifficultPopup.Init(selectedHouse, null);
                 MonoSingleton<PanelsManager>.Instance.ShowPanel(tooDifficultPopup, closeCallback, true);
             }
             else
             {
-                var popUp = (StartLevelModal)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.StartLevel);
+                var popUp = (StartLevelModal)MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.StartLevelModal);
                 if (popUp.PanelState != PanelState.Closed)
                     return;
                 popUp.Init(selectedHouse);

@@ -7,11 +7,7 @@ using AppodealAds.Unity.Common;
 using Welvalin.Managers;
 using Welvalin.Services.DevToDevStatistic;
 using static Welvalin.Shared.Scripts.Game;
-using Welvalin.Shared.Scripts.Audio.Enums;
 using Welvalin.Shared.Utils;
-using Welvalin.Shared.Scripts.Analytics.Enums;
-using Welvalin.Shared.Scripts.Analytics;
-using Welvalin.Shared.Scripts.Analytics.AnalyticsEvents;
 
 namespace Welvalin.App.Advertising.AppodealPlatform
 {

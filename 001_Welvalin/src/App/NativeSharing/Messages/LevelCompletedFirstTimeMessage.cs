@@ -1,6 +1,6 @@
 using I2.Loc;
 using Welvalin.Map.Houses.Models;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.NativeSharing.Messages {
     public class LevelCompletedFirstTimeMessage : IBaseMessage {

@@ -47,7 +47,7 @@ namespace Welvalin.App.Notifications.Local {
                 var timeBetweenNotifications = fireDate.Subtract(prevFireDate).TotalSeconds;
                 if (timeBetweenNotifications < _minimumSecondsBetweenNotifications) {
                     var delta = (timeBetweenNotifications <= 0) ? _minimumSecondsBetweenNotifications : _minimumSecondsBetweenNotifications - timeBetweenNotifications;
-                    fireDate = prevFireDate.AddSeconds(delta);
+                    fireDate = (timeBetweenNotifications <= 0 ? prevFireDate : fireDate).AddSeconds(delta);
                     if (!IsValidFireDate(fireDate)) {
                         fireDate = ModifyFireDate(fireDate);
                     }

@@ -2,7 +2,7 @@ using System;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 
 namespace Welvalin.App.RateApp.Conditions

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 
 namespace Welvalin.App.Server.Managers

@@ -4,7 +4,7 @@ using Welvalin.App.Achievments;
 using Welvalin.App.LeaderBoard;
 using Welvalin.Shared.Utils;
 using UnityEngine;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using VoxelBusters.NativePlugins;
 
 namespace Welvalin.App.Server.Managers

@@ -3,7 +3,7 @@ using Welvalin.Bricks;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Shared.Library;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

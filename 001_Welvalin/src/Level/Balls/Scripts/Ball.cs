@@ -8,7 +8,6 @@ using Welvalin.BuffsDebuffs.Spells;
 using Welvalin.Bricks;
 using Welvalin.Bricks.LevelObjects;
 using Welvalin.Enums;
-using Welvalin.Level.Effects.Scripts;
 using Welvalin.Level.Scenes.Scripts.Base;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Library;
@@ -34,9 +33,9 @@ namespace Welvalin.Level.Balls.Scripts
         protected float BaseRadius;
         [SerializeField]
         protected int BaseDamage;
-        public readonly QAction<Ball> OnDied = new QAction<Ball>();
-        public readonly QAction<GameObject> OnCollision = new QAction<GameObject>();
-        public readonly QAction<float> OnSpeedStartupRateChange = new QAction<float>();
+        public QAction<Ball> OnDied = new QAction<Ball>();
+        public QAction<GameObject> OnCollision = new QAction<GameObject>();
+        public QAction<float> OnSpeedStartupRateChange = new QAction<float>();
         [SerializeField]
         protected ParticleSystem BonusActivateFlash;
         [SerializeField]

@@ -12,7 +12,7 @@ namespace Welvalin.Level.Balls.Scripts
 		[SerializeField]
 		private BallCategory _ballCategory;
 
-		public readonly QAction<ClashBall> OnDestroyed = new QAction<ClashBall>();
+		public QAction<ClashBall> OnDestroyed = new QAction<ClashBall>();
 		
 		private float _currentLifetTime;
 

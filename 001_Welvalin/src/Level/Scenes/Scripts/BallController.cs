@@ -8,7 +8,7 @@ using Welvalin.Shared.Scripts.Enums;
 using Welvalin.UI;
 using Welvalin.UI.Arkanoid.Balls;
 using Welvalin.UI.Arkanoid.Spells;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Shared.Scripts.Panels;
 using Shared.Scripts.Panels.Controllers;
 using UnityEngine;
@@ -58,7 +58,7 @@ namespace Welvalin.Level.Scenes.Scripts
             var isNeedSpellHint = MapManager.NeedShowSpellHintForLevel(Level.HouseModel.Settings.Id);
             if (isNeedSpellHint)
             {
-                var useSpellPanel = (UseSpellPanel) MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.UseSpell);
+                var useSpellPanel = (UseSpellPanel) MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType.UseSpellPanel);
                 useSpellPanel.Init(() => { });
                 useSpellPanel.Show(b => { OpenPanel(); });
             }

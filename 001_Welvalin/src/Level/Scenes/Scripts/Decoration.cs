@@ -1,4 +1,3 @@
-using Welvalin.Assets.Utils.Spine;
 using Welvalin.Shared.Library;
 using UnityEngine;
 

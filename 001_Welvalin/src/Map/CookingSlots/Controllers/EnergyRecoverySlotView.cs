@@ -128,7 +128,7 @@ namespace Welvalin.Map.CookingSlots.Controllers
 			}
 			else
 			{
-				PopUpPanel popupTemplate = MonoSingleton<PanelsManager>.Instance.GetPanel(PopUpPanelType.ContextPopup);
+				PopUpPanel popupTemplate = MonoSingleton<PanelsManager>.Instance.GetPanel(PopUpPanelType.EnergyInfo);
 				if (popupTemplate == null)
 					return;
 

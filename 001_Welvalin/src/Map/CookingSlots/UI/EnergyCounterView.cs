@@ -1,6 +1,6 @@
 using TMPro;
 using UnityEngine;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.Map.CookingSlots.UI
 {

@@ -5,7 +5,7 @@ using Lean.Touch;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Map.InteractionObjects.UI;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Helpers;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;

@@ -6,7 +6,7 @@ using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Helpers;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;
@@ -145,7 +145,7 @@ namespace Welvalin.Map.InteractionObjects.Controllers
             {
                 ScrollableCamera.MoveCameraToTarget(PopupAnchor);
                 yield return new WaitForSeconds(0.2f);
-                var modal = (MarketPlaceObjectModal)PanelsManager.Instance.GetPanel(ModalPanelType.MarketPlaceObjectModal);
+                var modal = (MarketPlaceObjectModal)PanelsManager.Instance.GetPanel(ModalPanelType.MarketPlaceInteractionObject);
                 modal.Init(Model);
                 PanelsManager.Instance.ShowPanel(modal);
             }

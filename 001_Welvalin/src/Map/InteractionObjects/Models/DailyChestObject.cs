@@ -5,7 +5,6 @@ using Welvalin.Map.InteractionObjects.Save;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Settings;
-using Welvalin.Shared.Scripts.Settings.Interfaces;
 using UnityEngine;
 
 namespace Welvalin.Map.InteractionObjects.Models
@@ -25,8 +24,9 @@ namespace Welvalin.Map.InteractionObjects.Models
 
         public override void CollectReward()
         {
-            CurrentRewardId = GenerateRewardStep();
+            var rewardStep = GenerateRewardStep();
             base.CollectReward();
+            CurrentRewardId = rewardStep;
         }
 
         public override PriceItem[] GetRewardItems()

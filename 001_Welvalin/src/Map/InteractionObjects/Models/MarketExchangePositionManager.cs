@@ -38,7 +38,7 @@ namespace Welvalin.Map.InteractionObjects.Models
         {
             if (!IsExchanging())
                 return MarketPlaceExchangeStatus.None;
-            return GetExchangeTimeLeft() <= 0 ? MarketPlaceExchangeStatus.Finished : MarketPlaceExchangeStatus.OnProgress;
+            return GetExchangeTimeLeft() <= 0 ? MarketPlaceExchangeStatus.Finished : MarketPlaceExchangeStatus.Exchanging;
         }
 
         public bool IsExchanging()

@@ -1,6 +1,6 @@
 using Welvalin.Map.InteractionObjects.Controllers;
 using Welvalin.Map.InteractionObjects.Models;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using FMODUnity;
 using I2.Loc;
 using TMPro;

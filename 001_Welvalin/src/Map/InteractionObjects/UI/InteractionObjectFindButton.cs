@@ -2,7 +2,8 @@ using Welvalin.Map.CookingSlots.Controllers;
 using Welvalin.Map.CookingSlots.UI.Modals;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.Houses.Models;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
 using UnityEngine;
@@ -37,7 +38,7 @@ namespace Welvalin.Map.InteractionObjects.UI
         {
             _consumableType = consumableType;
             _closeParentPanel = closeParentPanel;
-            _image.sprite = _consumableType == InteractionObjectConsumable.Resource
+            _image.sprite = _consumableType == InteractionObjectConsumable.None
                 ? _resourcesSprite
                 : MonoSingleton<SpriteManager>.Instance.LoadSprite(_consumableType);
 
@@ -57,7 +58,7 @@ namespace Welvalin.Map.InteractionObjects.UI
         {
             switch (_consumableType)
             {
-                case InteractionObjectConsumable.Resource:
+                case InteractionObjectConsumable.None:
                     {
                         var lastVisitedHouse = MapManager.GetHouseById(MapManager.GetLastOpenedHouseId());
                         var curEpisode = lastVisitedHouse.Settings.EpisodeId;
@@ -112,13 +113,13 @@ namespace Welvalin.Map.InteractionObjects.UI
                     return;
                 }
 
-                NoEnergyToStartModal.Show(EnergyRecoveryController.EnergySlotModel, house, closeParentPanel: true,
-                    energyCost: house.GetEnergyCost());
+                NoEnergyToStartModal.Show(EnergyRecoveryController.EnergySlotModel, house, startOnBuy: true,
+                    needEnergyCount: house.GetEnergyCost());
                 _closeParentPanel();
                 return;
             }
             
-            SceneManager.LoadLevel(house.Settings.Id);
+            Game.SceneManager.LoadLevel(house.Settings.Id);
         }
     }
 }

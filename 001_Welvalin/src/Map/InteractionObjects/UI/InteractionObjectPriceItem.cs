@@ -4,7 +4,7 @@ using Welvalin.Shared.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Player = Welvalin.Shared.Scripts.Game.Player;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.Map.InteractionObjects.UI
 {

@@ -5,14 +5,13 @@ using DG.Tweening;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Map.InteractionObjects.Models;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.UI;
 using Welvalin.Shared.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using AdvertisingManager = Welvalin.Shared.Scripts.Game.AdvertisingManager;
 
 namespace Welvalin.Map.InteractionObjects.UI
 {
@@ -121,11 +120,11 @@ namespace Welvalin.Map.InteractionObjects.UI
         private void ShowFloatingText(int resources)
         {
             _floatingText.Init(
-                position: transform.position,
+                startPosition: transform.position,
                 text: resources.ToString(),
                 () => _floatingText.gameObject.SetActive(false),
-                isPlus: true,
-                speed: 4.1f
+                isNumericText: true,
+                distanceToCaneraFactor: 4.1f
             );
             _floatingText.gameObject.SetActive(true);
             _floatingText.Spawn();

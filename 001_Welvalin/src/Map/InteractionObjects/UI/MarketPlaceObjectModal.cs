@@ -8,13 +8,11 @@ using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
-using Welvalin.Shared.Scripts.Model.FloatingMessages;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
-using Welvalin.Shared.Scripts.Sound;
-using Welvalin.Shared.Scripts.Utils;
 using Welvalin.Shared.Utils;
 using Shared.Scripts.Panels;
 using TMPro;
@@ -71,7 +69,7 @@ namespace Welvalin.Map.InteractionObjects.UI
 
         public static MarketPlaceObjectModal Show(InteractionBaseObject interactionObject, Boolean rejectIfInputDisabled = true, Boolean hideAdvButtons = false)
         {
-            MarketPlaceObjectModal panel = (MarketPlaceObjectModal) PanelsManager.Instance.GetPanel(ModalPanelType.MarketPlace);
+            MarketPlaceObjectModal panel = (MarketPlaceObjectModal) PanelsManager.Instance.GetPanel(ModalPanelType.MarketPlaceInteractionObject);
 
             panel.Init(interactionObject, hideAdvButtons);
 
@@ -161,7 +159,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 }
                 else
                 {
-                    if (AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.Marketplace) || _hideAdvButtons)
+                    if (Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.Marketplace) || _hideAdvButtons)
                     {
                         continue;
                     }
@@ -196,7 +194,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                     OnSuccessShowed = () => { ConfirmButtonPressed(localExchangePosition); },
                     OnFailed = () => { advButton.InitNotAvailable(); }
                 };
-                AdvertisingManager.ShowVideoOnEpisode(callback, EpisodeAdvPlacement.Marketplace);
+                Game.AdvertisingManager.ShowVideoOnEpisode(callback, EpisodeAdvPlacement.Marketplace);
             });
 
             return advButtonGameObject;
@@ -280,7 +278,7 @@ namespace Welvalin.Map.InteractionObjects.UI
             {
                 RuntimeManager.PlayOneShot(ButtonNotAvailableEvent);
                 
-                var modal = (NotEnoughResourcesModal) PanelsManager.Instance.GetPanel(ModalPanelType.ResourceNeedMore);
+                var modal = (NotEnoughResourcesModal) PanelsManager.Instance.GetPanel(ModalPanelType.NotEnoughResourcesModal);
                 modal.Init(marketPlaceExchangePosition.From, () => { StartExchange(marketPlaceExchangePosition); });
 
                 PanelsManager.Instance.ShowPanel(modal);
@@ -320,7 +318,7 @@ namespace Welvalin.Map.InteractionObjects.UI
 
             if (!UpgradeMarketPlace(upgradePrice))
             {
-                var modal = (NotEnoughResourcesModal) PanelsManager.Instance.GetPanel(ModalPanelType.ResourceNeedMore);
+                var modal = (NotEnoughResourcesModal) PanelsManager.Instance.GetPanel(ModalPanelType.NotEnoughResourcesModal);
                 modal.Init(upgradePrice, () => { UpgradeMarketPlace(upgradePrice); });
                 
                 PanelsManager.Instance.ShowPanel(modal);

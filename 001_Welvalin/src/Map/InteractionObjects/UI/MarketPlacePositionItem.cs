@@ -2,7 +2,7 @@ using I2.Loc;
 using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;

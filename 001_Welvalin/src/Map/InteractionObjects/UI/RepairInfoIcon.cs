@@ -1,6 +1,6 @@
 using I2.Loc;
 using Welvalin.Map.InteractionObjects.Json;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
 using TMPro;

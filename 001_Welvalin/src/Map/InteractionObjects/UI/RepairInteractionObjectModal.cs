@@ -6,7 +6,7 @@ using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Purchasing;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
@@ -161,7 +161,7 @@ namespace Welvalin.Map.InteractionObjects.UI
             if (!enoughResources && enoughConsumable)
             {
                 _shopItem.gameObject.SetActive(true);
-                _choosenPack = PurchaseManager.GetAppropriatePack(resourcesPrice);
+                _choosenPack = Managers.PurchaseManager.GetAppropriatePack(resourcesPrice);
                 _shopItem.ClearOnBuy();
                 _shopItem.OnBuy += _purchaseHelper.OnBuyItem;
                 _shopItem.Init(_choosenPack);
@@ -210,7 +210,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 {
                     NotEnoughConsumableModal modal =
                         (NotEnoughConsumableModal) MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType
-                            .NotEnoughConsumable);
+                            .NotEnoughConsumableModal);
                     modal.Init(_interactionObject.Settings.RepairPrice);
                     MonoSingleton<PanelsManager>.Instance.ShowPanel(modal);
                 }
@@ -218,7 +218,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 {
                     NotEnoughResourcesModal modal =
                         (NotEnoughResourcesModal) MonoSingleton<PanelsManager>.Instance.GetPanel(ModalPanelType
-                            .NotEnoughResources);
+                            .NotEnoughResourcesModal);
                     modal.Init(_interactionObject.Settings.RepairPrice.Resources, () =>
                     {
                         Build();
@@ -260,6 +260,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 _afterBuildCallback();
             }
 
+            MonoSingleton<EventSystem.MessagingSystem>.Instance.EnqueueMessage(new EventSystem.Messages.AfterInteractionBuildingCompletedMessage(_interactionObject.Settings.Alias));
             return true;
         }
 

@@ -15,8 +15,8 @@ using Welvalin.Map.ScriptableObjects;
 using Welvalin.Music;
 using Welvalin.Quests;
 using Welvalin.Quests.Behaviour;
-using Welvalin.Shared.Resources.Scripts;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Helpers;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;
@@ -141,7 +141,7 @@ namespace Welvalin.Map.Scripts.Controllers
         private bool HandleLevelCleanedMessage(IMessage message)
         {
             var levelCleanedMessage = (LevelCleanedMessage) message;
-            MapManager.RecalculateHouseStatuses();
+            Game.MapManager.RecalculateHouseStatuses();
             if (!LevelControllers.TryGetValue(levelCleanedMessage.HouseModel.Settings.Id, out var cleanedLevelController))
             {
                 return false;
@@ -224,9 +224,9 @@ namespace Welvalin.Map.Scripts.Controllers
                 }
             }
 
-            if (_sessionFirstEpisodeOpen && MapManager.DailyChest.IsReadyToOpen())
+            if (_sessionFirstEpisodeOpen && Game.MapManager.DailyChest.IsReadyToOpen())
             {
-                MapManager.DailyChest.TryCollectReward(false);
+                Game.MapManager.DailyChest.TryCollectReward(false);
             }
             return false;
         }

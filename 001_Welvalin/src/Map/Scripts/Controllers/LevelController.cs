@@ -7,7 +7,8 @@ using Welvalin.Map.Houses.Models;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Map.Scripts.Views;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;
 using Welvalin.UI.CleanLevelModal;
@@ -52,7 +53,7 @@ namespace Welvalin.Map.Scripts.Controllers
                     break;
             }
 
-            var infoPopup = (DummyPopUpPanel)MonoSingleton<PanelsManager>.Instance.GetPanel(PopUpPanelType.DummyPanel);
+            var infoPopup = (DummyPopUpPanel)MonoSingleton<PanelsManager>.Instance.GetPanel(PopUpPanelType.DummyPopUpPanel);
             infoPopup.Init(popupText, View.IconAnchorTransform.position, gameObject, DummyPopupPanelStyle.Small);
             MonoSingleton<PanelsManager>.Instance.ShowPanel(infoPopup);
         }
@@ -74,7 +75,7 @@ namespace Welvalin.Map.Scripts.Controllers
 
         private void OnEnable()
         {
-            HouseModel = MapManager.GetHouseById(_id);
+            HouseModel = Game.MapManager.GetHouseById(_id);
             HouseModel.OnConsumableChanged += ConsumableChanged;
             HouseModel.OnLevelUpgraded += HouseUpgraded;
             View.Init(HouseModel, EpisodeSceneController);
@@ -96,7 +97,7 @@ namespace Welvalin.Map.Scripts.Controllers
         
         private string GetLocalizedBlockerName()
         {
-            var houseBlockerObject = MapManager.GetInteractionObjectByAlias(HouseModel.Settings.BlockerAlias);
+            var houseBlockerObject = Game.MapManager.GetInteractionObjectByAlias(HouseModel.Settings.BlockerAlias);
             return houseBlockerObject == null ? string.Empty : ScriptLocalization.Get(houseBlockerObject.Settings.NameLocalizationKey);
         }
 

@@ -22,7 +22,7 @@ using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Map.InteractionObjects.Models;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Save.Controllers;
 using Welvalin.Shared.Utils;
@@ -136,7 +136,7 @@ namespace Welvalin.Map.Scripts.Controllers
 		/// </summary>
 		public bool CanDropResources()
 		{
-			if (SceneManager.IsEditorSceneLoaded())
+			if (Game.SceneManager.IsEditorSceneLoaded())
 			{
 				return true;
 			}
@@ -150,7 +150,7 @@ namespace Welvalin.Map.Scripts.Controllers
 		/// </summary>
 		public bool CanShowSpells()
 		{
-			if (SceneManager.IsEditorSceneLoaded())
+			if (Game.SceneManager.IsEditorSceneLoaded())
 			{
 				return true;
 			}
@@ -208,7 +208,7 @@ namespace Welvalin.Map.Scripts.Controllers
 		/// </summary>
 		public bool CanShowCombo()
 		{
-			if (SceneManager.IsEditorSceneLoaded())
+			if (Game.SceneManager.IsEditorSceneLoaded())
 			{
 				return true;
 			}

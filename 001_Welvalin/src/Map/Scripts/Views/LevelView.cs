@@ -216,7 +216,7 @@ namespace Welvalin.Map.Scripts.Views
         /// </summary>
         public void UpdateConsumableIcon()
         {
-            if (_houseModel.Consumable == ConsumableTypes.None ||
+            if (_houseModel.Consumable == InteractionObjects.Enums.InteractionObjectConsumable.None ||
                 _houseConsumableIconPrefab == null ||
                 IconAnchorTransform == null)
             {

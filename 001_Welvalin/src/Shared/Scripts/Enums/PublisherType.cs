@@ -7,6 +7,8 @@ namespace Welvalin.Shared.Scripts.Enums
     {
         Teldevel = 1,
         Cmge,
-        Fbg
+        Fbg,
+        Dorsalio,
+        Elvevio
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Welvalin.App.LeaderBoard;
-using Welvalin.ArkanoidLevel.Score;
 using Welvalin.ArkanoidLevel.InfoCard;
 using Welvalin.Balls.Enums;
 using Welvalin.Dialogs;
@@ -24,15 +23,10 @@ using Welvalin.Quests.Behaviour;
 using Welvalin.Quests.Enums;
 using Welvalin.Quests.MiddleTimeQuests;
 using Welvalin.Shared.Library;
-using Welvalin.Shared.Scripts.Data;
-using Welvalin.Shared.Scripts.Data.Serializable.Canvas;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Json;
-using Welvalin.Shared.Scripts.Json.Dto.Player;
 using Welvalin.Shared.Scripts.Save.Controllers;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Player;
 using Welvalin.Shared.Scripts.Settings;
-using Welvalin.Shared.UI;
 using Welvalin.Shared.Utils;
 using Welvalin.Tutorial;
 using UnityEngine;
@@ -371,6 +365,7 @@ namespace Welvalin.Shared.Scripts.Managers
                 _ballCounts[category] = _ballCounts[category] + count;
             }
             OnBonusCountIncreased.Invoke(category, type, GetBallCount(category));
+            MessagingSystem.Instance.EnqueueMessage(new BallProducedMessage(category), 0f);
         }
         
         public void IncreaseEnergyCount(EnergyIncreaseType type, int count = 1)
@@ -566,7 +561,7 @@ namespace Welvalin.Shared.Scripts.Managers
                     }
                     _repairConsumables[quest.InteractionObjectConsumable] = 0;
                 }
-                else if (item.QuestState != QuestState.Closed && item.QuestState != QuestState.None)
+                else if (item.QuestState != QuestState.Closed && item.QuestState != QuestState.Pending)
                 {
                     Debug.Log("Fixing activated quest " + quest.Name);
                     var consumable = quest.InteractionObjectConsumable;

@@ -11,7 +11,7 @@ using Welvalin.Shared.Scripts.Panels;
 using Welvalin.UI;
 using Welvalin.Shared.Utils;
 using UnityEngine;
-using SceneManager = Welvalin.Shared.Scripts.Game.SceneManager;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Shared.Scripts.Panels
 {
@@ -71,7 +71,7 @@ namespace Shared.Scripts.Panels
 
 		public DummyPopUpPanel ShowPopup(string text, Vector3 pos, GameObject go)
 		{
-			var dummyPopup = (DummyPopUpPanel)GetPanel(PopUpPanelType.DummyPopUp);
+			var dummyPopup = (DummyPopUpPanel)GetPanel(PopUpPanelType.DummyPopUpPanel);
 
 			dummyPopup.Init(text, pos, go, DummyPopupPanelStyle.Big);
 			ShowPanel(dummyPopup);

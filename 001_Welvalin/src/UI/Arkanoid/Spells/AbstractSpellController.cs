@@ -5,7 +5,7 @@ using Welvalin.Arkanoid.UI;
 using Welvalin.BuffsDebuffs.Spells;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 using UnityEngine.UI;

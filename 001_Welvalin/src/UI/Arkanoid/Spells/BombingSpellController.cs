@@ -9,7 +9,7 @@ using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Level.Scenes.Scripts.Enums;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using System.Collections;
 using Welvalin.Arkanoid;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

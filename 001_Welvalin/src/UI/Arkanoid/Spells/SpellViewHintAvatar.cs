@@ -1,7 +1,7 @@
-using Welvalin.BuffsDebuffs.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using UnityEngine;
 using UnityEngine.UI;
+using Shared.Scripts.Panels.Controllers;
 
 namespace Welvalin.UI.Arkanoid.Spells
 {

@@ -3,7 +3,7 @@ using Welvalin.App.Notifications.Local.Enums;
 using Welvalin.App.Notifications.Local.Interfaces;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 
 namespace Welvalin.App.Notifications.Local.Conditions {
     public class ResourceBuildingsWorkingCondition : INotificationCondition {

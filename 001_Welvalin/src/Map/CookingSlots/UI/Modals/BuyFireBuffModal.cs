@@ -11,7 +11,8 @@ using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Purchasing;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.UI;
 using Welvalin.UI.Arkanoid.Pause;
@@ -81,7 +82,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
         {
             ObeliskObjectData obeliskSettings = MapManager.SettingsController.InteractionObjectSettings.ObeliskObjects.FirstOrDefault(obelisk => obelisk.Alias == InteractionObjectAlias.ObeliskEpisode2);
             
-            var modal = (BuyFireBuffModal) PanelsManager.Instance.GetPanel(ModalPanelType.ExtraChest);
+            var modal = (BuyFireBuffModal) PanelsManager.Instance.GetPanel(ModalPanelType.BuyFireBuff);
             modal.Init(onCancel, obeliskSettings);
             PanelsManager.Instance.ShowPanel(modal, closeCallback);
         }
@@ -173,12 +174,12 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
         {
             int rewardCount = _obeliskSettings.AdRewardCount;
 
-            if (AdvertisingManager.IsVideoAdvLimitExceededOnLevel(AdvTypeOnLevel.FireBuff) && AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.FireBuff) > 0)
+            if (Game.AdvertisingManager.IsVideoAdvLimitExceededOnLevel(AdvTypeOnLevel.FireBuff) && Game.AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.FireBuff) > 0)
             {
-                _advButton.InitLimitExceeded(rewardCount, () => AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.FireBuff),
+                _advButton.InitLimitExceeded(rewardCount, () => Game.AdvertisingManager.GetTimeToNextFreeAdvOnLevel(AdvTypeOnLevel.FireBuff),
                          InitAdvButton);
             }
-            else if (!AdvertisingManager.CanViewVideoAdvOnLevel(AdvTypeOnLevel.FireBuff))
+            else if (!Game.AdvertisingManager.CanViewVideoAdvOnLevel(AdvTypeOnLevel.FireBuff))
             {
                 _advButton.InitWatched(rewardCount);
             }
@@ -203,7 +204,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
                     }
                 };
 
-                _advButton.Init(_obeliskSettings.AdRewardCount, () => AdvertisingManager.ShowVideoOnLevel(advCallbacks, AdvTypeOnLevel.FireBuff));
+                _advButton.Init(_obeliskSettings.AdRewardCount, () => Game.AdvertisingManager.ShowVideoOnLevel(advCallbacks, AdvTypeOnLevel.FireBuff));
             }
         }
 

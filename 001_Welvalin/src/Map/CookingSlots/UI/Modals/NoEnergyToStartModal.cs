@@ -2,13 +2,13 @@ using System;
 using DG.Tweening;
 using FMODUnity;
 using I2.Loc;
-using Welvalin.AppTracker;
 using Welvalin.Level.Balls.Scripts;
 using Welvalin.Managers;
 using Welvalin.Map.CookingSlots.Models;
 using Welvalin.Map.Houses.Models;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
 using Welvalin.UI;
@@ -23,11 +23,8 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
     using System.Text;
     using Welvalin.App;
     using Welvalin.App.Advertising;
-    using Welvalin.Level.Scripts;
-    using Welvalin.Map.InteractionObjects.Components;
     using Welvalin.Map.Scripts.Controllers;
     using Welvalin.Services.DevToDevStatistic;
-    using Welvalin.Services.DevToDevStatistic.Events;
     using Welvalin.Shared.Scripts.Settings;
     using TMPro;
 
@@ -58,11 +55,11 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
         private bool _startOnBuy;
         private int _needEnergyCount;
 
-        public static void Show(EnergyRecoverySlotModel cookingSlotModel, HouseModel selectedHouse,
+        public static void Show(EnergyRecoverySlotModel cookingSlotModel, HouseModel selectedHouse = null,
             bool startOnBuy = false, Action onCancel = null, int needEnergyCount = 0)
         {
             NoEnergyToStartModal panel = (NoEnergyToStartModal) PanelsManager.Instance
-                .GetPanel(ModalPanelType.NoBallsToStart);
+                .GetPanel(ModalPanelType.NoEnergyToStartModal);
             panel.Init(cookingSlotModel, selectedHouse, startOnBuy, onCancel, needEnergyCount);
             PanelsManager.Instance.ShowPanel(panel);
         }
@@ -143,7 +140,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
 
             _advButton.Init(energyAmountForReward, () =>
             {
-                AdvertisingManager.ShowVideoOnEpisode(advCallbacks, EpisodeAdvPlacement.NotEnoughEnergy);
+                Game.AdvertisingManager.ShowVideoOnEpisode(advCallbacks, EpisodeAdvPlacement.NotEnoughEnergy);
             });
         }
 
@@ -152,7 +149,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
             var energyAmountForReward = Player.EnergyCountNeededToStartLevel(_selectedHouseModel.GetEnergyCost());
 
             _advButton.InitLimitExceeded(energyAmountForReward, ()
-                => AdvertisingManager.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement.NotEnoughEnergy), () =>
+                => Game.AdvertisingManager.GetTimeToNextFreeAdvOnEpisode(EpisodeAdvPlacement.NotEnoughEnergy), () =>
                 InitAdvButton_NormalState());
         }
 
@@ -216,7 +213,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
 
             if (_selectedHouseModel != null)
             {
-                if (!AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.NotEnoughEnergy))
+                if (!Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.NotEnoughEnergy))
                 {
                     InitAdvButton_NormalState();
                 }

@@ -1,9 +1,9 @@
 using System.Linq;
 using FMODUnity;
-using Welvalin.Level.Scripts;
 using Welvalin.Managers;
 using Welvalin.Map.InteractionObjects.Json;
-using Welvalin.Shared.Scripts.Game;
+using Welvalin.Shared.Scripts;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
@@ -40,7 +40,7 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
                 RuntimeManager.PlayOneShot(ButtonClickEvent);
                 _gotoButton.onClick.RemoveAllListeners();
 
-                var targetHouse = MapManager.Houses.Values
+                var targetHouse = Game.MapManager.Houses.Values
                     .FirstOrDefault(x => x.Consumable == _repairPrice.Consumable.Consumable);
 
                 var episodeController = FindObjectOfType<EpisodeSceneController>();

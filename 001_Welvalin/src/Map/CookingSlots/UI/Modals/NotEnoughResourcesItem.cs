@@ -1,6 +1,6 @@
 using Welvalin.Map.Houses.Models;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Settings;
 using UnityEngine;

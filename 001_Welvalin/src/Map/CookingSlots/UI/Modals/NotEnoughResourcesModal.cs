@@ -1,10 +1,8 @@
 using System;
 using FMODUnity;
-using Welvalin.AppTracker;
 using Welvalin.Services.DevToDevStatistic;
-using Welvalin.Services.DevToDevStatistic.Events;
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;

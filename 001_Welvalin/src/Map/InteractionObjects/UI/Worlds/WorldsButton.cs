@@ -1,12 +1,9 @@
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
-using Welvalin.Logger;
 using Welvalin.Map.InteractionObjects.Models.Portal;
 using Welvalin.Map.Scripts.Controllers;
-using Welvalin.Shared.Scripts.Game;
-using Welvalin.Shared.Scripts.Info;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
-using Welvalin.Shared.Scripts.Utils;
 using Welvalin.Shared.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
 using Welvalin.Shared.Scripts.Enums;
-using Welvalin.Shared.Scripts.Game;
+using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Utils;
 using UnityEngine;

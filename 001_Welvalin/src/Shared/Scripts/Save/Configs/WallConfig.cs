@@ -1,7 +1,6 @@
 using System;
 using Welvalin.Bricks;
 using Welvalin.Bricks.LevelObjects;
-using Welvalin.Levels.Scripts;
 using Welvalin.Shared.Scripts.Save.Base;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Level;
 using UnityEngine;

@@ -12,15 +12,11 @@ using Welvalin.Dialogs;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Save.JsonStructures.Player;
-using Welvalin.Map.Canvas;
 using Welvalin.Map.InteractionObjects.Json;
 using Welvalin.Quests.Behaviour;
-using Welvalin.Shared.Scripts.Save.SaveConfiguration;
 using Welvalin.Shared.Utils;
 using Welvalin.Tutorial;
 using UnityEngine;
-using Welvalin.Shared.Scripts.Level;
-using Welvalin.Vip;
 
 namespace Welvalin.Shared.Scripts.Save.Controllers
 {

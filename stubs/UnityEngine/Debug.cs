@@ -1,0 +1,32 @@
+// Stand-in for UnityEngine.Debug: writes the log to the console.
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public static class Debug
+    {
+        public static event Action<string, string, LogType> LogWritten;
+        static void Write(LogType type, object message)
+        {
+            var text = message?.ToString() ?? "Null";
+            Console.WriteLine(type == LogType.Log ? text : $"[{type}] {text}");
+            LogWritten?.Invoke(text, "", type);
+            Application.RaiseLog(text, "", type);
+        }
+        public static void Log(object message) => Write(LogType.Log, message);
+        public static void Log(object message, Object context) => Write(LogType.Log, message);
+        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+        public static void LogWarning(object message) => Write(LogType.Warning, message);
+        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+        public static void LogError(object message) => Write(LogType.Error, message);
+        public static void LogError(object message, Object context) => Write(LogType.Error, message);
+        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception);
+        public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
+    }
+}

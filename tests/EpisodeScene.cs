@@ -1,0 +1,248 @@
+// Plays the engine's part for the episode scenes ("Episode{N}" and "EpisodeGui") in the map tests: creates the
+// scenes' root objects and the prefabs the EpisodeConfig holds, with the game's own components and the serialized
+// values a scene file would hold (house ids, building aliases, panel types, portal states), and wires the
+// references (the object of that type in the same scene or prefab, else a child made as a prefab would hold it).
+// No game rule lives here.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Welvalin.FlyingResources;
+using Welvalin.Map.CookingSlots.Controllers;
+using Welvalin.Map.CookingSlots.UI;
+using Welvalin.Map.CookingSlots.UI.Modals;
+using Welvalin.Map.Houses.Enums;
+using Welvalin.Map.InteractionObjects.Controllers;
+using Welvalin.Map.InteractionObjects.Enums;
+using Welvalin.Map.InteractionObjects.Json;
+using Welvalin.Map.InteractionObjects.Models.Portal;
+using Welvalin.Map.InteractionObjects.UI;
+using Welvalin.Map.InteractionObjects.UI.Worlds;
+using Welvalin.Map.ScriptableObjects;
+using Welvalin.Map.Scripts.Controllers;
+using Welvalin.Map.Scripts.Views;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Scripts.Panels;
+using Welvalin.Shared.Scripts.Panels.Rewards;
+using Welvalin.UI;
+using Welvalin.UI.CleanLevelModal;
+using Welvalin.UI.GetShopItemPanel;
+using Welvalin.UI.ResourceInfoPopup;
+using Welvalin.UI.Shop;
+using Welvalin.UI.StartLevelPopUp;
+using Shared.Scripts.Panels;
+using Object = UnityEngine.Object;
+
+public static class EpisodeScene
+{
+    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    static readonly Assembly GameAssembly = typeof(MapManager).Assembly;
+
+    static readonly Dictionary<Type, ModalPanelType> Modals = new Dictionary<Type, ModalPanelType>
+    {
+        {typeof(StartLevelModal), ModalPanelType.StartLevelModal},
+        {typeof(NoEnergyToStartModal), ModalPanelType.NoEnergyToStartModal},
+        {typeof(CleanLevelModal), ModalPanelType.CleanLevelPanel},
+        {typeof(RepairInteractionObjectModal), ModalPanelType.RepairInteractionObject},
+        {typeof(NotEnoughResourcesModal), ModalPanelType.NotEnoughResourcesModal},
+        {typeof(NotEnoughConsumableModal), ModalPanelType.NotEnoughConsumableModal},
+        {typeof(MarketPlaceObjectModal), ModalPanelType.MarketPlaceInteractionObject},
+        {typeof(BuyFireBuffModal), ModalPanelType.BuyFireBuff},
+        {typeof(WorldsModal), ModalPanelType.Worlds},
+        {typeof(ChestPopup), ModalPanelType.Chest},
+        {typeof(ShopPanel), ModalPanelType.Shop},
+    };
+
+    public static EpisodeSceneController Controller => Object.FindObjectOfType<EpisodeSceneController>();
+
+    public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+    public static T Panel<T>() where T : ModalPanel => (T)PanelsManager.Instance.GetPanel(Modals[typeof(T)]);
+
+    /// <summary>Plays the scene loader for the episode scenes from now on (call after the game has started).</summary>
+    public static void Install() => SceneManager.sceneLoaded += (scene, mode) =>
+    {
+        if (scene.name == "EpisodeGui") BuildGui();
+        else if (scene.name.StartsWith("Episode")) BuildEpisode(int.Parse(scene.name.Substring("Episode".Length)));
+    };
+
+    static void BuildEpisode(int episodeId)
+    {
+        var root = new GameObject("Episode" + episodeId);
+        root.SetActive(false);
+        var config = ScriptableObject.CreateInstance<EpisodeConfig>();
+        config.BrickLevelPrefabs = ((EpisodeLevelBrickType[])Enum.GetValues(typeof(EpisodeLevelBrickType)))
+            .Select(t => new BrickLevelPrefab {EpisodeLevelBrickType = t, Prefab = Prefab<BrickHouseView>("Bricks").transform}).ToArray();
+        config.HouseLevelPrefabs = ((HouseLevelPrefabType[])Enum.GetValues(typeof(HouseLevelPrefabType)))
+            .Select(t => new HouseLevelPrefab {HouseLevelPrefabType = t,
+                Prefab = (t == HouseLevelPrefabType.CleaningUp ? Prefab<CleaningHouseView>("Cleaning") : Prefab<HouseView>("House" + t)).transform}).ToArray();
+        config.HouseAnimationPrefabs = new[] {new HouseAnimations {HouseAnimationType = HouseAnimationType.Upgrade, Prefab = Engine.NewPrefab("Upgrade").transform}};
+        config.RepairInfoIcon = Prefab<RepairInfoIcon>("RepairInfoIcon");
+        config.GeneratedResourcesIcon = Prefab<GeneratedResourcesIcon>("GeneratedResourcesIcon");
+        config.MarketPlaceExchangeTimeIcon = Prefab<MarketPlaceExchangeTimeIcon>("MarketPlaceExchangeTimeIcon");
+
+        Add<ResourceController>("ResourceController", root);
+        Add<ScrollableCamera>("Camera", root);
+        Add<EnergyRecoveryController>("EnergyRecovery", root);
+        Add<RewardsController>("RewardsController", root);
+        var episode = Add<EpisodeSceneController>("EpisodeSceneController", root);
+        LevelScene.Set(episode, "_episodeId", episodeId);
+        LevelScene.Set(episode, "_episodeConfig", config);
+        foreach (var house in Game.MapManager.GetHouseModelsByEpisode(episodeId))
+        {
+            var go = new GameObject("Level" + house.Settings.Id);
+            go.transform.SetParent(root.transform, false);
+            go.AddComponent<LevelView>();
+            LevelScene.Set(go.AddComponent<LevelController>(), "_id", house.Settings.Id);
+        }
+
+        var buildings = Game.MapManager.InteractionObjects.Where(o => o.Settings.EpisodeId == episodeId);
+        foreach (var building in buildings)
+        {
+            var type = building.Settings.BuildingType == InteractionObjectType.Farm ? typeof(FarmController)
+                : building.Settings.BuildingType == InteractionObjectType.MarketPlace ? typeof(MarketPlaceController)
+                : building.Settings.BuildingType == InteractionObjectType.EpisodeBlocker ? typeof(EpisodeBlockerController)
+                : building.Settings.BuildingType == InteractionObjectType.Decoration ? typeof(DecorationObjectController)
+                : building.Settings.BuildingType == InteractionObjectType.Obelisk ? typeof(ObeliskController)
+                : typeof(LevelBlockerController);
+            var go = new GameObject(building.Settings.Alias.ToString());
+            go.transform.SetParent(root.transform, false);
+            ((InteractionObjectBaseController)go.AddComponent(type)).Alias = building.Settings.Alias;
+        }
+
+        var portal = Add<PortalController>("Portal", root);
+        var model = portal.gameObject.AddComponent<PortalModel>();
+        var lastHouse = Game.MapManager.GetHouseModelsByEpisode(episodeId).Last().Settings.Id;
+        var blocker = buildings.FirstOrDefault(b => b.Settings.BuildingType == InteractionObjectType.EpisodeBlocker);
+        model.StateItems = new[] {PortalState(1, PortalStateConditionType.LevelCleaned, "_levelCleanedCondition", "_levelId", lastHouse)}
+            .Concat(blocker == null ? new PortalStateItem[0] : new[] {PortalState(2, PortalStateConditionType.InteractionBuildingWorking,
+                "_interactoinBuildingWorkingCondition", "_objectAlias", blocker.Settings.Alias)}).ToArray();
+        Wire(root);
+        root.SetActive(true);
+    }
+
+    static PortalStateItem PortalState(int id, PortalStateConditionType type, string conditionField, string valueField, object value)
+    {
+        var item = new PortalStateItem {Id = id, ConditionType = type};
+        LevelScene.Set(LevelScene.Get(item, conditionField), valueField, value);
+        return item;
+    }
+
+    static void BuildGui()
+    {
+        var root = new GameObject("EpisodeGui");
+        root.SetActive(false);
+        foreach (var modal in Modals)
+        {
+            var panel = Add(modal.Key, modal.Key.Name, root);
+            panel.gameObject.AddComponent<Animator>();
+            panel.gameObject.SetActive(false);
+            LevelScene.Set(panel, "_modalPanelType", modal.Value);
+        }
+
+        foreach (var episodeId in new[] {1, 2})
+            LevelScene.Set(Add<WorldsModalItem>("World" + episodeId, Panel(root, typeof(WorldsModal)).gameObject), "_episodeId", episodeId);
+
+        foreach (var popup in new[] {(typeof(DummyPopUpPanel), PopUpPanelType.DummyPopUpPanel), (typeof(EnergyPopupPanel), PopUpPanelType.EnergyInfo)})
+        {
+            var panel = Add(popup.Item1, popup.Item1.Name, root);
+            panel.gameObject.AddComponent<Animator>();
+            panel.gameObject.SetActive(false);
+            LevelScene.Set(panel, "_popUpPanelType", popup.Item2);
+        }
+
+        foreach (var template in new[] {("_priceItemPrefab", typeof(InteractionObjectPriceItem)), ("_upgradeTabPriceItemTemplate", typeof(InteractionObjectPriceItem)),
+                     ("_exchangeTabPositionTemplate", typeof(MarketPlacePositionItem)), ("_advButtonTemplate", typeof(AdvButton))})
+        {
+            var prefab = Engine.NewPrefab(template.Item1);
+            prefab.AddComponent(template.Item2);
+            Wire(prefab, true);
+            LevelScene.Set(Panel(root, template.Item1 == "_priceItemPrefab" ? typeof(RepairInteractionObjectModal) : typeof(MarketPlaceObjectModal)), template.Item1, prefab);
+        }
+
+        var fireBuff = Panel(root, typeof(BuyFireBuffModal));
+        foreach (var slot in new[] {("_priceWithCoin", typeof(TMPro.TextMeshProUGUI)), ("_spellCountText", typeof(TMPro.TextMeshProUGUI)),
+                     ("_shopItem", typeof(ShopItem)), ("_buyBallsWithCoinsContainer", typeof(Transform)), ("_buyBallsWithCoins", typeof(Button))})
+        {
+            var slots = Array.CreateInstance(slot.Item2, 1);
+            var go = new GameObject(slot.Item1);
+            go.transform.SetParent(fireBuff.transform, false);
+            slots.SetValue(slot.Item2 == typeof(Transform) ? go.transform : go.AddComponent(slot.Item2), 0);
+            LevelScene.Set(fireBuff, slot.Item1, slots);
+        }
+
+        Add<PanelsManager>("PanelsManager", root);
+        Add<EnergyRecoverySlotView>("EnergyRecoverySlotView", root);
+        Add<ChestIcon>("ChestIcon", root);
+        Add<FlyingResourcesManager>("FlyingResourcesManager", root);
+        Add<TakeShopItemPanel>("TakeShopItemPanel", root);
+        Wire(root);
+        root.SetActive(true);
+    }
+
+    static Component Panel(GameObject root, Type type) => root.GetComponentsInChildren<Component>(true).First(type.IsInstanceOfType);
+
+    static T Prefab<T>(string name) where T : Component
+    {
+        var go = Engine.NewPrefab(name);
+        var component = go.AddComponent<T>();
+        Wire(go, true);
+        return component;
+    }
+
+    static T Add<T>(string name, GameObject parent) where T : Component => (T)Add(typeof(T), name, parent);
+
+    static Component Add(Type type, string name, GameObject parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent(type);
+    }
+
+    /// <summary>
+    /// Unity's deserialization: arrays and lists are never null and [Serializable] classes are created; a null
+    /// reference to a game component points at the one of that type under the root, else at a child holding one.
+    /// </summary>
+    static void Wire(GameObject root, bool asset = false, int depth = 0)
+    {
+        foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            for (var t = mb.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(mb) is object v && !(v is Object o && !o))
+                        continue;
+                    var ft = f.FieldType;
+                    if (ft.IsArray)
+                    {
+                        var found = root.GetComponentsInChildren<Component>(true).Where(ft.GetElementType().IsInstanceOfType).ToArray();
+                        var arr = Array.CreateInstance(ft.GetElementType(), ft.GetElementType().Assembly == GameAssembly ? found.Length : 0);
+                        if (arr.Length > 0) Array.Copy(found, arr, found.Length);
+                        f.SetValue(mb, arr);
+                    }
+                    else if (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.Assembly == GameAssembly && !ft.IsAbstract)
+                    {
+                        var existing = root.GetComponentsInChildren<Component>(true).FirstOrDefault(ft.IsInstanceOfType);
+                        if (existing == null && depth < 3)
+                        {
+                            var child = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);
+                            child.transform.SetParent(mb.transform, false);
+                            existing = child.AddComponent(ft);
+                            Wire(child, asset, depth + 1);
+                        }
+                        f.SetValue(mb, existing);
+                    }
+                    else if (ft.IsClass && ft.Assembly == GameAssembly && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(mb, Activator.CreateInstance(ft));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(mb, Activator.CreateInstance(ft));
+                }
+            }
+        }
+    }
+}

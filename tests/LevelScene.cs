@@ -1,0 +1,435 @@
+// Plays the engine's part for the level scene ("Empty") in the level tests: creates the scene's root objects and
+// the prefabs the PrefabFactory holds, with the game's own components and serialized values, and wires the
+// references a scene file would hold (the one object of that type in the scene or prefab). It also delivers what
+// the engine would: animation events, collisions and triggers. No game rule lives here.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Welvalin.Arkanoid;
+using Welvalin.Arkanoid.FingerPaddle;
+using Welvalin.Arkanoid.FingerPaddle.Views;
+using Welvalin.Arkanoid.InfoCard;
+using Welvalin.Arkanoid.LevelMessages;
+using Welvalin.Arkanoid.UI;
+using Welvalin.Arkanoid.UI.Camera;
+using Welvalin.Arkanoid.UI.ComixEffects;
+using Welvalin.Arkanoid.UI.ComixEffects.Effects;
+using Welvalin.Assets.Scripts.Arkanoid.UI;
+using Welvalin.Assets.Scripts.UI;
+using Welvalin.Balls.Enums;
+using Welvalin.Bricks;
+using Welvalin.Bricks.Animations;
+using Welvalin.Bricks.Behaviours;
+using Welvalin.Bricks.BrickSkills;
+using Welvalin.Bricks.BrickView;
+using Welvalin.Bricks.King;
+using Welvalin.Bricks.LevelObjects;
+using Welvalin.BuffsDebuffs;
+using Welvalin.BuffsDebuffs.Bonuses;
+using Welvalin.BuffsDebuffs.Spells;
+using Welvalin.BuyBallPanel;
+using Welvalin.Enums;
+using Welvalin.Level.Balls.Scripts;
+using Welvalin.Level.Resources.Scripts;
+using Welvalin.Level.Scenes.Scripts;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Scripts.Panels;
+using Welvalin.Shared.Scripts.Save.Configs;
+using Welvalin.UI;
+using Welvalin.UI.Arkanoid.Combo;
+using Welvalin.UI.Arkanoid.Pause;
+using Welvalin.UI.Arkanoid.Spells;
+using Welvalin.UI.StartsProgressBar;
+using Shared.Scripts.Panels;
+using Shared.Scripts.Panels.Controllers;
+using Level = Welvalin.Arkanoid.Level;
+
+public static class LevelScene
+{
+    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    static readonly Assembly GameAssembly = typeof(Level).Assembly;
+
+    public static Level Level => UnityEngine.Object.FindObjectOfType<Level>();
+
+    /// <summary>Plays the scene loader for the level scene from now on (call after the game has started).</summary>
+    public static void Install() => SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Empty") Build(); };
+
+    // ---- reflection: what the engine does with serialized values and messages ----
+
+    public static T Set<T>(T target, string field, object value)
+    {
+        FindField(target.GetType(), field).SetValue(target, value);
+        return target;
+    }
+
+    public static object Get(object target, string field) => FindField(target.GetType(), field).GetValue(target);
+
+    public static object Call(object target, string method, params object[] args)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var m = t.GetMethods(All | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+            if (m != null) return m.Invoke(target, args);
+        }
+        throw new MissingMethodException(target.GetType().Name, method);
+    }
+
+    static FieldInfo FindField(Type type, string name)
+    {
+        for (var t = type; t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, All | BindingFlags.DeclaredOnly);
+            if (f != null) return f;
+        }
+        throw new MissingFieldException(type.Name, name);
+    }
+
+    /// <summary>A collision of the ball (or any object) with the collider's object, delivered as the engine would.</summary>
+    public static void Collide(Component receiver, Collider other) =>
+        Call(receiver, "OnCollisionEnter", new Collision(other, new ContactPoint(other.transform.position, Vector3.back, null, other)));
+
+    public static void Trigger(Component receiver, Collider other) => Call(receiver, "OnTriggerEnter", other);
+
+    static GameObject Go(string name, Transform parent, string tag = null)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        if (tag != null) go.tag = tag;
+        return go;
+    }
+
+    static T Add<T>(string name, Transform parent, string tag = null) where T : Component => Go(name, parent, tag).AddComponent<T>();
+
+    /// <summary>
+    /// Unity's deserialization: arrays and lists are never null and [Serializable] classes are created; a null
+    /// reference to a game component points at the one of that type in the same scene or prefab.
+    /// </summary>
+    static void Wire(GameObject root)
+    {
+        var components = root.GetComponentsInChildren<Component>(true);
+        foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            for (var t = mb.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(mb) is object v && !(v is UnityEngine.Object o && !o))
+                        continue;
+                    var ft = f.FieldType;
+                    if (ft.IsArray)
+                    {
+                        var found = components.Where(ft.GetElementType().IsInstanceOfType).ToArray();
+                        var arr = Array.CreateInstance(ft.GetElementType(), ft.GetElementType().Assembly == GameAssembly ? found.Length : 0);
+                        if (arr.Length > 0) Array.Copy(found, arr, found.Length);
+                        f.SetValue(mb, arr);
+                    }
+                    else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == GameAssembly)
+                        f.SetValue(mb, mb.GetComponent(ft) ?? mb.GetComponentsInParent<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
+                                       ?? components.FirstOrDefault(ft.IsInstanceOfType));
+                    else if (ft.IsClass && ft.Assembly == GameAssembly && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(mb, Activator.CreateInstance(ft));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(mb, Activator.CreateInstance(ft));
+                }
+            }
+        }
+    }
+
+    // ---- prefabs ----
+
+    static Transform _prefabs;
+
+    static GameObject Prefab(string name, string tag = null)
+    {
+        var go = Go(name, _prefabs, tag);
+        return go;
+    }
+
+    static GameObject BrickPrefab<TBrick>(string tag, Action<GameObject> extra = null) where TBrick : Brick
+    {
+        var go = Prefab(tag, tag);
+        go.AddComponent<TBrick>();
+        go.AddComponent<BrickConfig>();
+        var body = Go("Body", go.transform, "Brick");
+        var collider = body.AddComponent<BoxCollider>();
+        collider.size = new Vector3(1.8f, 1, 0.9f);
+        if (typeof(TBrick) == typeof(ShieldBrick)) body.AddComponent<ShieldBrickCollisionController>();
+        else body.AddComponent<BrickCollisionController>();
+        var view = typeof(TBrick) == typeof(KingBrick) ? Go("View", go.transform).AddComponent<KingBrickView>() : Go("View", go.transform).AddComponent<BrickView>();
+        if (typeof(TBrick) != typeof(KingBrick)) Add<BrickHealthBar>("HealthBar", view.transform);
+        if (typeof(TBrick) == typeof(KingBrick)) Add<KingBrickAnimator>("Animator", go.transform);
+        else if (typeof(TBrick) == typeof(ShieldBrick)) Add<ShieldBrickAnimator>("Animator", go.transform);
+        else Add<BrickAnimator>("Animator", go.transform);
+        Set(go.GetComponent<Brick>(), "_collider", collider);
+        extra?.Invoke(go);
+        return go;
+    }
+
+    static PrefabFactory.BrickPrefab[] BrickPrefabs()
+    {
+        var king = BrickPrefab<KingBrick>("KingBrick", go =>
+        {
+            go.AddComponent<KingMoveBehaviour>();
+            Set(go.AddComponent<KingJumpBehaviour>(), "_jumpSpeed", 10f);
+            Set(go.AddComponent<SpownBonusesSkillBase>(), "_bonusTypes", new[] { BonusMode.SmallBall });
+            Set(go.GetComponent<SpownBonusesSkillBase>(), "_bonusesCount", 1);
+            var superHit = Prefab("SuperHit", "SuperHit").AddComponent<SuperHit>();
+            Set(go.AddComponent<SuperHitSkill>(), "_superHitPrefab", superHit);
+            Set(go.AddComponent<BricksRecoverySkill>(), "_maxBricks", 100f);
+            Set(go.GetComponent<BricksRecoverySkill>(), "_minBricks", 100f);
+            go.AddComponent<FogSkill>();
+            Set(go.GetComponent<BricksRecoverySkill>(), "_areas", new Area[0]);
+        });
+        var unit4 = BrickPrefab<SimpletonBrick>("SimpletonBrickUnit4", go => go.AddComponent<MovableBrick>());
+        var list = new[]
+        {
+            BrickPrefab<SimpletonBrick>("SimpletonBrickUnit1", go => Add<BrickArmor>("Armor", go.transform)),
+            BrickPrefab<SimpleBrick2>("SimpletonBrickUnit2", go => Add<BrickHealer>("Healer", go.transform)),
+            unit4,
+            BrickPrefab<SimpleBrick5>("SimpletonBrickUnit5"),
+            BrickPrefab<ShieldBrick>("ShieldBrick"),
+            king,
+        };
+        foreach (var go in list) Wire(go);
+        return list.Select(go => new PrefabFactory.BrickPrefab { Tag = go.tag, Prefab = go }).ToArray();
+    }
+
+    static PrefabFactory.BallPrefab[] BallPrefabs()
+    {
+        var result = new List<PrefabFactory.BallPrefab>();
+        foreach (var category in new[] { BallCategory.Simple, BallCategory.Fire })
+        {
+            var go = Prefab(category + "Ball", "Ball");
+            go.AddComponent<Rigidbody>();
+            var collider = go.AddComponent<SphereCollider>();
+            Ball ball = category == BallCategory.Simple ? go.AddComponent<SimpleBall>() : go.AddComponent<FireBall>();
+            Set(ball, "BaseSpeed", 20f); Set(ball, "BaseRadius", 0.5f); Set(ball, "BaseDamage", 1);
+            Set(ball, "_collider", collider);
+            Wire(go);
+            result.Add(new PrefabFactory.BallPrefab { BallCategory = category, Prefab = ball });
+        }
+        return result.ToArray();
+    }
+
+    static PrefabFactory.BonusPrefab[] BonusPrefabs()
+    {
+        var types = new Dictionary<BonusMode, Type>
+        {
+            { BonusMode.BigBall, typeof(BigBallBuff) }, { BonusMode.SmallBall, typeof(SmallBallDebuff) },
+            { BonusMode.QuickBall, typeof(QuickBallDebuff) }, { BonusMode.SlowBall, typeof(SlowBallBuff) },
+            { BonusMode.ExtraBalls, typeof(ExtraBallsBuff) }, { BonusMode.ShootingPaddle, typeof(ShootingPaddleBuff) },
+            { BonusMode.SlickPaddle, typeof(FallingPaddleDebuff) }, { BonusMode.StickyPaddle, typeof(StickyPaddleBuff) },
+        };
+        return types.Select(pair =>
+        {
+            var go = Prefab(pair.Key.ToString());
+            var baseBonus = (BaseBonus)go.AddComponent(pair.Value);
+            var body = Go("Body", go.transform);
+            var bonus = Go("Bonus", body.transform, "Bonus");
+            bonus.AddComponent<BoxCollider>();
+            bonus.AddComponent<Rigidbody>();
+            bonus.AddComponent<MeshRenderer>();
+            bonus.AddComponent<Bonus>();
+            Set(baseBonus, "_body", body);
+            Wire(go);
+            return new PrefabFactory.BonusPrefab { BonusMode = pair.Key, Prefab = baseBonus };
+        }).ToArray();
+    }
+
+    static PrefabFactory.LevelObjectPrefab[] LevelObjectPrefabs()
+    {
+        var core = Prefab("CannonCore").AddComponent<CannonCore>();
+        core.gameObject.AddComponent<SphereCollider>();
+        core.gameObject.AddComponent<Rigidbody>();
+        var list = new List<GameObject>();
+        foreach (var (tag, type) in new[] { ("BombBrick", typeof(BombObject)), ("CannonBrick", typeof(CannonObject)), ("WagonBrick", typeof(WagonObject)) })
+        {
+            var go = Prefab(tag, tag);
+            go.AddComponent<BoxCollider>();
+            go.AddComponent(type);
+            go.AddComponent<LevelObjectConfig>();
+            if (type == typeof(CannonObject)) Set(go.GetComponent<CannonObject>(), "_cannonCore", core);
+            if (type == typeof(WagonObject)) Add<WagonFront>("Front", go.transform).gameObject.AddComponent<BoxCollider>();
+            Wire(go);
+            list.Add(go);
+        }
+        return list.Select(go => new PrefabFactory.LevelObjectPrefab { Tag = go.tag, Prefab = go }).ToArray();
+    }
+
+    // ---- the scene ----
+
+    static void Build()
+    {
+        _prefabs = Go("Prefabs", null).transform;
+        _prefabs.gameObject.SetActive(false);
+
+        var scene = Go("LevelScene", null);
+        scene.SetActive(false);
+        var s = scene.transform;
+
+        var field = Go("Field", s).transform;
+        foreach (var (name, pos, size) in new[]
+                 {
+                     ("Top", new Vector3(0, 0, 21), new Vector3(24, 2, 2)), ("Bottom", new Vector3(0, 0, -3), new Vector3(24, 2, 2)),
+                     ("Left", new Vector3(-11, 0, 9), new Vector3(2, 2, 26)), ("Right", new Vector3(11, 0, 9), new Vector3(2, 2, 26)),
+                 })
+        {
+            var wall = Go(name, field, "Wall");
+            wall.transform.localPosition = pos;
+            wall.AddComponent<BoxCollider>().size = size;
+        }
+
+        var levelGo = Go("Level", s);
+        levelGo.AddComponent<Level>();
+        levelGo.AddComponent<LevelPhaseManager>();
+        levelGo.AddComponent<BonusManager>();
+        levelGo.AddComponent<UiController>();
+
+        var root = Go("Root", s);
+        Go("Bricks", root.transform);
+        Go("Walls", root.transform);
+
+        var factory = Add<PrefabFactory>("PrefabFactory", s);
+        Set(factory, "_bricks", BrickPrefabs());
+        Set(factory, "_ballPrefabs", BallPrefabs());
+        Set(factory, "_bonuses", BonusPrefabs());
+        Set(factory, "_levelObjects", LevelObjectPrefabs());
+        var floating = Prefab("FloatingText").AddComponent<FloatingText>();
+        Set(factory, "_resourceFloatingTextPrefab", floating);
+        Set(factory, "_clashSimpleBall", Prefab("ClashSimple").AddComponent<ClashBall>());
+        Set(factory, "_clashFireBall", Prefab("ClashFire").AddComponent<ClashBall>());
+        var resources = Go("Resources", s);
+        var resource = Add<Resource>("Resource", resources.transform, "Resource");
+        resource.gameObject.AddComponent<BoxCollider>();
+        resource.gameObject.SetActive(false);
+        Set(factory, "_preInstantiatedResourcePrefabs", new[] { resource });
+
+        Add<DecorationManager>("DecorationManager", s);
+        Add<LevelMessagesManager>("LevelMessagesManager", s);
+        var comix = Add<ComixEffectManager>("ComixEffects", s);
+        foreach (var type in new[] { typeof(StartEffect), typeof(BallLostEffect), typeof(LastBallEffect), typeof(ExtraStepEffect), typeof(VictoryEffectNormal) })
+        {
+            var effect = Go(type.Name, comix.transform);
+            effect.AddComponent(type);
+            Set(effect.GetComponent(type), "_delay", 0.2f);
+            effect.SetActive(false);
+        }
+
+        var camera = Go("Camera", s);
+        camera.AddComponent<Camera>();
+        camera.AddComponent<FlyingCameraController>();
+        camera.AddComponent<ShakeController>();
+        Add<FlyingCameraTrigger>("FlyingCameraTrigger", camera.transform);
+        Set(Add<KingDecoration>("KingDecoration", s), "_laughDuration", 0.2f);
+        Set(camera.GetComponent<FlyingCameraController>(), "_animator", camera.GetComponent<Animator>());
+
+        var combo = Add<ComboManager>("Combo", s);
+        combo.gameObject.AddComponent<ComboBarController>();
+        Set(combo, "_levels", new[]
+        {
+            new ComboManager.ComboLevel { BricksCount = 2, ActionType = Welvalin.UI.Arkanoid.Combo.Enums.ComboActionType.Text, TextPrefab = Prefab("ComboText") },
+            new ComboManager.ComboLevel { BricksCount = 4, ActionType = Welvalin.UI.Arkanoid.Combo.Enums.ComboActionType.LightingSpell, LightingBricksCount = 1, LightingDamage = 1 },
+        });
+        var lightning = Add<LightingSpell>("LightingSpell", s);
+        Set(lightning, "_lightingSpellChainSpotPrefab", Prefab("ChainSpot").AddComponent<LightingSpellComponent>());
+
+        var ui = Go("UI", s);
+        Add<ResourceController>("ResourceController", ui.transform);
+        Add<BallsCountPanel>("BallsCountPanel", ui.transform);
+        Add<BallsCountPanelElement>("BallElement", ui.transform).gameObject.SetActive(false);
+        Add<GamePhasePanel>("GamePhasePanel", ui.transform);
+        Add<KillBricksIndicator>("KillBricksIndicator", ui.transform);
+        Add<KingBrickHealthBar>("KingHealthBar", ui.transform);
+        Add<PauseModalController>("PauseModalController", ui.transform);
+        Add<Welvalin.Arkanoid.Replay.ReplayController>("ReplayController", ui.transform);
+        var info = Add<InfoCardController>("InfoCards", ui.transform);
+        foreach (var type in new[] { typeof(SpellInfoController), typeof(BrickInfoController), typeof(BonusInfoController), typeof(LevelObjectInfoController), typeof(ResourceInfoController), typeof(ComboInfoController) })
+            Go(type.Name, info.transform).AddComponent(type);
+
+        var balls = Add<BallController>("BallController", s);
+        Set(balls, "_startPoint", new Vector3(0, 0.5f, 0));
+        Add<SlingshotController>("Slingshot", s);
+
+        var paddle = Add<FingerPaddleController>("Paddle", s);
+        var model = Add<FingerPaddleModel>("Model", paddle.transform, "Paddle");
+        Set(model, "_collider", model.gameObject.AddComponent<BoxCollider>());
+        model.gameObject.AddComponent<BonusCatcher>();
+        model.gameObject.AddComponent<ResourceCatcher>();
+        Add<FingerPaddleModelView>("View", model.transform);
+        Add<PaddleBonusesManager>("Bonuses", paddle.transform);
+        Add<Welvalin.Arkanoid.FingerPaddle.Bonuses.ShootingPaddle.ShootingPaddleBehaviour>("Shooting", paddle.transform);
+        Add<Welvalin.Arkanoid.FingerPaddle.Bonuses.SlickPaddle.SlickPaddleBehaviour>("Slick", paddle.transform);
+        Add<BossHitBehaviour>("BossHit", paddle.transform);
+
+        var spells = Go("Spells", s);
+        var slow = Add<SlowTimeBuff>("SlowTime", spells.transform);
+        Set(slow, "_ballSpeedDivider", 2f);
+        Add<BombingBuff>("Bombing", spells.transform);
+        var earth = Add<EarthshakeSpell>("Earthshake", spells.transform);
+        Set(earth, "_brickDamage", 1); Set(earth, "_duration", 0.5f);
+        Set(Add<WallSpell>("Wall", spells.transform), "_lifes", 1);
+        Add<Decoration>("Decoration", spells.transform);
+        Add<DecorationFenceCollider>("Fence", spells.transform).gameObject.AddComponent<BoxCollider>();
+        foreach (var type in new[] { typeof(SlowTimeSpellController), typeof(BombingSpellController), typeof(EarthshakeSpellController), typeof(WallSpellController) })
+        {
+            var go = Go(type.Name, ui.transform);
+            go.AddComponent(type);
+            go.AddComponent<SpellView>();
+        }
+
+        var panels = Add<PanelsManager>("Panels", ui.transform);
+        foreach (var (type, panelType) in new[]
+                 {
+                     (typeof(GoalsPanel), ModalPanelType.LevelGoal), (typeof(Welvalin.EndLevelPanel.EndLevelPanel), ModalPanelType.EndLevel),
+                     (typeof(BuyTurnPanel), ModalPanelType.BuyTurn), (typeof(Welvalin.BuySpellPanel.BuySpellPanel), ModalPanelType.BuySpell),
+                     (typeof(UseSpellPanel), ModalPanelType.UseSpellPanel), (typeof(PauseModal), ModalPanelType.PauseModal),
+                 })
+        {
+            var go = Go(type.Name, panels.transform);
+            Set(go.AddComponent(type), "_modalPanelType", panelType);
+            go.SetActive(false);
+        }
+        Add<TouchBlocker>("TouchBlocker", panels.transform);
+        Add<StarsProgressBar>("Progress", panels.transform);
+        Add<Welvalin.EndLevelPanel.RewardTemplateController>("Rewards", panels.transform);
+
+        Add<LevelConfig>("LevelConfig", s);
+
+        Wire(scene);
+        scene.SetActive(true);
+    }
+
+    // ---- the engine's part during play ----
+
+    /// <summary>Runs frames, delivering the camera's animation event, until the level waits for a ball.</summary>
+    public static Level PlayIntro(int maxFrames = 2000)
+    {
+        Engine.RunUntil(() => Level != null, 200);
+        var level = Level;
+        var camera = UnityEngine.Object.FindObjectOfType<FlyingCameraController>();
+        var shown = false;
+        Engine.RunUntil(() =>
+        {
+            if (!shown && level.LevelPhase == Welvalin.Level.Scenes.Scripts.Enums.LevelPhase.Intro && camera.GetComponent<Animator>().GetTrigger("Fly"))
+            {
+                shown = true;
+                Call(camera, "ShowBricks");
+            }
+            CloseInfoCards();
+            return level.LevelPhase == Welvalin.Level.Scenes.Scripts.Enums.LevelPhase.SelectBall;
+        }, maxFrames);
+        return level;
+    }
+
+    /// <summary>The player taps the close button of any info card that is open.</summary>
+    public static void CloseInfoCards()
+    {
+        foreach (var card in UnityEngine.Object.FindObjectsOfType<BaseInfoController>())
+            if (card.gameObject.activeInHierarchy && Level.Paused)
+                ((UnityEngine.UI.Button)Get(card, "_closeButton")).onClick.Invoke();
+    }
+}

@@ -1,0 +1,135 @@
+using System.Linq;
+using UnityEngine;
+using Welvalin.Balls.Enums;
+using Welvalin.Bricks;
+using Welvalin.Bricks.Behaviours;
+using Welvalin.BuyBallPanel;
+using Welvalin.Level.Balls.Scripts;
+using Welvalin.Level.Scenes.Scripts;
+using Welvalin.Level.Scenes.Scripts.Enums;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Utils;
+using Welvalin.Tutorial;
+using Xunit;
+using Level = Welvalin.Arkanoid.Level;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class LevelTests
+    {
+        /// <summary>Starts the game, leaves the first tutorial block done and plays house's level up to the ball choice.</summary>
+        internal static Level StartLevel(int houseId)
+        {
+            MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).IsComplete = true;
+            LevelScene.Install();
+            Game.SceneManager.LoadLevel(houseId);
+            return LevelScene.PlayIntro();
+        }
+
+        /// <summary>What the slingshot does once the player lets go below its aim.</summary>
+        internal static Ball Launch(Level level)
+        {
+            Object.FindObjectOfType<BallController>().LaunchBallFromSlingshot(Vector3.forward, new Vector3(0, 1, 0));
+            Engine.Frame();
+            return level.Balls[0];
+        }
+
+        /// <summary>The physics engine reports a contact of the ball and the brick to both.</summary>
+        internal static void Hit(Ball ball, Brick brick)
+        {
+            var body = brick.GetComponentInChildren<BrickCollisionController>();
+            LevelScene.Collide(body, ball.Collider);
+            LevelScene.Collide(ball, body.GetComponent<Collider>());
+        }
+
+        internal static void Kill(Ball ball, Brick brick)
+        {
+            while (brick.Health > 0) Hit(ball, brick);
+        }
+
+        /// <summary>The ball leaves the field below the paddle.</summary>
+        internal static void Lose(Ball ball)
+        {
+            ball.Position = new Vector3(0, 0.5f, -20);
+            Engine.Run(2);
+        }
+
+        [Fact]
+        public void L1_LevelIsBuiltFromItsDataAndTheIntroEndsOnTheBallChoice()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                Assert.Equal(LevelPhase.SelectBall, level.LevelPhase);
+                Assert.Equal(5, level.GetBricks().Length);
+                Assert.Equal(5, level.BricksLeftToWin);
+                Assert.Equal(3, level.MaxBallsAtLevel);
+                Assert.Equal(3, level.BallsLeft);
+                Assert.Equal(BallCategory.Simple, level.Balls.Single().Category);
+                Assert.Equal(GoalType.RemoveAllBricks, level.GetGoalType());
+            }
+        }
+
+        [Fact]
+        public void L2_TheSelectedBallIsLaunchedAndTakenFromStock()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                var before = Game.Player.GetBallCount(BallCategory.Simple);
+                var ball = Launch(level);
+                Assert.Equal(LevelPhase.Game, level.LevelPhase);
+                Assert.True(ball.Used);
+                Assert.False(ball.Sleeping);
+                Assert.Equal(Mathf.Max(0, before - 1), Game.Player.GetBallCount(BallCategory.Simple));
+            }
+        }
+
+        [Fact]
+        public void L3_DestroyingEveryBrickWinsAndSendsTheScore()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                var ball = Launch(level);
+                foreach (var brick in level.GetBricks()) Kill(ball, brick);
+                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 600));
+                Engine.Run(5);
+                var house = Game.MapManager.GetHouseById(1);
+                Assert.Equal(1, house.TimesCompleted);
+                Assert.True(level.Points >= 3);
+                Assert.Equal(level.TotalPoints, house.Points);
+            }
+        }
+
+        [Fact]
+        public void L4_LastBallLost_ExtraTurnForCoinsOrTheLevelIsLost()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                Game.Player.AddResources(ResourceType.Coin, 1000);
+                for (var i = 0; i < 3; i++)
+                {
+                    Lose(Launch(level));
+                    Assert.True(Engine.RunUntil(() => level.LevelPhase == (i < 2 ? LevelPhase.SelectBall : LevelPhase.Loose), 600));
+                }
+
+                var panel = Object.FindObjectOfType<BuyTurnPanel>();
+                Assert.True(Engine.RunUntil(() => panel != null || (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null, 600));
+                ((UnityEngine.UI.Button)LevelScene.Get(panel, "_buyWithCoins")).onClick.Invoke();
+                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.SelectBall, 600));
+                Assert.Equal(1, level.BallsLeft);
+                Assert.Equal(850, Game.Player.Coin);
+
+                Lose(Launch(level));
+                Assert.True(Engine.RunUntil(() => (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null, 600));
+                ((UnityEngine.UI.Button)LevelScene.Get(panel, "_closeButton")).onClick.Invoke();
+                Assert.True(Engine.RunUntil(() => Game.MapManager.GetHouseById(1).TimesLost == 1, 600));
+                Assert.True(Object.FindObjectOfType<Welvalin.EndLevelPanel.EndLevelPanel>() != null);
+            }
+        }
+    }
+}

@@ -1,0 +1,456 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Welvalin.EventSystem;
+using Welvalin.EventSystem.Messages.InteractiveObjects;
+using Welvalin.EventSystem.Messages.LevelMessages;
+using Welvalin.Map.CookingSlots.Controllers;
+using Welvalin.Map.CookingSlots.UI.Modals;
+using Welvalin.Map.Houses.Enums;
+using Welvalin.Map.Houses.Models;
+using Welvalin.Map.InteractionObjects.Controllers;
+using Welvalin.Map.InteractionObjects.Enums;
+using Welvalin.Map.InteractionObjects.Models;
+using Welvalin.Map.InteractionObjects.UI;
+using Welvalin.Map.Scripts.Controllers;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Utils;
+using Welvalin.Tutorial;
+using Welvalin.UI.CleanLevelModal;
+using Welvalin.UI.StartLevelPopUp;
+using Xunit;
+
+namespace Tests
+{
+    public class MapTests
+    {
+        static MapManager Map => Game.MapManager;
+        static HouseModel House(int id) => Game.MapManager.GetHouseById(id);
+        static T Building<T>(InteractionObjectAlias alias) where T : InteractionBaseObject => (T)Game.MapManager.GetInteractionObjectByAlias(alias);
+
+        static void Win(int houseId, int points = 100, bool cheat = false)
+        {
+            MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new LevelCompleteMessage(houseId, points, cheat));
+            Engine.Run(3);
+        }
+
+        static void WinAndClean(params int[] houseIds)
+        {
+            foreach (var id in houseIds)
+            {
+                Win(id);
+                House(id).Clean();
+                Map.RecalculateHouseStatuses();
+            }
+        }
+
+        /// <summary>The game started as the start program does, past the first tutorial block, on episode N.</summary>
+        static TestGame OnMap(int episode = 1, System.Action beforeLoad = null)
+        {
+            var game = new TestGame();
+            MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).IsComplete = true;
+            beforeLoad?.Invoke();
+            EpisodeScene.Install();
+            Game.SceneManager.LoadEpisode(episode);
+            Assert.True(Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Find<Shared.Scripts.Panels.PanelsManager>() != null, 600));
+            Engine.Run(5);
+            return game;
+        }
+
+        static void Tap(Component panel, string button)
+        {
+            ((Button)LevelScene.Get(panel, button)).onClick.Invoke();
+            Engine.Run(3);
+        }
+
+        static bool Shown(Component panel) => panel.gameObject.activeInHierarchy;
+
+        // ---- M1 map state, M3 level result, and the house status rules they rest on ----
+
+        [Fact]
+        public void M1_MapIsBuiltFromSettingsAndSave_WithItsGates()
+        {
+            using (var game = new TestGame())
+            {
+                Assert.Equal(8, Map.Houses.Count);
+                Assert.Equal(HouseStatus.Current, House(1).Status);
+                Assert.Equal(HouseStatus.Closed, House(2).Status);
+                Assert.Equal(6, Map.InteractionObjects.Count);
+                Assert.IsType<FarmObject>(Map.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1));
+                Assert.NotNull(Map.AdvChest);
+                Assert.NotNull(Map.DailyChest);
+                Assert.Equal(0, Map.GetLastOpenedHouseId());
+                Assert.False(Map.CanShowSpells());
+                Assert.True(Map.IsPlayableEpisode(1));
+                Assert.False(Map.IsPlayableEpisode(2));
+
+                WinAndClean(1);
+                Assert.True(Map.CanShowSpells());
+                Assert.Equal(1, Map.GetLastOpenedHouseId());
+                Assert.Equal(new[] {1}, Map.GetOpenedHouseIds());
+                Assert.False(Map.IsSpellUnlocked(SpellCategory.Wall));
+                Game.SaveManager.SaveAll();
+
+                game.Restart();
+                Assert.Equal(HouseStatus.Opened, House(1).Status);
+                Assert.Equal(HouseStatus.Current, House(2).Status);
+                Assert.Equal(100, House(1).Points);
+            }
+        }
+
+        [Fact]
+        public void M3_LevelResultIsRecorded_WinOpensTheNextHouseAfterCleaning_LossIsCounted()
+        {
+            using (new TestGame())
+            {
+                var score = Game.Player.TotalScore;
+                House(1).SetConsumable(InteractionObjectConsumable.ElixirFarmEpisode1);
+                Win(1, 150);
+                Assert.Equal(1, Game.SaveManager.MapSaveController.MapData.LastPlayedLevelId);
+                Assert.Equal(1, Game.SaveManager.MapSaveController.MapData.LevelFinishedCount);
+                Assert.Equal(score + 150, Game.Player.TotalScore);
+                Assert.Equal(1, Game.Player.GetRepairConsumableCount(InteractionObjectConsumable.ElixirFarmEpisode1));
+                Assert.Equal(InteractionObjectConsumable.None, House(1).Consumable);
+                Assert.Equal(HouseStatus.Cleaning, House(1).Status);
+                Assert.Equal(HouseStatus.BlockedByCleaning, House(2).Status);
+
+                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new LevelLostMessage(1));
+                Engine.Run(3);
+                Assert.Equal(1, House(1).TimesLost);
+
+                Win(2, 50, cheat: true);
+                Assert.Equal(0, Game.SaveManager.MapSaveController.SessionLastWinHouseId);
+                Assert.Equal(HouseStatus.Opened, House(2).Status);
+            }
+        }
+
+        [Fact]
+        public void HouseStatusRules_BlockerBuildingHoldsTheNextEpisodeUntilItWorks()
+        {
+            using (new TestGame())
+            {
+                WinAndClean(1, 2, 3);
+                Assert.Equal(HouseStatus.Current, House(4).Status);
+                Assert.True(House(4).HasBossOnCurrentLevel());
+                WinAndClean(4);
+                Assert.False(House(4).HasBossOnCurrentLevel());
+                Assert.Equal(HouseStatus.BlockedByInteractionObject, House(5).Status);
+                Assert.False(Map.IsPlayableEpisode(2));
+
+                var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
+                blocker.SetWorking();
+                Assert.False(blocker.IsWorking());
+                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
+                Engine.Run(3);
+                Assert.True(blocker.IsDamaged());
+                blocker.SetWorking();
+                Engine.Run(3);
+                Assert.Equal(HouseStatus.Current, House(5).Status);
+                Assert.True(Map.IsPlayableEpisode(2));
+            }
+        }
+
+        [Fact]
+        public void HouseRules_EnergyCostResourceRateStarsAndUpgrade()
+        {
+            using (new TestGame())
+            {
+                var house = House(1);
+                Assert.Equal(1, house.GetEnergyCost());
+                Assert.Equal(new[] {0.5f, 0f, 0f}, house.StarFillAmountByPoints(50));
+                Assert.Equal(new[] {1f, 0.5f, 0f}, house.StarFillAmountByPoints(150));
+                Assert.False(house.CanBeUpgraded());
+
+                WinAndClean(1);
+                Assert.Equal(1f, house.GetLevelResourcesRate());
+                Win(1);
+                Assert.Equal(0.5f, house.GetLevelResourcesRate());
+                Assert.Equal(5, house.GetLevelResources().Elixir);
+                Assert.True(house.CanBeUpgraded() && house.HasAvailableUpgrade());
+                var upgraded = 0;
+                house.OnLevelUpgraded += level => upgraded = level;
+                house.Upgrade();
+                Assert.Equal(2, upgraded);
+                Assert.Equal(1f, house.GetLevelResourcesRate());
+                house.Upgrade();
+                Assert.False(house.HasAvailableUpgrade());
+                house.Upgrade();
+                Assert.Equal(3, house.Level);
+
+                house.SetConsumable(InteractionObjectConsumable.MarketPlaceEpisode1);
+                Assert.Equal(1, house.GetEnergyCost());
+                Assert.Equal(2, House(5).GetEnergyCost());
+            }
+        }
+    
+        // ---- jobs that start in the episode scene ----
+
+        [Fact]
+        public void M2_SelectedHouseStartsItsLevel_TooLittleEnergyOpensTheNoEnergyModal()
+        {
+            using (OnMap())
+            {
+                var energy = Game.Player.GetEnergyCount();
+                EpisodeScene.Controller.SelectLevel(House(1));
+                Engine.Run(30);
+                var modal = EpisodeScene.Panel<StartLevelModal>();
+                Assert.True(Shown(modal));
+                modal.PlayButton.onClick.Invoke();
+                Engine.Run(30);
+                Assert.Equal(energy - 1, Game.Player.GetEnergyCount());
+                Assert.Equal("Empty", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Equal(1, Game.SceneManager.CurrentLevelId);
+            }
+
+            using (OnMap(1, () => Game.Player.DecreaseEnergyCount(Game.Player.GetEnergyCount())))
+            {
+                EpisodeScene.Controller.SelectLevel(House(1));
+                Engine.Run(30);
+                EpisodeScene.Panel<StartLevelModal>().PlayButton.onClick.Invoke();
+                Engine.Run(30);
+                Assert.True(Shown(EpisodeScene.Panel<NoEnergyToStartModal>()));
+                Assert.Equal("Episode1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            }
+        }
+
+        [Fact]
+        public void M4_CleaningAWonHouseTakesItsPriceAndOpensTheNextHouse()
+        {
+            using (OnMap(1, () => Win(1)))
+            {
+                var elixir = Game.Player.Elixir;
+                var level = EpisodeScene.Controller.LevelControllers[1];
+                level.OpenCleaningLevelModal();
+                Engine.Run(10);
+                var modal = EpisodeScene.Panel<CleanLevelModal>();
+                Assert.True(Shown(modal));
+                Tap(modal, "_cleanButton");
+                Engine.Run(200);
+                Assert.Equal(elixir - 20, Game.Player.Elixir);
+                Assert.Equal(HouseStatus.Opened, House(1).Status);
+                Assert.Equal(HouseStatus.Current, House(2).Status);
+            }
+        }
+
+        [Fact]
+        public void M5_EnergyIsRecoveredOfflineAndLive_AndRefilledForCoins()
+        {
+            using (var game = OnMap())
+            {
+                var max = Map.SettingsController.EnergyRecoverySettings.MaxAmount;
+                Game.Player.DecreaseEnergyCount(3);
+                Game.Player.EnergySave.StartedAt -= 2 * 1800 + 10;
+                Game.SaveManager.SaveAll();
+                game.Restart();
+                Assert.Equal(max - 1, Game.Player.GetEnergyCount());
+
+                Game.SceneManager.LoadEpisode(1);
+                Engine.RunUntil(() => EpisodeScene.Controller != null, 600);
+                Game.Player.EnergySave.StartedAt -= 1800;
+                Engine.Run(3);
+                Assert.Equal(max, Game.Player.GetEnergyCount());
+                Assert.Equal(0, Game.Player.EnergySave.StartedAt);
+
+                Game.Player.DecreaseEnergyCount(2);
+                Game.Player.AddResources(ResourceType.Coin, 1000);
+                var coins = Game.Player.Coin;
+                NoEnergyToStartModal.Show(EpisodeScene.Find<EnergyRecoveryController>().EnergySlotModel);
+                Engine.Run(5);
+                Tap(EpisodeScene.Panel<NoEnergyToStartModal>(), "_buyEnergyWithCoins");
+                Assert.Equal(max, Game.Player.GetEnergyCount());
+                Assert.True(Game.Player.Coin < coins);
+            }
+        }
+
+        [Fact]
+        public void M6_RepairTakesThePrice_ShortOfResourcesOrConsumableShowsTheirModals()
+        {
+            using (OnMap(1, () => WinAndClean(1, 2, 3, 4)))
+            {
+                var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
+                blocker.SetDamaged();
+                var modal = EpisodeScene.Panel<RepairInteractionObjectModal>();
+                Game.Player.TakeResources(new Welvalin.Shared.Scripts.Settings.PriceItem {Resource = ResourceType.Elixir, Count = Game.Player.Elixir});
+                RepairInteractionObjectModal.Show(blocker);
+                Engine.Run(5);
+                Assert.False(((Component)LevelScene.Get(modal, "_buildButton")).transform.parent.gameObject.activeSelf);
+                Assert.True(((Component)LevelScene.Get(modal, "_findButton")).gameObject.activeSelf);
+
+                Game.Player.AddResources(ResourceType.Elixir, 50);
+                Game.Player.AddResources(ResourceType.Wood, 50);
+                var wood = Game.Player.Wood;
+                RepairInteractionObjectModal.Show(blocker);
+                Engine.Run(5);
+                modal.BuildButton.onClick.Invoke();
+                Engine.Run(10);
+                Assert.True(blocker.IsWorking());
+                Assert.Equal(wood - 50, Game.Player.Wood);
+                Assert.Equal(HouseStatus.Current, House(5).Status);
+
+                var farm = Building<FarmObject>(InteractionObjectAlias.ElixirFarmEpisode1);
+                farm.SetDamaged();
+                RepairInteractionObjectModal.Show(farm);
+                Engine.Run(5);
+                modal.BuildButton.onClick.Invoke();
+                Engine.Run(10);
+                Assert.False(farm.IsWorking());
+                Assert.True(Shown(EpisodeScene.Panel<NotEnoughConsumableModal>()));
+            }
+        }
+
+        [Fact]
+        public void M7_MarketExchangeTakesFrom_PaysToAfterItsTime_OneAtATime_AndUpgrades()
+        {
+            using (OnMap())
+            {
+                var market = Building<MarketPlaceObject>(InteractionObjectAlias.MarketPlaceEpisode1);
+                market.SetDamaged();
+                market.SetWorking();
+                var exchange = Map.MarketExchangePositionManager;
+                var wood = Game.Player.Wood;
+                var elixir = Game.Player.Elixir;
+                exchange.StartExchange("wood_to_elixir");
+                exchange.StartExchange("elixir_to_wood");
+                Assert.Equal(wood - 10, Game.Player.Wood);
+                Assert.Equal(elixir, Game.Player.Elixir);
+                Assert.Equal(MarketPlaceExchangeStatus.Exchanging, exchange.GetStatus());
+                exchange.ExchangeStartedTime -= 60;
+                Assert.True(exchange.IsExchangingFinished());
+                exchange.FinishExchange();
+                Assert.Equal(elixir + 5, Game.Player.Elixir);
+                Assert.False(exchange.IsExchanging());
+
+                Game.Player.AddResources(ResourceType.Wood, 50);
+                var modal = EpisodeScene.Panel<MarketPlaceObjectModal>();
+                modal.Init(market);
+                Shared.Scripts.Panels.PanelsManager.Instance.ShowPanel(modal);
+                Engine.Run(5);
+                LevelScene.Call(modal, "UpgradeButtonPressed");
+                Assert.Equal(1, market.Level);
+                Assert.Equal("wood_to_elixir_2", exchange.GetAllMarketPlacePositions()[0].Name);
+            }
+        }
+
+        [Fact]
+        public void M8_FarmAccruesPerMinuteUpToItsCapacity_AndATapCollects()
+        {
+            using (OnMap())
+            {
+                var farm = Building<FarmObject>(InteractionObjectAlias.ElixirFarmEpisode1);
+                farm.SetDamaged();
+                farm.SetWorking();
+                Engine.Run(3);
+                Assert.Equal(0, farm.GetGeneratedResourcesCount());
+                farm.LastFarmTime -= 10 * 60;
+                Assert.Equal(10, farm.GetGeneratedResourcesCount());
+                farm.LastFarmTime -= 24 * 60 * 60;
+                Assert.Equal(30, farm.GetGeneratedResourcesCount());
+                Assert.True(farm.IsFull());
+
+                var elixir = Game.Player.Elixir;
+                var controller = (FarmController)Map.FindInteractionObjectBaseControllerByAlias(InteractionObjectAlias.ElixirFarmEpisode1);
+                controller.OnWorkingTap();
+                Assert.Equal(elixir + 30, Game.Player.Elixir);
+                Assert.Equal(0, farm.GetGeneratedResourcesCount());
+                Assert.Equal(30, farm.FarmedCount);
+            }
+        }
+    
+        [Fact]
+        public void M9_ObeliskSellsFireBallsForCoins()
+        {
+            using (OnMap())
+            {
+                Game.Player.AddResources(ResourceType.Coin, 10);
+                var fire = Game.Player.GetBallCount(Welvalin.Balls.Enums.BallCategory.Fire);
+                BuyFireBuffModal.Show();
+                Engine.Run(5);
+                var modal = EpisodeScene.Panel<BuyFireBuffModal>();
+                Assert.True(Shown(modal));
+                ((Button[])LevelScene.Get(modal, "_buyBallsWithCoins"))[0].onClick.Invoke();
+                Engine.Run(5);
+                Assert.Equal(fire + 1, Game.Player.GetBallCount(Welvalin.Balls.Enums.BallCategory.Fire));
+                Assert.Equal(0, Game.Player.Coin);
+            }
+        }
+
+        [Fact]
+        public void M10_PortalWorksOnceItsConditionsHold_AndTheWorldsModalTravels()
+        {
+            using (OnMap(1, () => WinAndClean(1, 2, 3, 4)))
+            {
+                var portal = EpisodeScene.Find<Welvalin.Map.InteractionObjects.Models.Portal.PortalModel>();
+                Assert.Equal(1, portal.State);
+                Assert.False(portal.IsWorking());
+                var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
+                blocker.SetDamaged();
+                blocker.SetWorking();
+                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(
+                    new Welvalin.EventSystem.Messages.AfterInteractionBuildingCompletedMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
+                Engine.Run(5);
+                Assert.Equal(2, portal.State);
+                Assert.True(portal.IsWorking());
+
+                var worlds = Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModal.Show();
+                Engine.Run(5);
+                var second = worlds.GetComponentsInChildren<Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModalItem>(true)[1];
+                Tap(second, "_button");
+                Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Controller.EpisodeId == 2, 600);
+                Assert.Equal("Episode2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Equal(2, Game.SceneManager.CurrentEpisodeId);
+            }
+        }
+
+        [Fact]
+        public void M11_AdvChestWaitsForItsTimer_DailyChestRewardStepsFollowLevelsFinished()
+        {
+            using (OnMap(1, () => WinAndClean(1, 2, 3)))
+            {
+                var adv = Map.AdvChest;
+                Assert.True(adv.IsReadyToOpen());
+                Assert.Equal(20, adv.GetRewardItems()[0].Count);
+                var elixir = Game.Player.Elixir;
+                adv.CollectReward();
+                Assert.Equal(elixir + 20, Game.Player.Elixir);
+                Assert.False(adv.IsReadyToOpen());
+                Assert.Equal(240 * 60, adv.SecondsToChestReady());
+                adv.MakeReadyToOpen();
+                Assert.True(adv.IsReadyToOpen());
+                WinAndClean(4, 5);
+                Assert.Equal(40, adv.GetRewardItems()[0].Count);
+
+                var daily = Map.DailyChest;
+                Assert.True(daily.IsReadyToOpen());
+                Assert.Equal(0, daily.CurrentRewardId);
+                elixir = Game.Player.Elixir;
+                daily.TryCollectReward();
+                Engine.Run(10);
+                var popup = EpisodeScene.Panel<Welvalin.UI.ChestPopup>();
+                Assert.True(Shown(popup));
+                Tap(popup, "_claimChestButton");
+                Engine.Run(30);
+                Assert.Equal(1, daily.CurrentRewardId);
+                Assert.Equal(elixir + 40, Game.Player.Elixir);
+                Assert.False(daily.IsReadyToOpen());
+            }
+        }
+
+        [Fact]
+        public void M12_TheRewardQueuedByTheLevelIsCreditedOnTheMap()
+        {
+            using (OnMap(1, () => Game.Player.SetNextReward(new Welvalin.Shared.Scripts.Save.JsonStructures.Player.RewardToTake
+            {
+                LevelId = 1,
+                Rewards = new[] {new Welvalin.Shared.Scripts.Save.JsonStructures.Player.Reward {ResourceType = ResourceType.Wood, Value = 30}}
+            })))
+            {
+                var wood = Game.Player.Wood;
+                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new Welvalin.EventSystem.Messages.Dialogs.DialogNothingToShowMessage());
+                Engine.Run(5);
+                Assert.Equal(wood + 30, Game.Player.Wood);
+                Assert.Equal(0, Game.Player.RewardToTakeCount);
+            }
+        }
+    }
+}

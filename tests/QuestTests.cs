@@ -1,0 +1,286 @@
+// Quests (job Q1): through the game as the start joins it; the quest panel is built as the episode scene holds it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using AppodealAds.Unity.Api;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Welvalin.Enums;
+using Welvalin.EventSystem;
+using Welvalin.EventSystem.Messages;
+using Welvalin.EventSystem.Messages.InteractiveObjects;
+using Welvalin.EventSystem.Messages.LevelMessages;
+using Welvalin.Map.CookingSlots.UI;
+using Welvalin.Map.InteractionObjects.Enums;
+using Welvalin.Quests;
+using Welvalin.Quests.Behaviour;
+using Welvalin.Quests.Enums;
+using Welvalin.Quests.LongTimeQuests;
+using Welvalin.Quests.MiddleTimeQuests;
+using Welvalin.Quests.Rewards;
+using Welvalin.Quests.SmallTimeQuests;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Scripts.Managers;
+using Welvalin.Shared.Utils;
+using Xunit;
+
+namespace Tests
+{
+    public class QuestTests
+    {
+        private static QuestController Quests => MonoSingleton<QuestController>.Instance;
+
+        private static void Send(IMessage message)
+        {
+            MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(message);
+            Engine.Run(3);
+        }
+
+        private static T Active<T>() where T : Quest => Quests.GetActiveQuests().OfType<T>().Single();
+
+        private static int Wallet(ResourceType type) => Game.Player.GetResources(type);
+
+        private static Dictionary<ResourceType, int> Expected(Quest quest, int modifier)
+        {
+            var types = new[] {ResourceType.Elixir, ResourceType.Wood, ResourceType.Crystal, ResourceType.Coin};
+            var expected = types.ToDictionary(t => t, Wallet);
+            foreach (var reward in quest.Rewards)
+            {
+                var type = reward is ResourceQuestReward r ? r.Type : ResourceType.Coin;
+                expected[type] += reward.GetValue() * modifier;
+            }
+
+            return expected;
+        }
+
+        private static void AssertWallet(Dictionary<ResourceType, int> expected)
+        {
+            foreach (var pair in expected)
+            {
+                Assert.Equal(pair.Value, Wallet(pair.Key));
+            }
+        }
+
+        [Fact]
+        public void Q1_QuestsFromSettings_LevelTarget_DoubledRewardInThePanel_SavedAndLoadedBack()
+        {
+            using (var game = new TestGame())
+            {
+                var active = Quests.GetActiveQuests();
+                Assert.Contains(active, q => q is CompleteLevelAndBuildBuildingQuest);
+                Assert.Contains(active, q => q is WatchRewardedVideoQuest);
+                var small = Active<SmallTimeQuest>();
+                Assert.Equal(1, small.GetCurrentLevelId());
+                Assert.Equal(QuestState.Started, small.QuestState);
+
+                Send(new LevelCompleteMessage(1, 150));
+                Assert.Equal(QuestState.Finished, small.QuestState);
+
+                Appodeal.LoadedAdTypes = Appodeal.REWARDED_VIDEO;
+                var panel = QuestPanel.Create();
+                Engine.Run(2);
+                Assert.Equal(Quests.GetActiveQuests().Count, panel.QuestItems.Count);
+                Assert.IsType<CompleteLevelAndBuildBuildingQuest>(panel.QuestItems[0].Quest);
+                var item = panel.QuestItems.Single(i => i.Quest == small);
+
+                var expected = Expected(small, 2);
+                QuestPanel.AdvButton(item).onClick.Invoke();
+                Engine.Run(10);
+                AssertWallet(expected);
+                Assert.DoesNotContain(small, Quests.GetActiveQuests());
+                Active<WatchRewardedVideoQuest>().GetQuestProgressState(out var watched, out _);
+                Assert.Equal(1, watched);
+
+                var states = Quests.GetActiveQuests().ToDictionary(q => q.Id, q => q.QuestState);
+                Game.SaveManager.SaveAll();
+                game.Restart();
+
+                Assert.Equal(states, Quests.GetActiveQuests().ToDictionary(q => q.Id, q => q.QuestState));
+                Active<WatchRewardedVideoQuest>().GetQuestProgressState(out watched, out _);
+                Assert.Equal(1, watched);
+            }
+        }
+
+        [Fact]
+        public void RewardIsGivenOnlyForAFinishedQuest_LongQuestFinishesOnVideosAndCloses()
+        {
+            using (new TestGame())
+            {
+                var completed = new List<QuestCompleteMessage>();
+                MonoSingleton<MessagingSystem>.Instance.AddListener(MessageType.QuestComplete, m =>
+                {
+                    completed.Add((QuestCompleteMessage) m);
+                    return false;
+                });
+                var video = Active<WatchRewardedVideoQuest>();
+                var coins = Wallet(ResourceType.Coin);
+                Quests.TakeQuestReward(video);
+                Assert.Equal(coins, Wallet(ResourceType.Coin));
+
+                Send(new RewardedVideoWatchedMessage());
+                Assert.Equal(QuestState.Started, video.QuestState);
+                Send(new RewardedVideoWatchedMessage());
+                Assert.Equal(QuestState.Finished, video.QuestState);
+                Assert.Contains(completed, m => m.QuestId == video.SortId && m.QuestType == QuestType.LongTimeQuest);
+
+                var expected = Expected(video, 1);
+                Quests.TakeQuestReward(video);
+                AssertWallet(expected);
+                Assert.Equal(QuestState.Closed, video.QuestState);
+                Assert.DoesNotContain(video, Quests.GetActiveQuests());
+            }
+        }
+
+        [Fact]
+        public void BuildingQuest_StartsOnItsTrigger_FinishesAfterItsLevelsAndTheRepairedBuilding()
+        {
+            using (new TestGame())
+            {
+                var upgrade = Quests.QuestManager.MiddleTimeQuests.OfType<UpgradeBuildingQuest>().Single();
+                Assert.Equal(QuestState.Pending, upgrade.QuestState);
+
+                Send(new LevelCompleteMessage(1, 150));
+                Assert.Equal(QuestState.Started, upgrade.QuestState);
+                Assert.Contains(upgrade, Quests.GetActiveQuests());
+
+                Send(new InteractiveObjectBuildedMessage(upgrade.ObjectAlias));
+                Assert.Equal(QuestState.Started, upgrade.QuestState);
+                foreach (var level in upgrade.LevelsList)
+                {
+                    Send(new LevelCompleteMessage(level.LevelId, 150));
+                }
+
+                Send(new InteractiveObjectBuildedMessage(InteractionObjectAlias.MarketPlaceEpisode1));
+                Assert.Equal(QuestState.Started, upgrade.QuestState);
+                Send(new InteractiveObjectBuildedMessage(upgrade.ObjectAlias));
+                Assert.Equal(QuestState.Finished, upgrade.QuestState);
+            }
+        }
+
+        [Fact]
+        public void RefreshAfter240Minutes_DropsUnfinishedSmallQuests_KeepsFinishedOnes()
+        {
+            using (new TestGame())
+            {
+                var small = Active<SmallTimeQuest>();
+                Quests.QuestManager.SmallTimeQuests.ForEach(q => q.Weight = 0);
+                Quests.SetLastUpdateDateTime(DateTime.Now.AddMinutes(-239));
+                Engine.Run(2);
+                Assert.Contains(small, Quests.GetActiveQuests());
+
+                Quests.SetLastUpdateDateTime(DateTime.Now.AddMinutes(-241));
+                Engine.Run(2);
+                Assert.DoesNotContain(small, Quests.GetActiveQuests());
+                Assert.Equal(QuestState.Pending, small.QuestState);
+                Assert.True(DateTime.Now - Quests.LastUpdateDateTime < TimeSpan.FromMinutes(1));
+
+                small.Weight = 1;
+                Quests.UpdateQuestsAndChangeLastUpdate();
+                Send(new LevelCompleteMessage(small.GetCurrentLevelId(), 150));
+                Quests.SetLastUpdateDateTime(DateTime.Now.AddMinutes(-241));
+                Engine.Run(2);
+                Assert.Contains(small, Quests.GetActiveQuests());
+                Assert.Equal(QuestState.Finished, small.QuestState);
+            }
+        }
+
+        [Fact]
+        public void FacebookQuest_FinishesOnFacebookConnected()
+        {
+            using (new TestGame())
+            {
+                var facebook = Active<ConnectFacebookQuest>();
+                Send(new SocialNetworkConnectedMessage(SocialNetworkType.GooglePlay));
+                Assert.Equal(QuestState.Started, facebook.QuestState);
+                Send(new SocialNetworkConnectedMessage(SocialNetworkType.Facebook));
+                Assert.Equal(QuestState.Finished, facebook.QuestState);
+            }
+        }
+    }
+
+    /// <summary>The quest panel and its row prefab, wired as the episode scene would.</summary>
+    internal static class QuestPanel
+    {
+        private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        private static void Set(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, All | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    f.SetValue(target, value);
+                    return;
+                }
+            }
+
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        private static T Ui<T>(string name, Transform parent) where T : Component
+        {
+            var go = new GameObject(name);
+            go.AddComponent<RectTransform>();
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
+
+        // The sprite lists the scene gives SpriteManager: a quest icon and the reward icons by name.
+        private static void WireSprites()
+        {
+            var sprites = MonoSingleton<SpriteManager>.Instance;
+            object Entries(string field, string key, string[] names)
+            {
+                var f = typeof(SpriteManager).GetField(field, All);
+                var type = f.FieldType.GetElementType();
+                var array = Array.CreateInstance(type, names.Length);
+                for (var i = 0; i < names.Length; i++)
+                {
+                    var entry = Activator.CreateInstance(type, true);
+                    type.GetField(key).SetValue(entry, names[i]);
+                    type.GetField("Sprite").SetValue(entry, Resources.Load<Sprite>(names[i]));
+                    array.SetValue(entry, i);
+                }
+
+                return array;
+            }
+
+            Set(sprites, "_questSprites", Entries("_questSprites", "SpriteName", new[] {"Daily"}));
+            Set(sprites, "_namedSprites", Entries("_namedSprites", "Name", new[] {"Coins", "Elixir", "Wood", "Crystal", "Coin"}));
+        }
+
+        public static QuestPopUpPanel Create()
+        {
+            WireSprites();
+            var prefab = new GameObject("QuestItem");
+            prefab.SetActive(false);
+            prefab.AddComponent<RectTransform>();
+            prefab.AddComponent<LayoutElement>();
+            var reward = Ui<QuestReward>("Reward", prefab.transform);
+            Set(reward, "_firstImage", Ui<Image>("FirstImage", reward.transform));
+            var adv = Ui<AdvButtonSimple>("AdvButton", prefab.transform);
+            var advContent = new AdvButtonContent();
+            advContent.Setup(Ui<Button>("Watch", adv.transform), Ui<TextMeshProUGUI>("Text", adv.transform));
+            Set(adv, "_advButtonContent", advContent);
+            var item = prefab.AddComponent<QuestItem>();
+            Set(item, "_questRewards", new[] {reward});
+            Set(item, "_completeQuestReward", reward);
+            Set(item, "_advButton", adv);
+
+            var go = new GameObject("QuestPopUpPanel");
+            go.SetActive(false);
+            go.AddComponent<Animator>();
+            var panel = go.AddComponent<QuestPopUpPanel>();
+            Set(panel, "_questItemPrefab", item);
+            Set(panel, "_questItemsContainer", Ui<VerticalLayoutGroup>("Items", go.transform).transform);
+            go.SetActive(true);
+            return panel;
+        }
+
+        public static Button AdvButton(QuestItem item) => item.GetComponentsInChildren<Button>(true).Single(b => b.name == "Watch");
+    }
+}
