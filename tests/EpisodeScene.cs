@@ -57,6 +57,24 @@ public static class EpisodeScene
         {typeof(ShopPanel), ModalPanelType.Shop},
     };
 
+    public static T Set<T>(T target, string field, object value)
+    {
+        FindField(target.GetType(), field).SetValue(target, value);
+        return target;
+    }
+
+    public static object Get(object target, string field) => FindField(target.GetType(), field).GetValue(target);
+
+    public static object Call(object target, string method) =>
+        target.GetType().GetMethod(method, All) is MethodInfo m ? m.Invoke(target, null) : throw new MissingMethodException(method);
+
+    static FieldInfo FindField(Type type, string name)
+    {
+        for (var t = type; t != null; t = t.BaseType)
+            if (t.GetField(name, All | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+        throw new MissingFieldException(type.Name, name);
+    }
+
     public static EpisodeSceneController Controller => Object.FindObjectOfType<EpisodeSceneController>();
 
     public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
@@ -90,14 +108,14 @@ public static class EpisodeScene
         Add<EnergyRecoveryController>("EnergyRecovery", root);
         Add<RewardsController>("RewardsController", root);
         var episode = Add<EpisodeSceneController>("EpisodeSceneController", root);
-        LevelScene.Set(episode, "_episodeId", episodeId);
-        LevelScene.Set(episode, "_episodeConfig", config);
+        Set(episode, "_episodeId", episodeId);
+        Set(episode, "_episodeConfig", config);
         foreach (var house in Game.MapManager.GetHouseModelsByEpisode(episodeId))
         {
             var go = new GameObject("Level" + house.Settings.Id);
             go.transform.SetParent(root.transform, false);
             go.AddComponent<LevelView>();
-            LevelScene.Set(go.AddComponent<LevelController>(), "_id", house.Settings.Id);
+            Set(go.AddComponent<LevelController>(), "_id", house.Settings.Id);
         }
 
         var buildings = Game.MapManager.InteractionObjects.Where(o => o.Settings.EpisodeId == episodeId);
@@ -128,7 +146,7 @@ public static class EpisodeScene
     static PortalStateItem PortalState(int id, PortalStateConditionType type, string conditionField, string valueField, object value)
     {
         var item = new PortalStateItem {Id = id, ConditionType = type};
-        LevelScene.Set(LevelScene.Get(item, conditionField), valueField, value);
+        Set(Get(item, conditionField), valueField, value);
         return item;
     }
 
@@ -141,18 +159,18 @@ public static class EpisodeScene
             var panel = Add(modal.Key, modal.Key.Name, root);
             panel.gameObject.AddComponent<Animator>();
             panel.gameObject.SetActive(false);
-            LevelScene.Set(panel, "_modalPanelType", modal.Value);
+            Set(panel, "_modalPanelType", modal.Value);
         }
 
         foreach (var episodeId in new[] {1, 2})
-            LevelScene.Set(Add<WorldsModalItem>("World" + episodeId, Panel(root, typeof(WorldsModal)).gameObject), "_episodeId", episodeId);
+            Set(Add<WorldsModalItem>("World" + episodeId, Panel(root, typeof(WorldsModal)).gameObject), "_episodeId", episodeId);
 
         foreach (var popup in new[] {(typeof(DummyPopUpPanel), PopUpPanelType.DummyPopUpPanel), (typeof(EnergyPopupPanel), PopUpPanelType.EnergyInfo)})
         {
             var panel = Add(popup.Item1, popup.Item1.Name, root);
             panel.gameObject.AddComponent<Animator>();
             panel.gameObject.SetActive(false);
-            LevelScene.Set(panel, "_popUpPanelType", popup.Item2);
+            Set(panel, "_popUpPanelType", popup.Item2);
         }
 
         foreach (var template in new[] {("_priceItemPrefab", typeof(InteractionObjectPriceItem)), ("_upgradeTabPriceItemTemplate", typeof(InteractionObjectPriceItem)),
@@ -161,7 +179,7 @@ public static class EpisodeScene
             var prefab = Engine.NewPrefab(template.Item1);
             prefab.AddComponent(template.Item2);
             Wire(prefab, true);
-            LevelScene.Set(Panel(root, template.Item1 == "_priceItemPrefab" ? typeof(RepairInteractionObjectModal) : typeof(MarketPlaceObjectModal)), template.Item1, prefab);
+            Set(Panel(root, template.Item1 == "_priceItemPrefab" ? typeof(RepairInteractionObjectModal) : typeof(MarketPlaceObjectModal)), template.Item1, prefab);
         }
 
         var fireBuff = Panel(root, typeof(BuyFireBuffModal));
@@ -172,7 +190,7 @@ public static class EpisodeScene
             var go = new GameObject(slot.Item1);
             go.transform.SetParent(fireBuff.transform, false);
             slots.SetValue(slot.Item2 == typeof(Transform) ? go.transform : go.AddComponent(slot.Item2), 0);
-            LevelScene.Set(fireBuff, slot.Item1, slots);
+            Set(fireBuff, slot.Item1, slots);
         }
 
         Add<PanelsManager>("PanelsManager", root);

@@ -90,13 +90,13 @@ public static class LevelScene
 
     /// <summary>A collision of the ball (or any object) with the collider's object, delivered as the engine would.</summary>
     public static void Collide(Component receiver, Collider other) =>
-        Call(receiver, "OnCollisionEnter", new Collision(other, new ContactPoint(other.transform.position, Vector3.back, null, other)));
+        Call(receiver, "OnCollisionEnter", new Collision(other, new ContactPoint(other.transform.position, Vector3.back)));
 
     public static void Trigger(Component receiver, Collider other) => Call(receiver, "OnTriggerEnter", other);
 
-    static GameObject Go(string name, Transform parent, string tag = null)
+    static GameObject Go(string name, Transform parent, string tag = null, bool ui = false)
     {
-        var go = new GameObject(name);
+        var go = ui || parent is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
         if (parent != null) go.transform.SetParent(parent, false);
         if (tag != null) go.tag = tag;
         return go;
@@ -128,7 +128,7 @@ public static class LevelScene
                         f.SetValue(mb, arr);
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == GameAssembly)
-                        f.SetValue(mb, mb.GetComponent(ft) ?? mb.GetComponentsInParent<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
+                        f.SetValue(mb, mb.GetComponent(ft) ?? mb.gameObject.GetComponentsInParent<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
                                        ?? components.FirstOrDefault(ft.IsInstanceOfType));
                     else if (ft.IsClass && ft.Assembly == GameAssembly && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
                         f.SetValue(mb, Activator.CreateInstance(ft));
@@ -205,7 +205,7 @@ public static class LevelScene
         {
             var go = Prefab(category + "Ball", "Ball");
             go.AddComponent<Rigidbody>();
-            var collider = go.AddComponent<SphereCollider>();
+            var collider = go.AddComponent<BoxCollider>();
             Ball ball = category == BallCategory.Simple ? go.AddComponent<SimpleBall>() : go.AddComponent<FireBall>();
             Set(ball, "BaseSpeed", 20f); Set(ball, "BaseRadius", 0.5f); Set(ball, "BaseDamage", 1);
             Set(ball, "_collider", collider);
@@ -243,7 +243,7 @@ public static class LevelScene
     static PrefabFactory.LevelObjectPrefab[] LevelObjectPrefabs()
     {
         var core = Prefab("CannonCore").AddComponent<CannonCore>();
-        core.gameObject.AddComponent<SphereCollider>();
+        core.gameObject.AddComponent<BoxCollider>();
         core.gameObject.AddComponent<Rigidbody>();
         var list = new List<GameObject>();
         foreach (var (tag, type) in new[] { ("BombBrick", typeof(BombObject)), ("CannonBrick", typeof(CannonObject)), ("WagonBrick", typeof(WagonObject)) })
@@ -289,7 +289,7 @@ public static class LevelScene
         levelGo.AddComponent<BonusManager>();
         levelGo.AddComponent<UiController>();
 
-        var root = Go("Root", s);
+        var root = Go("Root", null);
         Go("Bricks", root.transform);
         Go("Walls", root.transform);
 
@@ -337,7 +337,7 @@ public static class LevelScene
         var lightning = Add<LightingSpell>("LightingSpell", s);
         Set(lightning, "_lightingSpellChainSpotPrefab", Prefab("ChainSpot").AddComponent<LightingSpellComponent>());
 
-        var ui = Go("UI", s);
+        var ui = Go("UI", s, ui: true);
         Add<ResourceController>("ResourceController", ui.transform);
         Add<BallsCountPanel>("BallsCountPanel", ui.transform);
         Add<BallsCountPanelElement>("BallElement", ui.transform).gameObject.SetActive(false);
@@ -345,7 +345,7 @@ public static class LevelScene
         Add<KillBricksIndicator>("KillBricksIndicator", ui.transform);
         Add<KingBrickHealthBar>("KingHealthBar", ui.transform);
         Add<PauseModalController>("PauseModalController", ui.transform);
-        Add<Welvalin.Arkanoid.Replay.ReplayController>("ReplayController", ui.transform);
+        Add<Welvalin.Arkanoid.Replay.ReplayManager>("ReplayController", ui.transform).gameObject.AddComponent<Welvalin.Arkanoid.Replay.ReplayController>();
         var info = Add<InfoCardController>("InfoCards", ui.transform);
         foreach (var type in new[] { typeof(SpellInfoController), typeof(BrickInfoController), typeof(BonusInfoController), typeof(LevelObjectInfoController), typeof(ResourceInfoController), typeof(ComboInfoController) })
             Go(type.Name, info.transform).AddComponent(type);
@@ -414,7 +414,7 @@ public static class LevelScene
         var shown = false;
         Engine.RunUntil(() =>
         {
-            if (!shown && level.LevelPhase == Welvalin.Level.Scenes.Scripts.Enums.LevelPhase.Intro && camera.GetComponent<Animator>().GetTrigger("Fly"))
+            if (!shown && level.LevelPhase == Welvalin.Level.Scenes.Scripts.Enums.LevelPhase.Intro && camera.GetComponent<Animator>().TriggersSet.Contains("Fly"))
             {
                 shown = true;
                 Call(camera, "ShowBricks");

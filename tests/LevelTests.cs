@@ -11,6 +11,7 @@ using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Utils;
 using Welvalin.Tutorial;
+using Welvalin.UI;
 using Xunit;
 using Level = Welvalin.Arkanoid.Level;
 using Object = UnityEngine.Object;
@@ -23,6 +24,7 @@ namespace Tests
         internal static Level StartLevel(int houseId)
         {
             MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).IsComplete = true;
+            Engine.ThrowExceptions = true;
             LevelScene.Install();
             Game.SceneManager.LoadLevel(houseId);
             return LevelScene.PlayIntro();

@@ -60,7 +60,7 @@ namespace Tests
 
         static void Tap(Component panel, string button)
         {
-            ((Button)LevelScene.Get(panel, button)).onClick.Invoke();
+            ((Button)EpisodeScene.Get(panel, button)).onClick.Invoke();
             Engine.Run(3);
         }
 
@@ -274,8 +274,8 @@ namespace Tests
                 Game.Player.TakeResources(new Welvalin.Shared.Scripts.Settings.PriceItem {Resource = ResourceType.Elixir, Count = Game.Player.Elixir});
                 RepairInteractionObjectModal.Show(blocker);
                 Engine.Run(5);
-                Assert.False(((Component)LevelScene.Get(modal, "_buildButton")).transform.parent.gameObject.activeSelf);
-                Assert.True(((Component)LevelScene.Get(modal, "_findButton")).gameObject.activeSelf);
+                Assert.False(((Component)EpisodeScene.Get(modal, "_buildButton")).transform.parent.gameObject.activeSelf);
+                Assert.True(((Component)EpisodeScene.Get(modal, "_findButton")).gameObject.activeSelf);
 
                 Game.Player.AddResources(ResourceType.Elixir, 50);
                 Game.Player.AddResources(ResourceType.Wood, 50);
@@ -326,7 +326,7 @@ namespace Tests
                 modal.Init(market);
                 Shared.Scripts.Panels.PanelsManager.Instance.ShowPanel(modal);
                 Engine.Run(5);
-                LevelScene.Call(modal, "UpgradeButtonPressed");
+                EpisodeScene.Call(modal, "UpgradeButtonPressed");
                 Assert.Equal(1, market.Level);
                 Assert.Equal("wood_to_elixir_2", exchange.GetAllMarketPlacePositions()[0].Name);
             }
@@ -368,7 +368,7 @@ namespace Tests
                 Engine.Run(5);
                 var modal = EpisodeScene.Panel<BuyFireBuffModal>();
                 Assert.True(Shown(modal));
-                ((Button[])LevelScene.Get(modal, "_buyBallsWithCoins"))[0].onClick.Invoke();
+                ((Button[])EpisodeScene.Get(modal, "_buyBallsWithCoins"))[0].onClick.Invoke();
                 Engine.Run(5);
                 Assert.Equal(fire + 1, Game.Player.GetBallCount(Welvalin.Balls.Enums.BallCategory.Fire));
                 Assert.Equal(0, Game.Player.Coin);

@@ -1,4 +1,5 @@
 using System.IO;
+using Start;
 using UnityEngine;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages.LevelMessages;
@@ -68,7 +69,7 @@ namespace Tests
                 var house = Game.MapManager.GetHouseById(1);
                 Assert.Equal(1, house.Level);
                 Assert.Equal(150, house.Points);
-                Assert.True(house.IsCleaning());
+                Assert.Equal(1, house.TimesCompleted);
             }
         }
 
@@ -91,6 +92,21 @@ namespace Tests
 
                 game.Restart();
                 Assert.Equal(200, Game.Player.Elixir);
+            }
+        }
+
+        [Fact]
+        public void ReloadGameResetsTheManagersAndStartsAgainFromTheSave()
+        {
+            using (var game = new TestGame())
+            {
+                var player = Game.Player;
+                Game.Player.AddResources(ResourceType.Wood, 5);
+                MonoSingleton<Welvalin.SplashScreen.SplashScreen>.Instance.ReloadGame();
+
+                Assert.True(Engine.RunUntil(() => Game.Player != null && Game.Player != player && StartScenePlayer.IsFirstSceneLoaded, TestGame.MaxFrames));
+                Assert.False(MonoSingleton<Welvalin.SplashScreen.SplashScreen>.Instance.ResetManagers);
+                Assert.Equal(100, Game.Player.Wood);
             }
         }
     }

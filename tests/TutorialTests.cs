@@ -263,6 +263,25 @@ namespace Tests
         }
 
         [Fact]
+        public void UseFarmTutorialWaitsForTheCleaningModalAfterLevelFourAndIsSkippedOnceLevelFiveWasPlayed()
+        {
+            using (var game = new TestGame())
+            {
+                Tutorials.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).ForceFinish();
+                Send(new LevelCompleteMessage(4, 0));
+                Assert.NotNull(Tutorials.GetBehaviour(TutorialType.UseFarm));
+                Assert.False(Tutorials.FindTutorialByType(TutorialType.UseFarm).IsComplete);
+
+                Game.MapManager.GetHouseById(5).CompleteLevel(100);
+                Game.SaveManager.SaveAll();
+                game.Restart();
+                Engine.Run(5);
+                Assert.NotNull(Tutorials.GetBehaviour(TutorialType.UseFarm));
+                Assert.True(Tutorials.FindTutorialByType(TutorialType.UseFarm).IsComplete);
+            }
+        }
+
+        [Fact]
         public void TutorialsActivateOncePerTypeWhenTheirTriggersChainFiresAndTheTwoWithoutBehaviourThrow()
         {
             using (new TestGame())

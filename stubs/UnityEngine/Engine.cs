@@ -45,7 +45,7 @@ namespace UnityEngine
             }
             _objects.Clear(); _behaviours.Clear(); _coroutines.Clear(); _invokes.Clear(); _destroys.Clear();
             creatingAsset = false; _suspend = 0; _fixedAccumulator = 0f; _quitHandled = false;
-            QuitRequested = false;
+            QuitRequested = false; ThrowExceptions = false;
             Time.Reset();
             Random.Reset();
             Application.Reset(persistentDataPath);

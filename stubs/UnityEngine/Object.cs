@@ -209,21 +209,17 @@ namespace UnityEngine
             }
         }
         public static GameObject CreatePrimitive(PrimitiveType type) { var go = new GameObject(type.ToString()); go.AddComponent<BoxCollider>(); return go; }
+        // A name with '/' is a path: its last parts name the object and its parents; a leading '/' starts at a root.
         public static GameObject Find(string name)
         {
-            if (name.Contains('/'))
-            {
-                var path = name.TrimStart('/');
-                var first = path.Split('/')[0];
-                foreach (var root in Engine.SceneObjects().Where(g => g.transform.parent == null && g.name == first && g.activeInHierarchy))
-                {
-                    var rest = path.Length > first.Length ? path.Substring(first.Length + 1) : "";
-                    var found = rest == "" ? root.transform : root.transform.Find(rest);
-                    if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
-                }
-                return null;
-            }
-            return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            var parts = name.TrimStart('/').Split('/');
+            return Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && PathMatches(g.transform, parts, name.StartsWith("/")));
+        }
+        static bool PathMatches(Transform t, string[] parts, bool fromRoot)
+        {
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.gameObject.name != parts[i]) return false;
+            return !fromRoot || t == null;
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);

@@ -35,25 +35,36 @@ namespace UnityEngine
             return _concrete[type] = found;
         }
 
-        // Before Awake: null engine-typed fields of a game component get blank placeholders, as a scene would wire them.
+        // Before Awake, what a scene's serialized data gives: null engine-typed fields of a game component get blank
+        // placeholders; arrays and lists are empty, strings "", [Serializable] objects made (game components stay null).
         internal static void Wire(MonoBehaviour owner)
         {
             var type = owner.GetType();
-            if (type.Assembly == Stubs) return;
-            foreach (var f in Fields(type, typeof(MonoBehaviour)))
+            if (type.Assembly != Stubs) Fill(owner, type, typeof(MonoBehaviour), owner.transform, 0);
+        }
+
+        static void Fill(object target, Type type, Type stopAt, Transform owner, int depth)
+        {
+            foreach (var f in Fields(type, stopAt))
             {
-                if (!IsSerialized(f) || f.GetValue(owner) != null) continue;
-                var ft = f.FieldType;
-                if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()))
-                    f.SetValue(owner, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(ft.GetGenericArguments()[0]))
-                    f.SetValue(owner, Activator.CreateInstance(ft));
-                else if (typeof(Object).IsAssignableFrom(ft) && ft.Assembly == Stubs)
-                {
-                    var value = Create(ft, f.Name, owner.transform, false);
-                    if (value != null) f.SetValue(owner, value);
-                }
+                if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+                var value = Default(f.FieldType, f.Name, owner, depth);
+                if (value != null) f.SetValue(target, value);
             }
+        }
+
+        static object Default(Type ft, string name, Transform owner, int depth)
+        {
+            if (ft == typeof(string)) return "";
+            if (ft.IsArray) return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+            if (typeof(Object).IsAssignableFrom(ft)) return ft.Assembly == Stubs ? Create(ft, name, owner, false) : null;
+            if (depth >= 7 || !ft.IsClass || ft.IsAbstract || !ft.IsDefined(typeof(SerializableAttribute), false)) return null;
+            var ctor = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            if (ctor == null) return null;
+            var obj = ctor.Invoke(null);
+            Fill(obj, ft, null, owner, depth + 1);
+            return obj;
         }
 
         // An asset that isn't in the Resources folder: a blank one; a prefab is an inactive-from-scene template.

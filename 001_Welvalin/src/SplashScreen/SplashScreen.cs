@@ -21,7 +21,7 @@ namespace Welvalin.SplashScreen
     {
         [SerializeField] private Canvas _canvas;
         [SerializeField] private Image _image;
-        [SerializeField] private SplashScreenSprite[] _splashScreenSprites;
+        [SerializeField] private SplashScreenSprite[] _splashScreenSprites = new SplashScreenSprite[0];
 
         private bool _isLoading;
         private bool _isLoadingPaused;
@@ -45,9 +45,14 @@ namespace Welvalin.SplashScreen
 
         public void LoadScene(string sceneName, string guiSceneName, bool force)
         {
-            if (_isLoading && !force)
+            if (_isLoading)
             {
-                return;
+                if (!force)
+                {
+                    return;
+                }
+
+                StopAllCoroutines();
             }
 
             _isLoading = true;

@@ -55,7 +55,7 @@ namespace Welvalin.Tutorial
 
 			Close.BindListener();
 
-			if (IsNeedToActivate() && Close.IsTriggered)
+			if (Close.IsTriggered)
 			{
 				IsComplete = true;
 			}
