@@ -26,12 +26,15 @@ using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Map.Scripts.Views;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Scripts.Managers;
+using Welvalin.Shared.Utils;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Panels.Rewards;
 using Welvalin.UI;
 using Welvalin.UI.CleanLevelModal;
 using Welvalin.UI.GetShopItemPanel;
 using Welvalin.UI.ResourceInfoPopup;
+using Welvalin.UI.ResourcePanel;
 using Welvalin.UI.Shop;
 using Welvalin.UI.StartLevelPopUp;
 using Shared.Scripts.Panels;
@@ -82,10 +85,13 @@ public static class EpisodeScene
     public static T Panel<T>() where T : ModalPanel => (T)PanelsManager.Instance.GetPanel(Modals[typeof(T)]);
 
     /// <summary>Plays the scene loader for the episode scenes from now on (call after the game has started).</summary>
-    public static void Install() => SceneManager.sceneLoaded += (scene, mode) =>
+    public static void Install() => UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
     {
-        if (scene.name == "EpisodeGui") BuildGui();
-        else if (scene.name.StartsWith("Episode")) BuildEpisode(int.Parse(scene.name.Substring("Episode".Length)));
+        if (scene.name.StartsWith("Episode") && scene.name != "EpisodeGui")
+        {
+            BuildGui();
+            BuildEpisode(int.Parse(scene.name.Substring("Episode".Length)));
+        }
     };
 
     static void BuildEpisode(int episodeId)
@@ -102,9 +108,21 @@ public static class EpisodeScene
         config.RepairInfoIcon = Prefab<RepairInfoIcon>("RepairInfoIcon");
         config.GeneratedResourcesIcon = Prefab<GeneratedResourcesIcon>("GeneratedResourcesIcon");
         config.MarketPlaceExchangeTimeIcon = Prefab<MarketPlaceExchangeTimeIcon>("MarketPlaceExchangeTimeIcon");
+        var idle = Engine.NewPrefab("Idle");
+        idle.AddComponent<CanvasGroup>();
+        idle.transform.SetParent(config.MarketPlaceExchangeTimeIcon.transform, false);
+        Set(config.MarketPlaceExchangeTimeIcon, "_idle", idle);
 
-        Add<ResourceController>("ResourceController", root);
+        var resources = Add<ResourceController>("ResourceController", root);
+        Set(resources, "_items", new[] {ResourceType.Elixir, ResourceType.Wood, ResourceType.Crystal, ResourceType.Coin}.Select(type =>
+        {
+            var go = new GameObject(type.ToString());
+            go.transform.SetParent(resources.transform, false);
+            return new ResourceControllerItem {ResourceType = type, Text = go.AddComponent<TMPro.TextMeshProUGUI>(), IconTransform = go.transform,
+                Animator = go.AddComponent<Animator>(), Button = go.AddComponent<Button>()};
+        }).ToArray());
         Add<ScrollableCamera>("Camera", root);
+        Add<Lean.Touch.LeanTouch>("LeanTouch", root);
         Add<EnergyRecoveryController>("EnergyRecovery", root);
         Add<RewardsController>("RewardsController", root);
         var episode = Add<EpisodeSceneController>("EpisodeSceneController", root);
@@ -115,7 +133,11 @@ public static class EpisodeScene
             var go = new GameObject("Level" + house.Settings.Id);
             go.transform.SetParent(root.transform, false);
             go.AddComponent<LevelView>();
-            Set(go.AddComponent<LevelController>(), "_id", house.Settings.Id);
+            Set(go.GetComponent<LevelController>() ?? go.AddComponent<LevelController>(), "_id", house.Settings.Id);
+            var animation = new GameObject("Animation");
+            animation.transform.SetParent(go.transform, false);
+            animation.AddComponent<Animator>();
+            animation.AddComponent<LevelAnimationController>();
         }
 
         var buildings = Game.MapManager.InteractionObjects.Where(o => o.Settings.EpisodeId == episodeId);
@@ -193,6 +215,10 @@ public static class EpisodeScene
             Set(fireBuff, slot.Item1, slots);
         }
 
+        var sprites = MonoSingleton<SpriteManager>.Instance;
+        Set(sprites, "_resourceTypeSprites", SpriteEntries(sprites, "_resourceTypeSprites", "ResourceType", Enum.GetValues(typeof(ResourceType))));
+        Set(sprites, "_consumableOutlinedSprites", SpriteEntries(sprites, "_consumableOutlinedSprites", "Consumable", Enum.GetValues(typeof(InteractionObjectConsumable))));
+
         Add<PanelsManager>("PanelsManager", root);
         Add<EnergyRecoverySlotView>("EnergyRecoverySlotView", root);
         Add<ChestIcon>("ChestIcon", root);
@@ -200,6 +226,22 @@ public static class EpisodeScene
         Add<TakeShopItemPanel>("TakeShopItemPanel", root);
         Wire(root);
         root.SetActive(true);
+    }
+
+    /// <summary>The sprite table the scene gives SpriteManager: one blank sprite for each key.</summary>
+    static Array SpriteEntries(SpriteManager sprites, string field, string key, Array keys)
+    {
+        var type = FindField(sprites.GetType(), field).FieldType.GetElementType();
+        var entries = Array.CreateInstance(type, keys.Length);
+        for (var i = 0; i < keys.Length; i++)
+        {
+            var entry = Activator.CreateInstance(type, true);
+            type.GetField(key).SetValue(entry, keys.GetValue(i));
+            type.GetField("Sprite").SetValue(entry, Resources.Load<Sprite>(keys.GetValue(i).ToString()));
+            entries.SetValue(entry, i);
+        }
+
+        return entries;
     }
 
     static Component Panel(GameObject root, Type type) => root.GetComponentsInChildren<Component>(true).First(type.IsInstanceOfType);
@@ -233,7 +275,7 @@ public static class EpisodeScene
             {
                 foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(mb) is object v && !(v is Object o && !o))
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(mb) is object v && !(v is Object o && !o) && !(v is Array a && a.Length == 0))
                         continue;
                     var ft = f.FieldType;
                     if (ft.IsArray)
@@ -245,7 +287,8 @@ public static class EpisodeScene
                     }
                     else if (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.Assembly == GameAssembly && !ft.IsAbstract)
                     {
-                        var existing = root.GetComponentsInChildren<Component>(true).FirstOrDefault(ft.IsInstanceOfType);
+                        var existing = mb.GetComponentsInChildren<Component>(true).Concat(mb.GetComponentsInParent<Component>(true))
+                            .Concat(root.GetComponentsInChildren<Component>(true)).FirstOrDefault(ft.IsInstanceOfType);
                         if (existing == null && depth < 3)
                         {
                             var child = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);

@@ -56,7 +56,27 @@ public static class LevelScene
     public static Level Level => UnityEngine.Object.FindObjectOfType<Level>();
 
     /// <summary>Plays the scene loader for the level scene from now on (call after the game has started).</summary>
-    public static void Install() => SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Empty") Build(); };
+    public static void Install()
+    {
+        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Empty") Build(); };
+        if (_hooked) return;
+        _hooked = true;
+        Engine.Updating += PlayPanelClips;
+    }
+
+    static bool _hooked;
+
+    /// <summary>A panel's Open and Close clips end with the animation events OnOpened and OnClosed.</summary>
+    static void PlayPanelClips()
+    {
+        if (Level == null) return;
+        foreach (var panel in UnityEngine.Object.FindObjectsOfType<PanelBase>())
+        {
+            var triggers = panel.GetComponent<Animator>().TriggersSet;
+            if (triggers.Remove("Open") && panel.IsOpening) panel.OnOpened();
+            if (triggers.Remove("Close") && panel.IsClosing) panel.OnClosed();
+        }
+    }
 
     // ---- reflection: what the engine does with serialized values and messages ----
 
@@ -117,23 +137,21 @@ public static class LevelScene
             {
                 foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(mb) is object v && !(v is UnityEngine.Object o && !o))
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))))
                         continue;
                     var ft = f.FieldType;
-                    if (ft.IsArray)
+                    var value = f.GetValue(mb);
+                    if (ft.IsArray && ft.GetElementType().Assembly == GameAssembly && typeof(Component).IsAssignableFrom(ft.GetElementType())
+                        && (value == null || ((Array)value).Length == 0))
                     {
                         var found = components.Where(ft.GetElementType().IsInstanceOfType).ToArray();
-                        var arr = Array.CreateInstance(ft.GetElementType(), ft.GetElementType().Assembly == GameAssembly ? found.Length : 0);
-                        if (arr.Length > 0) Array.Copy(found, arr, found.Length);
+                        var arr = Array.CreateInstance(ft.GetElementType(), found.Length);
+                        Array.Copy(found, arr, found.Length);
                         f.SetValue(mb, arr);
                     }
-                    else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == GameAssembly)
+                    else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == GameAssembly && !(value is UnityEngine.Object o && o))
                         f.SetValue(mb, mb.GetComponent(ft) ?? mb.gameObject.GetComponentsInParent<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
                                        ?? components.FirstOrDefault(ft.IsInstanceOfType));
-                    else if (ft.IsClass && ft.Assembly == GameAssembly && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
-                        f.SetValue(mb, Activator.CreateInstance(ft));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-                        f.SetValue(mb, Activator.CreateInstance(ft));
                 }
             }
         }
@@ -338,7 +356,13 @@ public static class LevelScene
         Set(lightning, "_lightingSpellChainSpotPrefab", Prefab("ChainSpot").AddComponent<LightingSpellComponent>());
 
         var ui = Go("UI", s, ui: true);
-        Add<ResourceController>("ResourceController", ui.transform);
+        var resourceBar = Add<ResourceController>("ResourceController", ui.transform);
+        Set(resourceBar, "_items", new[] { ResourceType.Elixir, ResourceType.Wood, ResourceType.Crystal, ResourceType.Coin }.Select(type =>
+        {
+            var go = Go(type.ToString(), resourceBar.transform);
+            return new Welvalin.UI.ResourcePanel.ResourceControllerItem { ResourceType = type, Text = go.AddComponent<TMPro.TextMeshProUGUI>(),
+                IconTransform = go.transform, Animator = go.AddComponent<Animator>(), Button = go.AddComponent<UnityEngine.UI.Button>() };
+        }).ToArray());
         Add<BallsCountPanel>("BallsCountPanel", ui.transform);
         Add<BallsCountPanelElement>("BallElement", ui.transform).gameObject.SetActive(false);
         Add<GamePhasePanel>("GamePhasePanel", ui.transform);
@@ -352,7 +376,9 @@ public static class LevelScene
 
         var balls = Add<BallController>("BallController", s);
         Set(balls, "_startPoint", new Vector3(0, 0.5f, 0));
-        Add<SlingshotController>("Slingshot", s);
+        var slingshot = Add<SlingshotController>("Slingshot", s);
+        foreach (var side in new[] { "LeftRope", "RightRope" })
+            Add<SlingshotRopePositioner>(side, slingshot.transform).gameObject.AddComponent<LineRenderer>();
 
         var paddle = Add<FingerPaddleController>("Paddle", s);
         var model = Add<FingerPaddleModel>("Model", paddle.transform, "Paddle");
@@ -364,6 +390,7 @@ public static class LevelScene
         Add<Welvalin.Arkanoid.FingerPaddle.Bonuses.ShootingPaddle.ShootingPaddleBehaviour>("Shooting", paddle.transform);
         Add<Welvalin.Arkanoid.FingerPaddle.Bonuses.SlickPaddle.SlickPaddleBehaviour>("Slick", paddle.transform);
         Add<BossHitBehaviour>("BossHit", paddle.transform);
+        Add<DamagedModelView>("DamagedView", model.transform);
 
         var spells = Go("Spells", s);
         var slow = Add<SlowTimeBuff>("SlowTime", spells.transform);

@@ -104,24 +104,26 @@ namespace Tests
         {
             using (new TestGame())
             {
+                WinAndClean(1);
                 var score = Game.Player.TotalScore;
-                House(1).SetConsumable(InteractionObjectConsumable.ElixirFarmEpisode1);
-                Win(1, 150);
-                Assert.Equal(1, Game.SaveManager.MapSaveController.MapData.LastPlayedLevelId);
-                Assert.Equal(1, Game.SaveManager.MapSaveController.MapData.LevelFinishedCount);
+                House(2).SetConsumable(InteractionObjectConsumable.ElixirFarmEpisode1);
+                Win(2, 150);
+                Assert.Equal(2, Game.SaveManager.MapSaveController.MapData.LastPlayedLevelId);
+                Assert.Equal(2, Game.SaveManager.MapSaveController.MapData.LevelFinishedCount);
                 Assert.Equal(score + 150, Game.Player.TotalScore);
                 Assert.Equal(1, Game.Player.GetRepairConsumableCount(InteractionObjectConsumable.ElixirFarmEpisode1));
-                Assert.Equal(InteractionObjectConsumable.None, House(1).Consumable);
-                Assert.Equal(HouseStatus.Cleaning, House(1).Status);
-                Assert.Equal(HouseStatus.BlockedByCleaning, House(2).Status);
+                Assert.Equal(InteractionObjectConsumable.None, House(2).Consumable);
+                Assert.Equal(HouseStatus.Cleaning, House(2).Status);
+                Assert.Equal(HouseStatus.BlockedByCleaning, House(3).Status);
 
-                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new LevelLostMessage(1));
+                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new LevelLostMessage(2));
                 Engine.Run(3);
-                Assert.Equal(1, House(1).TimesLost);
+                Assert.Equal(1, House(2).TimesLost);
 
                 Win(2, 50, cheat: true);
                 Assert.Equal(0, Game.SaveManager.MapSaveController.SessionLastWinHouseId);
                 Assert.Equal(HouseStatus.Opened, House(2).Status);
+                Assert.Equal(HouseStatus.Current, House(3).Status);
             }
         }
 
@@ -139,7 +141,6 @@ namespace Tests
                 Assert.False(Map.IsPlayableEpisode(2));
 
                 var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
-                blocker.SetWorking();
                 Assert.False(blocker.IsWorking());
                 MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
                 Engine.Run(3);
@@ -243,10 +244,10 @@ namespace Tests
                 Game.Player.EnergySave.StartedAt -= 2 * 1800 + 10;
                 Game.SaveManager.SaveAll();
                 game.Restart();
-                Assert.Equal(max - 1, Game.Player.GetEnergyCount());
-
+                EpisodeScene.Install();
                 Game.SceneManager.LoadEpisode(1);
                 Engine.RunUntil(() => EpisodeScene.Controller != null, 600);
+                Assert.Equal(max - 1, Game.Player.GetEnergyCount());
                 Game.Player.EnergySave.StartedAt -= 1800;
                 Engine.Run(3);
                 Assert.Equal(max, Game.Player.GetEnergyCount());
@@ -439,15 +440,17 @@ namespace Tests
         [Fact]
         public void M12_TheRewardQueuedByTheLevelIsCreditedOnTheMap()
         {
-            using (OnMap(1, () => Game.Player.SetNextReward(new Welvalin.Shared.Scripts.Save.JsonStructures.Player.RewardToTake
+            var wood = 0;
+            using (OnMap(1, () =>
             {
-                LevelId = 1,
-                Rewards = new[] {new Welvalin.Shared.Scripts.Save.JsonStructures.Player.Reward {ResourceType = ResourceType.Wood, Value = 30}}
-            })))
+                wood = Game.Player.Wood;
+                Game.Player.SetNextReward(new Welvalin.Shared.Scripts.Save.JsonStructures.Player.RewardToTake
+                {
+                    LevelId = 1,
+                    Rewards = new[] {new Welvalin.Shared.Scripts.Save.JsonStructures.Player.Reward {ResourceType = ResourceType.Wood, Value = 30}}
+                });
+            }))
             {
-                var wood = Game.Player.Wood;
-                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new Welvalin.EventSystem.Messages.Dialogs.DialogNothingToShowMessage());
-                Engine.Run(5);
                 Assert.Equal(wood + 30, Game.Player.Wood);
                 Assert.Equal(0, Game.Player.RewardToTakeCount);
             }

@@ -72,10 +72,12 @@ namespace Tests
                 var active = Quests.GetActiveQuests();
                 Assert.Contains(active, q => q is CompleteLevelAndBuildBuildingQuest);
                 Assert.Contains(active, q => q is WatchRewardedVideoQuest);
+                Assert.Empty(active.OfType<SmallTimeQuest>());
+
+                Send(new LevelCompleteMessage(1, 150));
                 var small = Active<SmallTimeQuest>();
                 Assert.Equal(1, small.GetCurrentLevelId());
                 Assert.Equal(QuestState.Started, small.QuestState);
-
                 Send(new LevelCompleteMessage(1, 150));
                 Assert.Equal(QuestState.Finished, small.QuestState);
 
@@ -165,6 +167,7 @@ namespace Tests
         {
             using (new TestGame())
             {
+                Send(new LevelCompleteMessage(1, 150));
                 var small = Active<SmallTimeQuest>();
                 Quests.QuestManager.SmallTimeQuests.ForEach(q => q.Weight = 0);
                 Quests.SetLastUpdateDateTime(DateTime.Now.AddMinutes(-239));
@@ -256,6 +259,8 @@ namespace Tests
         public static QuestPopUpPanel Create()
         {
             WireSprites();
+            Set(MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance, "_touchBlocker",
+                Ui<Welvalin.Assets.Scripts.UI.TouchBlocker>("TouchBlocker", null));
             var prefab = new GameObject("QuestItem");
             prefab.SetActive(false);
             prefab.AddComponent<RectTransform>();

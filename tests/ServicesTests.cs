@@ -40,7 +40,6 @@ using Welvalin.UI;
 using Welvalin.UI.Facebook;
 using Welvalin.UI.GetShopItemPanel;
 using Welvalin.UI.Languages;
-using Welvalin.UI.ResourcePanel;
 using Welvalin.UI.Settings;
 using Welvalin.UI.Shop;
 using Xunit;
@@ -61,15 +60,6 @@ namespace Tests
             Game.SceneManager.LoadEpisode(1);
             Assert.True(Engine.RunUntil(() => EpisodeScene.Find<global::Shared.Scripts.Panels.PanelsManager>() != null, 600));
             Engine.Run(5);
-            // The resource bar's items, as the episode GUI scene holds them.
-            var bar = EpisodeScene.Find<ResourceController>();
-            LevelScene.Set(bar, "_items", new[] {ResourceType.Elixir, ResourceType.Wood, ResourceType.Crystal, ResourceType.Coin}.Select(type => new ResourceControllerItem
-            {
-                ResourceType = type, Text = new GameObject(type + "Text").AddComponent<TMPro.TextMeshProUGUI>(),
-                IconTransform = new GameObject(type + "Icon").transform, Animator = new GameObject(type + "Shake").AddComponent<Animator>(),
-                Button = new GameObject(type + "Button").AddComponent<Button>()
-            }).ToArray());
-            LevelScene.Call(bar, "Start");
             return game;
         }
 

@@ -20,7 +20,6 @@ using Welvalin.Quests.Enums;
 using Welvalin.Shared.Scripts;
 using Welvalin.Triggers;
 using Welvalin.Tutorial;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -44,23 +43,6 @@ namespace Tests
                 if (field != null) return field.GetValue(target);
             }
             throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        private static void Wire(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
-
-        // The dialog prefab the scene wires into DialogsController: the behaviour and its two speakers.
-        private static void WireDialogPrefab()
-        {
-            var prefab = Engine.NewPrefab("Dialog");
-            prefab.AddComponent<RectTransform>();
-            prefab.AddComponent<EventTrigger>();
-            var behaviour = prefab.AddComponent<DialogBehaviour>();
-            Wire(behaviour, "_ballCharacter", prefab.AddComponent<Character>());
-            Wire(behaviour, "_kingCharacter", prefab.AddComponent<Character>());
-            Wire(DialogsController.Instance, "_dialogBehaviour", behaviour);
         }
 
         private static DialogBehaviour OpenDialog => (DialogBehaviour)Field(DialogsController.Instance, "_tempInstance");
@@ -215,7 +197,6 @@ namespace Tests
         {
             using (var game = new TestGame())
             {
-                WireDialogPrefab();
                 var dialog = DialogsController.Instance.FindDialogById(1);
                 Send(new EnterToLevelMessage(4));
                 Assert.False(DialogsController.Instance.HasOpenDialogs());
@@ -240,7 +221,6 @@ namespace Tests
         {
             using (var game = new TestGame())
             {
-                WireDialogPrefab();
                 Tutorials.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).ForceFinish();
                 Send(new LevelCompleteMessage(1, 100));
                 Assert.NotNull(Tutorials.GetBehaviour(TutorialType.SelectNewLevel));
