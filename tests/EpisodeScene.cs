@@ -78,6 +78,16 @@ public static class EpisodeScene
         throw new MissingFieldException(type.Name, name);
     }
 
+    /// <summary>The panels' open and close clips end: the animation events the engine would send.</summary>
+    public static void Animate()
+    {
+        foreach (var panel in Object.FindObjectsOfType<PanelBase>())
+        {
+            if (panel.IsOpening) panel.OnOpened();
+            else if (panel.IsClosing) panel.OnClosed();
+        }
+    }
+
     public static EpisodeSceneController Controller => Object.FindObjectOfType<EpisodeSceneController>();
 
     public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
@@ -123,16 +133,21 @@ public static class EpisodeScene
         }).ToArray());
         Add<ScrollableCamera>("Camera", root);
         Add<Lean.Touch.LeanTouch>("LeanTouch", root);
+        Add<Welvalin.App.TouchInputSwitcher>("TouchInputSwitcher", root);
         Add<EnergyRecoveryController>("EnergyRecovery", root);
         Add<RewardsController>("RewardsController", root);
         var episode = Add<EpisodeSceneController>("EpisodeSceneController", root);
         Set(episode, "_episodeId", episodeId);
         Set(episode, "_episodeConfig", config);
+        var consumableIcon = Prefab<HouseConsumableIcon>("HouseConsumableIcon").gameObject;
+        var canvas = Add<Canvas>("WorldSpaceCanvas", root);
+        canvas.gameObject.tag = "EpisodeWorldSpaceCanvas";
+        Set(episode, "_worldSpaceCanvas", canvas);
         foreach (var house in Game.MapManager.GetHouseModelsByEpisode(episodeId))
         {
             var go = new GameObject("Level" + house.Settings.Id);
             go.transform.SetParent(root.transform, false);
-            go.AddComponent<LevelView>();
+            Set(go.AddComponent<LevelView>(), "_houseConsumableIconPrefab", consumableIcon);
             Set(go.GetComponent<LevelController>() ?? go.AddComponent<LevelController>(), "_id", house.Settings.Id);
             var animation = new GameObject("Animation");
             animation.transform.SetParent(go.transform, false);
@@ -215,15 +230,28 @@ public static class EpisodeScene
             Set(fireBuff, slot.Item1, slots);
         }
 
+        var take = Add<TakeShopItemPanel>("TakeShopItemPanel", root);
+        var takeRoot = new GameObject("Root");
+        takeRoot.transform.SetParent(take.transform, false);
+        takeRoot.SetActive(false);
+        Set(take, "_root", takeRoot);
+        foreach (var owner in new[] {Panel(root, typeof(ChestPopup)), take})
+        {
+            var templates = new ResourcesRewardTemplates();
+            for (var n = 1; n <= 5; n++)
+                Set(templates, "_shopItemContents" + n, Enumerable.Range(0, n).Select(i => Add<ShopItemContent>("Content" + n + i, owner.gameObject)).ToArray());
+            Set(owner, "_resourcesRewardTemplates", templates);
+        }
+
         var sprites = MonoSingleton<SpriteManager>.Instance;
         Set(sprites, "_resourceTypeSprites", SpriteEntries(sprites, "_resourceTypeSprites", "ResourceType", Enum.GetValues(typeof(ResourceType))));
+        Set(sprites, "_chestSprites", SpriteEntries(sprites, "_chestSprites", "Type", Enum.GetValues(typeof(Welvalin.UI.Shop.Enums.ChestType))));
         Set(sprites, "_consumableOutlinedSprites", SpriteEntries(sprites, "_consumableOutlinedSprites", "Consumable", Enum.GetValues(typeof(InteractionObjectConsumable))));
 
         Add<PanelsManager>("PanelsManager", root);
         Add<EnergyRecoverySlotView>("EnergyRecoverySlotView", root);
         Add<ChestIcon>("ChestIcon", root);
         Add<FlyingResourcesManager>("FlyingResourcesManager", root);
-        Add<TakeShopItemPanel>("TakeShopItemPanel", root);
         Wire(root);
         root.SetActive(true);
     }
@@ -237,7 +265,8 @@ public static class EpisodeScene
         {
             var entry = Activator.CreateInstance(type, true);
             type.GetField(key).SetValue(entry, keys.GetValue(i));
-            type.GetField("Sprite").SetValue(entry, Resources.Load<Sprite>(keys.GetValue(i).ToString()));
+            foreach (var sprite in type.GetFields().Where(f => f.FieldType == typeof(Sprite)))
+                sprite.SetValue(entry, Resources.Load<Sprite>(keys.GetValue(i).ToString()));
             entries.SetValue(entry, i);
         }
 
@@ -275,6 +304,8 @@ public static class EpisodeScene
             {
                 foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
                 {
+                    if (f.FieldType == typeof(Button) && f.GetValue(mb) is Button button && button && (button.gameObject == mb.gameObject || button.GetComponent<Image>() == null))
+                        f.SetValue(mb, null);
                     if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(mb) is object v && !(v is Object o && !o) && !(v is Array a && a.Length == 0))
                         continue;
                     var ft = f.FieldType;
@@ -297,6 +328,13 @@ public static class EpisodeScene
                             Wire(child, asset, depth + 1);
                         }
                         f.SetValue(mb, existing);
+                    }
+                    else if (ft == typeof(Button))
+                    {
+                        var child = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);
+                        child.transform.SetParent(mb.transform, false);
+                        child.AddComponent<Image>();
+                        f.SetValue(mb, child.AddComponent<Button>());
                     }
                     else if (ft.IsClass && ft.Assembly == GameAssembly && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
                         f.SetValue(mb, Activator.CreateInstance(ft));

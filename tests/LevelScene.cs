@@ -150,7 +150,8 @@ public static class LevelScene
                         f.SetValue(mb, arr);
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == GameAssembly && !(value is UnityEngine.Object o && o))
-                        f.SetValue(mb, mb.GetComponent(ft) ?? mb.gameObject.GetComponentsInParent<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
+                        f.SetValue(mb, mb.GetComponent(ft) ?? mb.gameObject.GetComponentsInChildren<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
+                                       ?? mb.gameObject.GetComponentsInParent<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
                                        ?? components.FirstOrDefault(ft.IsInstanceOfType));
                 }
             }
@@ -285,6 +286,7 @@ public static class LevelScene
         _prefabs = Go("Prefabs", null).transform;
         _prefabs.gameObject.SetActive(false);
 
+        var root = Go("Root", null);
         var scene = Go("LevelScene", null);
         scene.SetActive(false);
         var s = scene.transform;
@@ -307,7 +309,6 @@ public static class LevelScene
         levelGo.AddComponent<BonusManager>();
         levelGo.AddComponent<UiController>();
 
-        var root = Go("Root", null);
         Go("Bricks", root.transform);
         Go("Walls", root.transform);
 
@@ -423,6 +424,9 @@ public static class LevelScene
         Add<TouchBlocker>("TouchBlocker", panels.transform);
         Add<StarsProgressBar>("Progress", panels.transform);
         Add<Welvalin.EndLevelPanel.RewardTemplateController>("Rewards", panels.transform);
+        foreach (var panel in panels.GetComponentsInChildren<ModalPanel>(true))
+            if (panel is BuyTurnPanel || panel is Welvalin.BuySpellPanel.BuySpellPanel) Add<Welvalin.Map.CookingSlots.UI.AdvButton>("AdvButton", panel.transform);
+            else if (panel is Welvalin.EndLevelPanel.EndLevelPanel) Add<Welvalin.Map.CookingSlots.UI.AdvButtonSimple>("AdvButton", panel.transform);
 
         Add<LevelConfig>("LevelConfig", s);
 

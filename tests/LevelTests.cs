@@ -3,7 +3,12 @@ using UnityEngine;
 using Welvalin.Balls.Enums;
 using Welvalin.Bricks;
 using Welvalin.Bricks.Behaviours;
+using Welvalin.Bricks.King;
 using Welvalin.BuyBallPanel;
+using Welvalin.EventSystem;
+using Welvalin.EventSystem.Messages;
+using Welvalin.EventSystem.Messages.LevelMessages;
+using Welvalin.UI.Arkanoid.Combo;
 using Welvalin.Level.Balls.Scripts;
 using Welvalin.Level.Scenes.Scripts;
 using Welvalin.Level.Scenes.Scripts.Enums;
@@ -101,7 +106,8 @@ namespace Tests
                 Engine.Run(5);
                 var house = Game.MapManager.GetHouseById(1);
                 Assert.Equal(1, house.TimesCompleted);
-                Assert.True(level.Points >= 3);
+                Assert.InRange(level.Points, 145, 150);
+                Assert.Equal(level.Points, level.TotalPoints);
                 Assert.Equal(level.TotalPoints, house.Points);
             }
         }
@@ -119,18 +125,72 @@ namespace Tests
                     Assert.True(Engine.RunUntil(() => level.LevelPhase == (i < 2 ? LevelPhase.SelectBall : LevelPhase.Loose), 600));
                 }
 
-                var panel = Object.FindObjectOfType<BuyTurnPanel>();
-                Assert.True(Engine.RunUntil(() => panel != null || (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null, 600));
+                BuyTurnPanel panel = null;
+                Assert.True(Engine.RunUntil(() => (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null && panel.IsOpened, 600));
                 ((UnityEngine.UI.Button)LevelScene.Get(panel, "_buyWithCoins")).onClick.Invoke();
                 Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.SelectBall, 600));
                 Assert.Equal(1, level.BallsLeft);
                 Assert.Equal(850, Game.Player.Coin);
 
                 Lose(Launch(level));
-                Assert.True(Engine.RunUntil(() => (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null, 600));
+                Assert.True(Engine.RunUntil(() => (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null && panel.IsOpened, 600));
                 ((UnityEngine.UI.Button)LevelScene.Get(panel, "_closeButton")).onClick.Invoke();
                 Assert.True(Engine.RunUntil(() => Game.MapManager.GetHouseById(1).TimesLost == 1, 600));
-                Assert.True(Object.FindObjectOfType<Welvalin.EndLevelPanel.EndLevelPanel>() != null);
+                Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<Welvalin.EndLevelPanel.EndLevelPanel>() != null, 600));
+            }
+        }
+    
+
+        [Fact]
+        public void L9_TheBossLevelIsWonWhenTheKingDies_EachHealthChangeIsAnnounced()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(4);
+                var king = Object.FindObjectOfType<KingBrick>();
+                Assert.Equal(GoalType.RemoveKing, level.GetGoalType());
+                Assert.Equal(10, king.Health);
+                var healths = new System.Collections.Generic.List<int>();
+                MonoSingleton<MessagingSystem>.Instance.AddListener(MessageType.KingBrickHealthChanged, m => { healths.Add(((KingBrickHealthChangedMessage)m).Value); return false; });
+                var ball = Launch(level);
+                Engine.Run(30);
+                Assert.Same(king.Config.KingStates[0], king.CurrentState);
+                Hit(ball, king);
+                Engine.Run(2);
+                Assert.Equal(new[] { 9 }, healths);
+                while (king.Health > 5) Hit(ball, king);
+                Engine.Run(2);
+                Assert.Same(king.Config.KingStates[1], king.CurrentState);
+                Kill(ball, king);
+                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 600));
+                Engine.Run(5);
+                Assert.Equal(0, healths.Last());
+                Assert.Equal(1, Game.MapManager.GetHouseById(4).TimesCompleted);
+            }
+        }
+
+        [Fact]
+        public void L14_BricksInOneFlightRaiseTheComboThatMultipliesThePoints()
+        {
+            using (new TestGame())
+            {
+                Game.MapManager.GetHouseById(1).Level = 1;
+                var level = StartLevel(1);
+                var combo = Object.FindObjectOfType<ComboManager>();
+                Assert.True(combo.IsEnabled);
+                var ball = Launch(level);
+                var bricks = level.GetBricks();
+                Kill(ball, bricks[0]);
+                Kill(ball, bricks[1]);
+                Assert.Equal(1, combo.CurrentLevel);
+                Lose(ball);
+                Assert.Equal(0, combo.CurrentLevel);
+                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.SelectBall, 600));
+                ball = Launch(level);
+                foreach (var brick in level.GetBricks()) Kill(ball, brick);
+                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 600));
+                Assert.Equal(1, combo.MaxLevel);
+                Assert.Equal(level.Points * 2, level.TotalPoints);
             }
         }
     }

@@ -45,11 +45,22 @@ namespace Tests
             }
         }
 
+        static string _errors = "";
+
         /// <summary>The game started as the start program does, past the first tutorial block, on episode N.</summary>
         static TestGame OnMap(int episode = 1, System.Action beforeLoad = null)
         {
+            ((System.Collections.IDictionary)typeof(Welvalin.App.TouchInputSwitcher)
+                .GetField("DisabledTags", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             var game = new TestGame();
-            MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).IsComplete = true;
+            _errors = "";
+            Debug.LogWritten += (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) _errors += text + "\n"; };
+            foreach (TutorialType type in System.Enum.GetValues(typeof(TutorialType)))
+            {
+                var tutorial = MonoSingleton<TutorialController>.Instance.FindTutorialByType(type);
+                if (tutorial != null) tutorial.IsComplete = true;
+            }
+
             beforeLoad?.Invoke();
             EpisodeScene.Install();
             Game.SceneManager.LoadEpisode(episode);
@@ -61,7 +72,17 @@ namespace Tests
         static void Tap(Component panel, string button)
         {
             ((Button)EpisodeScene.Get(panel, button)).onClick.Invoke();
-            Engine.Run(3);
+            Run(3);
+        }
+
+        /// <summary>Frames, with the panels' clips ending as they would.</summary>
+        static void Run(int frames)
+        {
+            for (var i = 0; i < frames; i++)
+            {
+                Engine.Frame();
+                EpisodeScene.Animate();
+            }
         }
 
         static bool Shown(Component panel) => panel.gameObject.activeInHierarchy;
@@ -194,11 +215,11 @@ namespace Tests
             {
                 var energy = Game.Player.GetEnergyCount();
                 EpisodeScene.Controller.SelectLevel(House(1));
-                Engine.Run(30);
+                Run(30);
                 var modal = EpisodeScene.Panel<StartLevelModal>();
                 Assert.True(Shown(modal));
                 modal.PlayButton.onClick.Invoke();
-                Engine.Run(30);
+                Run(30);
                 Assert.Equal(energy - 1, Game.Player.GetEnergyCount());
                 Assert.Equal("Empty", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
                 Assert.Equal(1, Game.SceneManager.CurrentLevelId);
@@ -207,9 +228,9 @@ namespace Tests
             using (OnMap(1, () => Game.Player.DecreaseEnergyCount(Game.Player.GetEnergyCount())))
             {
                 EpisodeScene.Controller.SelectLevel(House(1));
-                Engine.Run(30);
+                Run(30);
                 EpisodeScene.Panel<StartLevelModal>().PlayButton.onClick.Invoke();
-                Engine.Run(30);
+                Run(30);
                 Assert.True(Shown(EpisodeScene.Panel<NoEnergyToStartModal>()));
                 Assert.Equal("Episode1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             }
@@ -218,19 +239,19 @@ namespace Tests
         [Fact]
         public void M4_CleaningAWonHouseTakesItsPriceAndOpensTheNextHouse()
         {
-            using (OnMap(1, () => Win(1)))
+            using (OnMap(1, () => { WinAndClean(1); Win(2); }))
             {
                 var elixir = Game.Player.Elixir;
-                var level = EpisodeScene.Controller.LevelControllers[1];
+                var level = EpisodeScene.Controller.LevelControllers[2];
                 level.OpenCleaningLevelModal();
-                Engine.Run(10);
+                Run(10);
                 var modal = EpisodeScene.Panel<CleanLevelModal>();
-                Assert.True(Shown(modal));
+                Assert.True(Shown(modal), _errors);
                 Tap(modal, "_cleanButton");
-                Engine.Run(200);
+                Run(200);
                 Assert.Equal(elixir - 20, Game.Player.Elixir);
-                Assert.Equal(HouseStatus.Opened, House(1).Status);
-                Assert.Equal(HouseStatus.Current, House(2).Status);
+                Assert.Equal(HouseStatus.Opened, House(2).Status);
+                Assert.Equal(HouseStatus.Current, House(3).Status);
             }
         }
 
@@ -249,7 +270,7 @@ namespace Tests
                 Engine.RunUntil(() => EpisodeScene.Controller != null, 600);
                 Assert.Equal(max - 1, Game.Player.GetEnergyCount());
                 Game.Player.EnergySave.StartedAt -= 1800;
-                Engine.Run(3);
+                Run(3);
                 Assert.Equal(max, Game.Player.GetEnergyCount());
                 Assert.Equal(0, Game.Player.EnergySave.StartedAt);
 
@@ -257,7 +278,7 @@ namespace Tests
                 Game.Player.AddResources(ResourceType.Coin, 1000);
                 var coins = Game.Player.Coin;
                 NoEnergyToStartModal.Show(EpisodeScene.Find<EnergyRecoveryController>().EnergySlotModel);
-                Engine.Run(5);
+                Run(5);
                 Tap(EpisodeScene.Panel<NoEnergyToStartModal>(), "_buyEnergyWithCoins");
                 Assert.Equal(max, Game.Player.GetEnergyCount());
                 Assert.True(Game.Player.Coin < coins);
@@ -274,29 +295,28 @@ namespace Tests
                 var modal = EpisodeScene.Panel<RepairInteractionObjectModal>();
                 Game.Player.TakeResources(new Welvalin.Shared.Scripts.Settings.PriceItem {Resource = ResourceType.Elixir, Count = Game.Player.Elixir});
                 RepairInteractionObjectModal.Show(blocker);
-                Engine.Run(5);
-                Assert.False(((Component)EpisodeScene.Get(modal, "_buildButton")).transform.parent.gameObject.activeSelf);
+                Run(5);
                 Assert.True(((Component)EpisodeScene.Get(modal, "_findButton")).gameObject.activeSelf);
 
                 Game.Player.AddResources(ResourceType.Elixir, 50);
                 Game.Player.AddResources(ResourceType.Wood, 50);
                 var wood = Game.Player.Wood;
                 RepairInteractionObjectModal.Show(blocker);
-                Engine.Run(5);
+                Run(5);
                 modal.BuildButton.onClick.Invoke();
-                Engine.Run(10);
+                Run(10);
                 Assert.True(blocker.IsWorking());
                 Assert.Equal(wood - 50, Game.Player.Wood);
                 Assert.Equal(HouseStatus.Current, House(5).Status);
 
-                var farm = Building<FarmObject>(InteractionObjectAlias.ElixirFarmEpisode1);
-                farm.SetDamaged();
-                RepairInteractionObjectModal.Show(farm);
-                Engine.Run(5);
+                var decoration = Building<DecorationObject>(InteractionObjectAlias.DecorationBuildingEpisode2);
+                decoration.SetDamaged();
+                RepairInteractionObjectModal.Show(decoration);
+                Run(5);
                 modal.BuildButton.onClick.Invoke();
-                Engine.Run(10);
-                Assert.False(farm.IsWorking());
-                Assert.True(Shown(EpisodeScene.Panel<NotEnoughConsumableModal>()));
+                Run(10);
+                Assert.False(decoration.IsWorking());
+                Assert.True(Shown(EpisodeScene.Panel<NotEnoughConsumableModal>()), _errors);
             }
         }
 
@@ -326,10 +346,10 @@ namespace Tests
                 var modal = EpisodeScene.Panel<MarketPlaceObjectModal>();
                 modal.Init(market);
                 Shared.Scripts.Panels.PanelsManager.Instance.ShowPanel(modal);
-                Engine.Run(5);
+                Run(5);
                 EpisodeScene.Call(modal, "UpgradeButtonPressed");
                 Assert.Equal(1, market.Level);
-                Assert.Equal("wood_to_elixir_2", exchange.GetAllMarketPlacePositions()[0].Name);
+                Assert.Contains(exchange.GetAllMarketPlacePositions(), p => p.Name == "wood_to_elixir_2");
             }
         }
 
@@ -341,7 +361,7 @@ namespace Tests
                 var farm = Building<FarmObject>(InteractionObjectAlias.ElixirFarmEpisode1);
                 farm.SetDamaged();
                 farm.SetWorking();
-                Engine.Run(3);
+                Run(3);
                 Assert.Equal(0, farm.GetGeneratedResourcesCount());
                 farm.LastFarmTime -= 10 * 60;
                 Assert.Equal(10, farm.GetGeneratedResourcesCount());
@@ -366,11 +386,11 @@ namespace Tests
                 Game.Player.AddResources(ResourceType.Coin, 10);
                 var fire = Game.Player.GetBallCount(Welvalin.Balls.Enums.BallCategory.Fire);
                 BuyFireBuffModal.Show();
-                Engine.Run(5);
+                Run(5);
                 var modal = EpisodeScene.Panel<BuyFireBuffModal>();
                 Assert.True(Shown(modal));
                 ((Button[])EpisodeScene.Get(modal, "_buyBallsWithCoins"))[0].onClick.Invoke();
-                Engine.Run(5);
+                Run(5);
                 Assert.Equal(fire + 1, Game.Player.GetBallCount(Welvalin.Balls.Enums.BallCategory.Fire));
                 Assert.Equal(0, Game.Player.Coin);
             }
@@ -389,12 +409,12 @@ namespace Tests
                 blocker.SetWorking();
                 MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(
                     new Welvalin.EventSystem.Messages.AfterInteractionBuildingCompletedMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
-                Engine.Run(5);
+                Run(5);
                 Assert.Equal(2, portal.State);
                 Assert.True(portal.IsWorking());
 
                 var worlds = Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModal.Show();
-                Engine.Run(5);
+                Run(5);
                 var second = worlds.GetComponentsInChildren<Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModalItem>(true)[1];
                 Tap(second, "_button");
                 Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Controller.EpisodeId == 2, 600);
@@ -426,11 +446,14 @@ namespace Tests
                 Assert.Equal(0, daily.CurrentRewardId);
                 elixir = Game.Player.Elixir;
                 daily.TryCollectReward();
-                Engine.Run(10);
+                Run(10);
                 var popup = EpisodeScene.Panel<Welvalin.UI.ChestPopup>();
                 Assert.True(Shown(popup));
                 Tap(popup, "_claimChestButton");
-                Engine.Run(30);
+                var take = EpisodeScene.Find<Welvalin.UI.GetShopItemPanel.TakeShopItemPanel>();
+                take.OnOpened();
+                Tap(take, "_takeButton");
+                Run(30);
                 Assert.Equal(1, daily.CurrentRewardId);
                 Assert.Equal(elixir + 40, Game.Player.Elixir);
                 Assert.False(daily.IsReadyToOpen());

@@ -209,20 +209,7 @@ namespace Tests
     {
         private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        private static void Set(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, All | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
+        private static void Set(object target, string field, object value) => LevelScene.Set(target, field, value);
 
         private static T Ui<T>(string name, Transform parent) where T : Component
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Welvalin.Balls.Enums;
 using Welvalin.Dialogs;
@@ -35,15 +34,7 @@ namespace Tests
             Engine.Run(5);
         }
 
-        private static object Field(object target, string name)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null) return field.GetValue(target);
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
+        private static object Field(object target, string name) => LevelScene.Get(target, name);
 
         private static DialogBehaviour OpenDialog => (DialogBehaviour)Field(DialogsController.Instance, "_tempInstance");
 
@@ -69,7 +60,7 @@ namespace Tests
                 }
 
                 if (OpenDialog == dialog)
-                    dialog.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null);
+                    LevelScene.Call(dialog, "OnClick");
                 Engine.Run(2);
             }
         }

@@ -36,9 +36,6 @@ namespace AppodealAds.Unity.Api
 
         static readonly Queue<Action> Pending = new Queue<Action>();
 
-        public static LogLevel CurrentLogLevel { get; private set; }
-        public static string AppKey { get; private set; }
-        public static int InitializedAdTypes { get; private set; }
         public static int LoadedAdTypes { get; set; }
         public static IRewardedVideoAdListener RewardedVideoListener { get; private set; }
         public static readonly List<(int adType, string placement)> Shown = new List<(int, string)>();
@@ -53,24 +50,17 @@ namespace AppodealAds.Unity.Api
             Engine.Resetting += () =>
             {
                 Pending.Clear();
-                CurrentLogLevel = LogLevel.None;
-                AppKey = null;
-                InitializedAdTypes = 0;
                 LoadedAdTypes = 0;
                 RewardedVideoListener = null;
                 Shown.Clear();
             };
         }
 
-        public static void setLogLevel(LogLevel logLevel) => CurrentLogLevel = logLevel;
+        public static void setLogLevel(LogLevel logLevel) { }
         public static void disableLocationPermissionCheck() { }
         public static void disableWriteExternalStoragePermissionCheck() { }
 
-        public static void initialize(string appKey, int adTypes)
-        {
-            AppKey = appKey;
-            InitializedAdTypes |= adTypes;
-        }
+        public static void initialize(string appKey, int adTypes) { }
 
         public static void setRewardedVideoCallbacks(IRewardedVideoAdListener listener) => RewardedVideoListener = listener;
 

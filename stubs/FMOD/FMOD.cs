@@ -10,9 +10,6 @@ namespace FMOD
         internal SystemState state;
 
         public bool isValid() => state != null;
-        public bool MixerSuspended => state != null && state.mixerSuspended;
-        public uint DspBufferLength => state?.bufferLength ?? 0;
-        public int DspBufferCount => state?.bufferCount ?? 0;
 
         public RESULT mixerSuspend()
         {
@@ -64,7 +61,6 @@ namespace FMOD.Studio
         internal EventInstance(EventState state) { this.state = state; }
 
         public string Path => state?.path;
-        public bool Released => state != null && state.released;
         public bool Paused => state != null && state.paused;
 
         public bool isValid() => state != null && !state.released;
@@ -102,14 +98,6 @@ namespace FMOD.Studio
         {
             if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
             state.parameters[name] = value;
-            return RESULT.OK;
-        }
-
-        public RESULT getParameterValue(string name, out float value)
-        {
-            value = 0;
-            if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
-            state.parameters.TryGetValue(name, out value);
             return RESULT.OK;
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): no network; sign-in answers not signed in unless a test gives
-// FB.SignInToken; keeps the permissions and graph queries it was asked for.
+// FB.SignInToken.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -55,10 +55,7 @@ namespace Facebook.Unity
         public static AccessToken SignInToken { get; set; }
         // What the graph answers for the signed-in user.
         public static readonly Dictionary<string, object> GraphData = new Dictionary<string, object>();
-        public static readonly List<string> RequestedPermissions = new List<string>();
-        public static readonly List<string> Queries = new List<string>();
         public static bool IsInitialized { get; private set; }
-        public static bool AppActivated { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
         static FB()
@@ -68,10 +65,7 @@ namespace Facebook.Unity
                 SignInToken = null;
                 AccessToken.CurrentAccessToken = null;
                 GraphData.Clear();
-                RequestedPermissions.Clear();
-                Queries.Clear();
                 IsInitialized = false;
-                AppActivated = false;
             };
         }
 
@@ -81,11 +75,10 @@ namespace Facebook.Unity
             onInitComplete?.Invoke();
         }
 
-        public static void ActivateApp() => AppActivated = true;
+        public static void ActivateApp() { }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            if (permissions != null) RequestedPermissions.AddRange(permissions);
             AccessToken.CurrentAccessToken = SignInToken;
             callback?.Invoke(SignInToken != null
                 ? new Result { AccessToken = SignInToken }
@@ -94,7 +87,6 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
-            Queries.Add(query);
             callback?.Invoke(IsLoggedIn
                 ? new Result { ResultDictionary = new Dictionary<string, object>(GraphData) }
                 : new Result { Error = NotSignedIn });

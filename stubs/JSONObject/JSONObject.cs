@@ -54,10 +54,7 @@ public class JSONObject : IEnumerable<JSONObject>
 
     public static JSONObject StringObject(string val) => new JSONObject { type = Type.STRING, str = val };
 
-    public bool IsNumber => type == Type.NUMBER;
     public bool IsNull => type == Type.NULL;
-    public bool IsString => type == Type.STRING;
-    public bool IsBool => type == Type.BOOL;
     public bool IsArray => type == Type.ARRAY;
     public bool IsObject => type == Type.OBJECT;
     public float f => n;

@@ -1,4 +1,4 @@
-// Stand-in for PaperPlaneTools' Rate Box plug-in, as on an Android device: no native dialog; remembers its settings and each time it was shown.
+// Stand-in for PaperPlaneTools' Rate Box plug-in, as on an Android device: no native dialog; remembers each time it was shown.
 using System;
 using UnityEngine;
 
@@ -15,8 +15,6 @@ namespace PaperPlaneTools
 
         public static RateBox Instance => _instance ?? (_instance = new RateBox());
 
-        public string AppUrl { get; private set; }
-        public RateBoxSettings Settings { get; private set; }
         public RateBoxStatistics Statistics { get; } = new RateBoxStatistics();
         public RateBoxTextSettings DefaultTextSettings { get; set; } = new RateBoxTextSettings();
         public int ShownCount { get; private set; }
@@ -30,8 +28,6 @@ namespace PaperPlaneTools
 
         public void Init(string appUrl, RateBoxConditions conditions = null, RateBoxTextSettings textSettings = null, RateBoxSettings settings = null)
         {
-            AppUrl = appUrl;
-            Settings = settings ?? new RateBoxSettings();
             if (textSettings != null) DefaultTextSettings = textSettings;
         }
 

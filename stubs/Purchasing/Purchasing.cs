@@ -63,9 +63,6 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public string localizedPriceString { get; set; } = "";
-        public string localizedTitle { get; set; } = "";
-        public string localizedDescription { get; set; } = "";
         public string isoCurrencyCode { get; set; } = "";
         public decimal localizedPrice { get; set; }
     }
@@ -77,7 +74,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; set; } = true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
 
         internal Product(ProductDefinition definition) { this.definition = definition; }
     }

@@ -19,13 +19,6 @@ namespace UnityEngine
         public AnimationClip clip { get; set; }
     }
 
-    public struct AnimatorStateInfo
-    {
-        public int shortNameHash { get; internal set; }
-        public float normalizedTime { get; internal set; }
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
-    }
-
     public class Animator : Behaviour
     {
         readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
@@ -34,8 +27,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool isInitialized => gameObject != null && gameObject.activeInHierarchy;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
-        /// <summary>The name of the state last played, null when none.</summary>
-        public string StateName { get; private set; }
         /// <summary>The triggers set, in order (a trigger reset later stays listed).</summary>
         public List<string> TriggersSet { get; } = new List<string>();
 
@@ -60,17 +51,11 @@ namespace UnityEngine
         public void ResetTrigger(int id) => _parameters[id] = false;
         public void SetBool(string name, bool value) => _parameters[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => _parameters[id] = value;
-        /// <summary>A bool's value, or whether a trigger is set, as Unity reads both.</summary>
-        public bool GetBool(string name) => _parameters.TryGetValue(StringToHash(name), out var v) && v is bool b && b;
         public void SetInteger(string name, int value) => _parameters[StringToHash(name)] = value;
         public void SetInteger(int id, int value) => _parameters[id] = value;
-        public int GetInteger(string name) => _parameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => StateName = stateName;
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 
-        // Without clips every state has finished as soon as it is entered.
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { shortNameHash = StateName == null ? 0 : StringToHash(StateName), normalizedTime = 1f };
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
     }
 
@@ -85,8 +70,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
         public AnimationClip clip { get; set; }
-        /// <summary>The clip last played, by name.</summary>
-        public string PlayedClip { get; private set; }
 
         public AnimationState this[string name] => name != null && _states.TryGetValue(name, out var s) ? s : null;
 
@@ -96,7 +79,7 @@ namespace UnityEngine
                 _states[name] = s = new AnimationState { clip = new AnimationClip { name = name } };
             return s.clip;
         }
-        public bool Play() { if (clip == null) return false; PlayedClip = clip.name; return true; }
-        public void CrossFade(string animation) => PlayedClip = animation;
+        public bool Play() => clip != null;
+        public void CrossFade(string animation) { }
     }
 }

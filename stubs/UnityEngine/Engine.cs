@@ -14,7 +14,6 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         /// <summary>When true, exceptions of game callbacks are rethrown instead of logged (Unity logs them).</summary>
         public static bool ThrowExceptions { get; set; }
-        public static int FrameCount => Time.frameCount;
         /// <summary>Raised first by Reset, so stand-ins can clear their static state.</summary>
         public static event Action Resetting;
         /// <summary>Raised once per frame after Update, before coroutines and LateUpdate (tween engines tick here).</summary>

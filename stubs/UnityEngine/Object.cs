@@ -108,11 +108,9 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName);
         public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Engine.CancelInvokes(this, null);
         public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
         public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -298,24 +296,20 @@ namespace UnityEngine
             }
             return t;
         }
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (_parent == null) return;
             _parent.children.Remove(this);
             _parent.children.Insert(Math.Clamp(index, 0, _parent.children.Count), this);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t._parent) if (t == parent) return true;
             return false;
         }
-        public void Translate(Vector3 translation) => position += rotation * translation;
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -330,7 +324,6 @@ namespace UnityEngine
             var s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
         public RigidbodyConstraints constraints { get; set; }
         public void Sleep() => _sleeping = true;
         public void WakeUp() => _sleeping = false;
-        public bool IsSleeping() => _sleeping;
     }
 
     public struct ContactPoint
@@ -52,7 +51,6 @@ namespace UnityEngine
         public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Transform transform => collider != null ? collider.transform : null;
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-        public Vector3 relativeVelocity { get; set; }
     }
 
     public struct RaycastHit
@@ -75,7 +73,6 @@ namespace UnityEngine
             if (ignore) _ignored.Add((a, b));
         }
         internal static void ClearIgnored() => _ignored.Clear();
-        public static bool GetIgnoreCollision(Collider a, Collider b) => _ignored.Contains((a, b)) || _ignored.Contains((b, a));
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         { hitInfo = default; return false; }

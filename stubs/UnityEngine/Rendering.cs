@@ -115,7 +115,6 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-        public Vector3 GetPosition(int index) => _positions[index];
         public void SetPositions(Vector3[] positions) { _positions = (Vector3[])positions.Clone(); }
     }
 

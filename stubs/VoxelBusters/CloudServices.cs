@@ -34,10 +34,5 @@ namespace VoxelBusters.NativePlugins
         public void RemoveKey(string key) => Values.Remove(key);
 
         public void Synchronise() => SynchroniseCount++;
-
-        public static void ChangeExternally(eCloudDataStoreValueChangeReason reason, string[] changedKeys)
-        {
-            KeyValueStoreDidChangeExternallyEvent?.Invoke(reason, changedKeys);
-        }
     }
 }

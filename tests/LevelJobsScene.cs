@@ -1,0 +1,62 @@
+// Scene pieces LevelScene.cs lacks, played as the engine would load them: the moving brick's own animator
+// (MovableBrick casts its BrickAnimator to MovableBrickAnimator), the spell and resource sprites the SpriteManager
+// holds, the brick cards' infos and the spell-pack and video buttons of BuySpellPanel.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Welvalin.Bricks;
+using Welvalin.Bricks.Animations;
+using Welvalin.Arkanoid.InfoCard;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Scripts.Managers;
+using Welvalin.Shared.Utils;
+
+public static class LevelJobsScene
+{
+    /// <summary>Call after LevelScene.Install: completes the scene LevelScene builds.</summary>
+    public static void Install() =>
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Empty") Complete(); };
+
+    static void Complete()
+    {
+        foreach (var movable in UnityEngine.Object.FindObjectsOfType<MovableBrick>())
+        {
+            var brick = movable.GetComponent<Brick>();
+            var animator = brick.BrickAnimator.gameObject.AddComponent<MovableBrickAnimator>();
+            LevelScene.Set(brick, "_brickAnimator", animator);
+        }
+
+        var sprites = MonoSingleton<SpriteManager>.Instance;
+        Fill(sprites, "_spellSprites", "SpellCategory", typeof(SpellCategory), item => item.GetType().GetField("Sprite").SetValue(item, Activator.CreateInstance(typeof(Sprite), true)));
+        Fill(sprites, "_resourceTypeSprites", "ResourceType", typeof(ResourceType), item => item.GetType().GetField("Sprite").SetValue(item, Activator.CreateInstance(typeof(Sprite), true)));
+        Fill(UnityEngine.Object.FindObjectOfType<BrickInfoController>(), "_bricksInfo", "_brickName", typeof(Welvalin.Bricks.Enums.BrickName), item => { });
+
+        var panel = UnityEngine.Object.FindObjectOfType<global::Shared.Scripts.Panels.PanelsManager>().GetComponentsInChildren<Welvalin.BuySpellPanel.BuySpellPanel>(true).First();
+        var button = new GameObject("BuySpellButton", typeof(RectTransform));
+        button.transform.SetParent(panel.transform, false);
+        LevelScene.Set(panel, "_buySpellButtons", new[] { button.AddComponent<Welvalin.BuySpellPanel.BuySpellButton>() });
+        var adv = new GameObject("AdvButton", typeof(RectTransform));
+        adv.transform.SetParent(panel.transform, false);
+        var content = new Welvalin.Map.CookingSlots.UI.AdvButtonContent();
+        content.Setup(adv.AddComponent<UnityEngine.UI.Button>(), adv.AddComponent<TMPro.TextMeshProUGUI>());
+        LevelScene.Set(panel, "_advButton", LevelScene.Set(adv.AddComponent<Welvalin.Map.CookingSlots.UI.AdvButton>(), "_advButtonContent", content));
+    }
+
+    /// <summary>A serialized array holding one entry for each value of an enum, as the inspector would list them.</summary>
+    static void Fill(object target, string field, string key, Type keyType, Action<object> extra)
+    {
+        var f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+        var type = f.FieldType.GetElementType();
+        var keys = Enum.GetValues(keyType);
+        var array = Array.CreateInstance(type, keys.Length);
+        for (var i = 0; i < keys.Length; i++)
+        {
+            var item = Activator.CreateInstance(type, true);
+            type.GetField(key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(item, keys.GetValue(i));
+            extra(item);
+            array.SetValue(item, i);
+        }
+        f.SetValue(target, array);
+    }
+}

@@ -1,0 +1,282 @@
+using System.Linq;
+using UnityEngine;
+using Welvalin.Arkanoid;
+using Welvalin.Arkanoid.FingerPaddle;
+using Welvalin.Arkanoid.UI;
+using Welvalin.Bricks;
+using Welvalin.Bricks.Behaviours;
+using Welvalin.Bricks.King;
+using Welvalin.BuffsDebuffs;
+using Welvalin.BuffsDebuffs.Spells;
+using Welvalin.Enums;
+using Welvalin.Level.Resources.Scripts;
+using Welvalin.Level.Scenes.Scripts.Enums;
+using Welvalin.Shared.Scripts;
+using Welvalin.Shared.Scripts.Enums;
+using Welvalin.Shared.Scripts.Save.Configs;
+using Xunit;
+using Welvalin.Tutorial;
+using Welvalin.Shared.Utils;
+using Welvalin.Level.Balls.Scripts;
+using Welvalin.Level.Scenes.Scripts;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    /// <summary>Jobs L5-L14 and the brick, bonus and spell rules, played from the start through the level scene.</summary>
+    public class LevelJobsTests
+    {
+        static Welvalin.Arkanoid.Level StartLevel(int houseId)
+        {
+            MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).IsComplete = true;
+            Engine.ThrowExceptions = true;
+            LevelScene.Install();
+            LevelJobsScene.Install();
+            Game.SceneManager.LoadLevel(houseId);
+            return LevelScene.PlayIntro();
+        }
+
+        static Ball Launch(Welvalin.Arkanoid.Level level)
+        {
+            One<BallController>().LaunchBallFromSlingshot(Vector3.forward, new Vector3(0, 1, 0));
+            Engine.Frame();
+            return level.Balls[0];
+        }
+
+        static void Hit(Ball ball, Brick brick)
+        {
+            var body = brick.GetComponentInChildren<BrickCollisionController>();
+            LevelScene.Collide(body, ball.Collider);
+            LevelScene.Collide(ball, body.GetComponent<Collider>());
+        }
+
+        static void Kill(Ball ball, Brick brick)
+        {
+            while (brick.Health > 0) Hit(ball, brick);
+        }
+
+        static T One<T>() where T : Object => Object.FindObjectOfType<T>();
+        static T Paddle<T>() where T : Component => One<FingerPaddleController>().GetComponentInChildren<T>(true);
+        static Brick Brick<T>(Welvalin.Arkanoid.Level level) where T : Brick => level.GetBricks().First(b => b is T);
+
+        [Fact]
+        public void L3_ArmorCapsDamage_PureDamagePierces_HealerHealsNeighbours()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(2);
+                var ball = Launch(level);
+                var unit1 = level.GetBricks().First(b => b.BrickArmor != null);
+                var armorer = Brick<SimpleBrick5>(level);
+                armorer.BrickConfig.ArmorValue = 1;
+                armorer.BrickConfig.ArmorShieldRadius = 100;
+                Assert.True(Engine.RunUntil(() => unit1.BrickArmor.IsUnderArmor(), 300));
+                unit1.GetComponentInChildren<BrickCollisionController>().CauseDamageByBullet(5);
+                Assert.Equal(1, unit1.Health);
+
+                var healer = Brick<SimpleBrick2>(level);
+                healer.BrickConfig.HealAmount = 1;
+                healer.BrickConfig.HealRadius = 100;
+                healer.BrickConfig.HealDelay = 0.1f;
+                Kill(ball, healer);
+                Engine.Run(30);
+                Assert.Equal(2, unit1.Health);
+                unit1.CauseDamage(2, true);
+                Assert.Equal(0, unit1.Health);
+            }
+        }
+
+        [Fact]
+        public void L3_ShieldBrickTurnsOnEachHit_L10_LevelObjectsAreBuilt()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(3);
+                var ball = Launch(level);
+                var shield = (ShieldBrick)Brick<ShieldBrick>(level);
+                var before = shield.Orientation;
+                Hit(ball, shield);
+                Assert.Equal(1, shield.Health);
+                Assert.NotEqual(before, shield.Orientation);
+                Assert.NotNull(One<Welvalin.Bricks.LevelObjects.BombObject>());
+                Assert.NotNull(One<Welvalin.Bricks.LevelObjects.CannonObject>());
+                Assert.NotNull(One<Welvalin.Bricks.LevelObjects.WagonObject>());
+            }
+        }
+
+        [Fact]
+        public void L6_CaughtBonusChangesBalls_TheSameBonusTwiceIsRefused_WeightedChoice()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                var ball = Launch(level);
+                Engine.Run(30);
+                var radius = ball.Radius;
+                void Catch(BonusMode mode)
+                {
+                    var before = Object.FindObjectsOfType<Bonus>();
+                    One<PrefabFactory>().InstantiateBonus(mode, level.GetBricks()[0]);
+                    Engine.Run(2);
+                    foreach (var bonus in Object.FindObjectsOfType<Bonus>().Except(before))
+                        LevelScene.Trigger(Paddle<BonusCatcher>(), bonus.GetComponent<Collider>());
+                    Engine.Run(2);
+                }
+                Catch(BonusMode.BigBall);
+                Assert.Equal(radius * 2, ball.Radius, 3);
+                Catch(BonusMode.BigBall);
+                Assert.Equal(radius * 2, ball.Radius, 3);
+                Catch(BonusMode.SmallBall);
+                Assert.Equal(radius, ball.Radius, 3);
+
+                var config = level.GetBricks()[1].BrickConfig;
+                config.BonusModes = new[] { new BrickBonusMode { BonusMode = BonusMode.BigBall, Weight = 0 }, new BrickBonusMode { BonusMode = BonusMode.QuickBall, Weight = 3 } };
+                Assert.All(Enumerable.Range(0, 20), _ => Assert.Equal(BonusMode.QuickBall, config.SelectRandomBonusMode(level.GetBricks()[1])));
+            }
+        }
+
+        [Fact]
+        public void L8_ASpellIsBoughtForCoinsInTheLevelAndActivated()
+        {
+            using (new TestGame())
+            {
+                StartLevel(1);
+                Game.Player.AddResources(ResourceType.Coin, 1000);
+                One<UiController>().BuySpell(SpellCategory.Wall, () => { });
+                Welvalin.BuySpellPanel.BuySpellPanel panel = null;
+                Assert.True(Engine.RunUntil(() => (panel = One<Welvalin.BuySpellPanel.BuySpellPanel>()) != null && panel.IsOpened, 600));
+                ((UnityEngine.UI.Button)LevelScene.Get(panel.GetComponentInChildren<Welvalin.BuySpellPanel.BuySpellButton>(), "_button")).onClick.Invoke();
+                Assert.Equal(995, Game.Player.Coin);
+                Assert.True(One<WallSpell>().IsSpellEnabled);
+            }
+        }
+
+        [Fact]
+        public void L8_EarthshakeDamagesEveryBrickBeforeLaunch()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                Game.Player.IncreaseSpell(SpellCategory.Earthshake, 1);
+                var count = Game.Player.GetSpellCount(SpellCategory.Earthshake);
+                One<EarthshakeSpell>().Activate();
+                Assert.Equal(count - 1, Game.Player.GetSpellCount(SpellCategory.Earthshake));
+                Assert.True(Engine.RunUntil(() => level.GetBricks().Length == 0 || level.LevelPhase == LevelPhase.Win, 600));
+            }
+        }
+
+        [Fact]
+        public void L8_EarthshakeIsRefusedDuringPlay()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                Game.Player.IncreaseSpell(SpellCategory.Earthshake, 1);
+                var count = Game.Player.GetSpellCount(SpellCategory.Earthshake);
+                Launch(level);
+                One<EarthshakeSpell>().Activate();
+                Engine.Run(60);
+                Assert.Equal(count, Game.Player.GetSpellCount(SpellCategory.Earthshake));
+                Assert.All(level.GetBricks(), b => Assert.Equal(1, b.Health));
+            }
+        }
+
+        [Fact]
+        public void L9_TheBossLevelIsWonWhenTheKingDies()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(4);
+                var king = One<KingBrick>();
+                Assert.NotNull(king);
+                Launch(level);
+                king.CauseDamage(king.Health, true);
+                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 1200));
+            }
+        }
+
+        [Fact]
+        public void L14_ComboIsOffOnAFreshGameAndMultipliesByMaxLevelPlusOne()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                var ball = Launch(level);
+                Kill(ball, level.GetBricks()[0]);
+                Kill(ball, level.GetBricks()[0]);
+                var combo = One<Welvalin.UI.Arkanoid.Combo.ComboManager>();
+                Assert.False(combo.IsEnabled);
+                Assert.Equal(0, combo.MaxLevel);
+                Assert.Equal(7, combo.CalculatePoints(7));
+            }
+        }
+
+        [Fact]
+        public void L11_BrickCardsAreShownOnceAndSaved()
+        {
+            using (new TestGame())
+            {
+                StartLevel(2);
+                Assert.Equal(new[] { "Combo" }, Game.Player.ShowedInfoCards);
+                Engine.ThrowExceptions = false;
+                LevelScene.Level.GoToMap();
+                Engine.Run(10);
+                StartLevel(2);
+                Assert.Contains("Combo", Game.Player.ShowedInfoCards);
+                Assert.Contains(Game.Player.ShowedInfoCards, c => c.StartsWith("Brick_"));
+            }
+        }
+
+        [Fact]
+        public void L12_PauseStopsTheBall_ResumeRestartsIt_ExitGoesToTheMap()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                var ball = Launch(level);
+                level.Pause();
+                Assert.True(level.Paused);
+                Assert.True(ball.Sleeping);
+                level.Unpause();
+                Assert.False(ball.Sleeping);
+                Engine.ThrowExceptions = false;
+                level.GoToMap();
+                Engine.Run(5);
+                Assert.Equal(1, PlayerPrefs.GetInt("LastEpisode"));
+                Assert.Null(LevelScene.Level);
+            }
+        }
+
+        [Fact]
+        public void L5_PaddleHitsAreCounted_L7_CaughtResourcesAreCollected_L13_QueuedForTheMap()
+        {
+            using (new TestGame())
+            {
+                Game.MapManager.GetHouseById(8).OnLevelEnter();
+                var level = StartLevel(1);
+                var ball = Launch(level);
+                Engine.Run(30);
+                var paddle = Paddle<FingerPaddleModel>();
+                LevelScene.Call(paddle, "OnCollisionExit", new Collision(ball.Collider, new ContactPoint(paddle.transform.position, Vector3.forward)));
+                Assert.Equal(1, paddle.BallHitsCount);
+
+                var brick = level.GetBricks()[0];
+                brick.BrickConfig.BrickResourceDropConfig = new BrickResourceDropConfig { Type = ResourceType.Wood, Count = 2 };
+                Kill(ball, brick);
+                Engine.Run(2);
+                var resource = Object.FindObjectsOfType<Resource>().Single(r => r.gameObject.activeInHierarchy);
+                LevelScene.Trigger(Paddle<ResourceCatcher>(), resource.GetComponent<Collider>());
+                Assert.Equal(2, level.CollectedResources[ResourceType.Wood]);
+
+                foreach (var b in level.GetBricks()) Kill(ball, b);
+                var camera = One<Welvalin.Arkanoid.UI.Camera.FlyingCameraController>();
+                Assert.True(Engine.RunUntil(() =>
+                {
+                    if (camera.GetComponent<Animator>().TriggersSet.Remove("FlyToCave")) camera.FlyToCaveAnimationFinished();
+                    return Game.Player.GetNextReward() != null;
+                }, 1200), $"DBG {level.LevelPhase} {One<Welvalin.EndLevelPanel.EndLevelPanel>()?.IsOpened} {string.Join(",", level.CollectedResources)} {camera.GetComponent<Animator>().TriggersSet.Count} {string.Join(",", camera.GetComponent<Animator>().TriggersSet)}");
+                Assert.Contains(Game.Player.GetNextReward().Rewards, r => r.ResourceType == ResourceType.Wood && r.Value == 2);
+            }
+        }
+    }
+}
