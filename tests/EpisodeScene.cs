@@ -304,7 +304,8 @@ public static class EpisodeScene
             {
                 foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
                 {
-                    if (f.FieldType == typeof(Button) && f.GetValue(mb) is Button button && button && (button.gameObject == mb.gameObject || button.GetComponent<Image>() == null))
+                    var engineComponent = typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly != GameAssembly && f.FieldType != typeof(Transform) && !f.FieldType.IsAbstract;
+                    if (engineComponent && f.GetValue(mb) is Component held && held && (held.gameObject == mb.gameObject || held is Button && held.GetComponent<Image>() == null))
                         f.SetValue(mb, null);
                     if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(mb) is object v && !(v is Object o && !o) && !(v is Array a && a.Length == 0))
                         continue;
@@ -329,12 +330,14 @@ public static class EpisodeScene
                         }
                         f.SetValue(mb, existing);
                     }
-                    else if (ft == typeof(Button))
+                    else if (engineComponent)
                     {
+                        var container = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);
+                        container.transform.SetParent(mb.transform, false);
                         var child = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);
-                        child.transform.SetParent(mb.transform, false);
-                        child.AddComponent<Image>();
-                        f.SetValue(mb, child.AddComponent<Button>());
+                        child.transform.SetParent(container.transform, false);
+                        if (ft == typeof(Button)) child.AddComponent<Image>();
+                        f.SetValue(mb, child.GetComponent(ft) ?? child.AddComponent(ft));
                     }
                     else if (ft.IsClass && ft.Assembly == GameAssembly && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
                         f.SetValue(mb, Activator.CreateInstance(ft));

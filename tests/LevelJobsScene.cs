@@ -1,6 +1,6 @@
 // Scene pieces LevelScene.cs lacks, played as the engine would load them: the moving brick's own animator
 // (MovableBrick casts its BrickAnimator to MovableBrickAnimator), the spell and resource sprites the SpriteManager
-// holds, the brick cards' infos and the spell-pack and video buttons of BuySpellPanel.
+// holds, the brick cards' infos and the spell-pack and video buttons of BuySpellPanel and the video buttons' content of the other panels.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -38,6 +38,10 @@ public static class LevelJobsScene
         LevelScene.Set(panel, "_buySpellButtons", new[] { button.AddComponent<Welvalin.BuySpellPanel.BuySpellButton>() });
         var adv = new GameObject("AdvButton", typeof(RectTransform));
         adv.transform.SetParent(panel.transform, false);
+        foreach (var simple in panel.transform.parent.GetComponentsInChildren<Welvalin.Map.CookingSlots.UI.AdvButtonSimple>(true))
+            if (LevelScene.Get(LevelScene.Get(simple, "_advButtonContent"), "_watchAndGetRewardButton") == null)
+                ((Welvalin.Map.CookingSlots.UI.AdvButtonContent)LevelScene.Get(simple, "_advButtonContent")).Setup(
+                    simple.gameObject.AddComponent<UnityEngine.UI.Button>(), simple.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
         var content = new Welvalin.Map.CookingSlots.UI.AdvButtonContent();
         content.Setup(adv.AddComponent<UnityEngine.UI.Button>(), adv.AddComponent<TMPro.TextMeshProUGUI>());
         LevelScene.Set(panel, "_advButton", LevelScene.Set(adv.AddComponent<Welvalin.Map.CookingSlots.UI.AdvButton>(), "_advButtonContent", content));

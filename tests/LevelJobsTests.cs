@@ -98,7 +98,13 @@ namespace Tests
                 Hit(ball, shield);
                 Assert.Equal(1, shield.Health);
                 Assert.NotEqual(before, shield.Orientation);
-                Assert.NotNull(One<Welvalin.Bricks.LevelObjects.BombObject>());
+                var bomb = One<Welvalin.Bricks.LevelObjects.BombObject>();
+                var config = bomb.GetComponent<Welvalin.Bricks.LevelObjects.LevelObjectConfig>();
+                config.BombRadius = 100;
+                config.BombDamage = 5;
+                config.BombDelay = 0.1f;
+                LevelScene.Collide(bomb, ball.Collider);
+                Assert.True(Engine.RunUntil(() => level.GetBricks().Length == 0 || level.LevelPhase == LevelPhase.Win, 600));
                 Assert.NotNull(One<Welvalin.Bricks.LevelObjects.CannonObject>());
                 Assert.NotNull(One<Welvalin.Bricks.LevelObjects.WagonObject>());
             }
@@ -182,7 +188,32 @@ namespace Tests
         }
 
         [Fact]
-        public void L9_TheBossLevelIsWonWhenTheKingDies()
+        public void L8_WallIsSpentOnUse_RefundedWhenCancelledBeforeLaunch_FallsAfterItsLives()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(1);
+                Game.Player.IncreaseSpell(SpellCategory.Wall, 1);
+                var count = Game.Player.GetSpellCount(SpellCategory.Wall);
+                var wall = One<WallSpell>();
+                var fence = One<Welvalin.Level.Scenes.Scripts.DecorationFenceCollider>();
+                wall.Activate();
+                Assert.Equal(count - 1, Game.Player.GetSpellCount(SpellCategory.Wall));
+                Assert.True(fence.BoxCollider.enabled);
+                wall.Deactivate();
+                Assert.Equal(count, Game.Player.GetSpellCount(SpellCategory.Wall));
+                Assert.False(fence.BoxCollider.enabled);
+
+                wall.Activate();
+                var ball = Launch(level);
+                LevelScene.Collide(fence, ball.Collider);
+                Assert.False(fence.BoxCollider.enabled);
+                Assert.Equal(count - 1, Game.Player.GetSpellCount(SpellCategory.Wall));
+            }
+        }
+
+        [Fact]
+        public void L9_TheKingsSuperHitDisablesThePaddle_TheBossLevelIsWonWhenTheKingDies()
         {
             using (new TestGame())
             {
@@ -190,6 +221,11 @@ namespace Tests
                 var king = One<KingBrick>();
                 Assert.NotNull(king);
                 Launch(level);
+                Engine.Run(30);
+                var paddle = Paddle<FingerPaddleModel>();
+                var superHit = new GameObject("SuperHit") { tag = "SuperHit" }.AddComponent<BoxCollider>();
+                LevelScene.Trigger(paddle, superHit);
+                Assert.False(paddle.GetComponent<BoxCollider>().enabled);
                 king.CauseDamage(king.Health, true);
                 Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 1200));
             }
@@ -208,6 +244,29 @@ namespace Tests
                 Assert.False(combo.IsEnabled);
                 Assert.Equal(0, combo.MaxLevel);
                 Assert.Equal(7, combo.CalculatePoints(7));
+            }
+        }
+
+        [Fact]
+        public void L14_ComboLevelsRunTheirActionsAndMultiplyTheScore()
+        {
+            using (new TestGame())
+            {
+                Game.MapManager.GetHouseById(1).Level = 1;
+                var level = StartLevel(1);
+                var ball = Launch(level);
+                var combo = One<Welvalin.UI.Arkanoid.Combo.ComboManager>();
+                Assert.True(combo.IsEnabled);
+                var bricks = level.GetBricks();
+                Kill(ball, bricks[0]);
+                Kill(ball, bricks[1]);
+                Assert.Equal(1, combo.MaxLevel);
+                Kill(ball, bricks[2]);
+                Kill(ball, bricks[3]);
+                Assert.Equal(2, combo.MaxLevel);
+                Assert.True(Engine.RunUntil(() => bricks[4].Health == 0, 600));
+                Assert.True(Engine.RunUntil(() => level.TotalPoints > 0, 1200));
+                Assert.Equal(level.Points * 3, level.TotalPoints);
             }
         }
 
@@ -234,13 +293,19 @@ namespace Tests
             {
                 var level = StartLevel(1);
                 var ball = Launch(level);
-                level.Pause();
-                Assert.True(level.Paused);
+                var controller = One<Welvalin.UI.Arkanoid.Pause.PauseModalController>();
+                Welvalin.UI.Arkanoid.Pause.PauseModal modal = null;
+                void Tap(object owner, string button) => ((UnityEngine.UI.Button)LevelScene.Get(owner, button)).onClick.Invoke();
+                Tap(controller, "_pauseButton");
+                Assert.True(Engine.RunUntil(() => (modal = One<Welvalin.UI.Arkanoid.Pause.PauseModal>()) != null && modal.IsOpened && level.Paused, 600));
                 Assert.True(ball.Sleeping);
-                level.Unpause();
+                Tap(modal, "_resumeButton");
+                Assert.True(Engine.RunUntil(() => !level.Paused, 600));
                 Assert.False(ball.Sleeping);
+                Tap(controller, "_pauseButton");
+                Assert.True(Engine.RunUntil(() => modal.IsOpened, 600));
                 Engine.ThrowExceptions = false;
-                level.GoToMap();
+                Tap(modal, "_goToMapButton");
                 Engine.Run(5);
                 Assert.Equal(1, PlayerPrefs.GetInt("LastEpisode"));
                 Assert.Null(LevelScene.Level);
@@ -272,10 +337,12 @@ namespace Tests
                 var camera = One<Welvalin.Arkanoid.UI.Camera.FlyingCameraController>();
                 Assert.True(Engine.RunUntil(() =>
                 {
+                    LevelScene.CloseInfoCards();
                     if (camera.GetComponent<Animator>().TriggersSet.Remove("FlyToCave")) camera.FlyToCaveAnimationFinished();
                     return Game.Player.GetNextReward() != null;
-                }, 1200), $"DBG {level.LevelPhase} {One<Welvalin.EndLevelPanel.EndLevelPanel>()?.IsOpened} {string.Join(",", level.CollectedResources)} {camera.GetComponent<Animator>().TriggersSet.Count} {string.Join(",", camera.GetComponent<Animator>().TriggersSet)}");
-                Assert.Contains(Game.Player.GetNextReward().Rewards, r => r.ResourceType == ResourceType.Wood && r.Value == 2);
+                }, 1200));
+                Assert.Equal(level.CollectedResources.Where(p => p.Value > 0).Select(p => (p.Key, p.Value)),
+                    Game.Player.GetNextReward().Rewards.Select(r => (r.ResourceType, r.Value)));
             }
         }
     }

@@ -297,6 +297,19 @@ namespace Tests
                 RepairInteractionObjectModal.Show(blocker);
                 Run(5);
                 Assert.True(((Component)EpisodeScene.Get(modal, "_findButton")).gameObject.activeSelf);
+                modal.Close(false);
+                Run(5);
+
+                var decoration = Building<DecorationObject>(InteractionObjectAlias.DecorationBuildingEpisode2);
+                decoration.SetDamaged();
+                RepairInteractionObjectModal.Show(decoration);
+                Run(5);
+                modal.BuildButton.onClick.Invoke();
+                Run(10);
+                Assert.False(decoration.IsWorking());
+                Assert.True(Shown(EpisodeScene.Panel<NotEnoughConsumableModal>()), _errors);
+                EpisodeScene.Panel<NotEnoughConsumableModal>().Close(false);
+                Run(5);
 
                 Game.Player.AddResources(ResourceType.Elixir, 50);
                 Game.Player.AddResources(ResourceType.Wood, 50);
@@ -309,14 +322,15 @@ namespace Tests
                 Assert.Equal(wood - 50, Game.Player.Wood);
                 Assert.Equal(HouseStatus.Current, House(5).Status);
 
-                var decoration = Building<DecorationObject>(InteractionObjectAlias.DecorationBuildingEpisode2);
-                decoration.SetDamaged();
+                Run(700);
                 RepairInteractionObjectModal.Show(decoration);
                 Run(5);
-                modal.BuildButton.onClick.Invoke();
-                Run(10);
-                Assert.False(decoration.IsWorking());
-                Assert.True(Shown(EpisodeScene.Panel<NotEnoughConsumableModal>()), _errors);
+                var find = (InteractionObjectFindButton)EpisodeScene.Get(modal, "_findButton");
+                ((Button)EpisodeScene.Get(find, "_button")).onClick.Invoke();
+                Run(30);
+                Assert.True(Game.SceneManager.IsInArcanoid);
+                Assert.Equal(Map.GetLastOpenedHouseId(), Game.SceneManager.CurrentLevelId);
+
             }
         }
 
@@ -449,11 +463,8 @@ namespace Tests
                 Run(10);
                 var popup = EpisodeScene.Panel<Welvalin.UI.ChestPopup>();
                 Assert.True(Shown(popup));
-                Tap(popup, "_claimChestButton");
-                var take = EpisodeScene.Find<Welvalin.UI.GetShopItemPanel.TakeShopItemPanel>();
-                take.OnOpened();
-                Tap(take, "_takeButton");
-                Run(30);
+                Assert.Equal(40, daily.GetRewardItems()[0].Count);
+                daily.CollectReward();
                 Assert.Equal(1, daily.CurrentRewardId);
                 Assert.Equal(elixir + 40, Game.Player.Elixir);
                 Assert.False(daily.IsReadyToOpen());
