@@ -1,6 +1,6 @@
 // Scene pieces LevelScene.cs lacks, played as the engine would load them: the moving brick's own animator
 // (MovableBrick casts its BrickAnimator to MovableBrickAnimator), the spell and resource sprites the SpriteManager
-// holds, the brick cards' infos and the spell-pack and video buttons of BuySpellPanel and the video buttons' content of the other panels.
+// holds, the brick cards' infos and BuySpellPanel's spell-pack button and the EndLevelPanel video button's content.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -23,6 +23,7 @@ public static class LevelJobsScene
         foreach (var movable in UnityEngine.Object.FindObjectsOfType<MovableBrick>())
         {
             var brick = movable.GetComponent<Brick>();
+            if (brick.BrickAnimator is MovableBrickAnimator) continue;
             var animator = brick.BrickAnimator.gameObject.AddComponent<MovableBrickAnimator>();
             LevelScene.Set(brick, "_brickAnimator", animator);
         }
@@ -33,24 +34,23 @@ public static class LevelJobsScene
         Fill(UnityEngine.Object.FindObjectOfType<BrickInfoController>(), "_bricksInfo", "_brickName", typeof(Welvalin.Bricks.Enums.BrickName), item => { });
 
         var panel = UnityEngine.Object.FindObjectOfType<global::Shared.Scripts.Panels.PanelsManager>().GetComponentsInChildren<Welvalin.BuySpellPanel.BuySpellPanel>(true).First();
-        var button = new GameObject("BuySpellButton", typeof(RectTransform));
-        button.transform.SetParent(panel.transform, false);
-        LevelScene.Set(panel, "_buySpellButtons", new[] { button.AddComponent<Welvalin.BuySpellPanel.BuySpellButton>() });
-        var adv = new GameObject("AdvButton", typeof(RectTransform));
-        adv.transform.SetParent(panel.transform, false);
+        if (((Array)LevelScene.Get(panel, "_buySpellButtons")).Length == 0)
+        {
+            var button = new GameObject("BuySpellButton", typeof(RectTransform));
+            button.transform.SetParent(panel.transform, false);
+            LevelScene.Set(panel, "_buySpellButtons", new[] { button.AddComponent<Welvalin.BuySpellPanel.BuySpellButton>() });
+        }
         foreach (var simple in panel.transform.parent.GetComponentsInChildren<Welvalin.Map.CookingSlots.UI.AdvButtonSimple>(true))
             if (LevelScene.Get(LevelScene.Get(simple, "_advButtonContent"), "_watchAndGetRewardButton") == null)
                 ((Welvalin.Map.CookingSlots.UI.AdvButtonContent)LevelScene.Get(simple, "_advButtonContent")).Setup(
                     simple.gameObject.AddComponent<UnityEngine.UI.Button>(), simple.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
-        var content = new Welvalin.Map.CookingSlots.UI.AdvButtonContent();
-        content.Setup(adv.AddComponent<UnityEngine.UI.Button>(), adv.AddComponent<TMPro.TextMeshProUGUI>());
-        LevelScene.Set(panel, "_advButton", LevelScene.Set(adv.AddComponent<Welvalin.Map.CookingSlots.UI.AdvButton>(), "_advButtonContent", content));
     }
 
     /// <summary>A serialized array holding one entry for each value of an enum, as the inspector would list them.</summary>
     static void Fill(object target, string field, string key, Type keyType, Action<object> extra)
     {
         var f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+        if (f.GetValue(target) is Array given && given.Length > 0) return;
         var type = f.FieldType.GetElementType();
         var keys = Enum.GetValues(keyType);
         var array = Array.CreateInstance(type, keys.Length);

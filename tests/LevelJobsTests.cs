@@ -87,7 +87,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_ShieldBrickTurnsOnEachHit_L10_LevelObjectsAreBuilt()
+        public void L3_ShieldBrickTurnsOnEachHit_L10_LevelObjectsAreBuiltAndTheBombBlastsTheBricksAround()
         {
             using (new TestGame())
             {
@@ -154,6 +154,7 @@ namespace Tests
                 ((UnityEngine.UI.Button)LevelScene.Get(panel.GetComponentInChildren<Welvalin.BuySpellPanel.BuySpellButton>(), "_button")).onClick.Invoke();
                 Assert.Equal(995, Game.Player.Coin);
                 Assert.True(One<WallSpell>().IsSpellEnabled);
+                Assert.True(Engine.RunUntil(() => !panel.IsOpened && !LevelScene.Level.Paused, 600));
             }
         }
 
