@@ -239,7 +239,11 @@ public static class EpisodeScene
         {
             var templates = new ResourcesRewardTemplates();
             for (var n = 1; n <= 5; n++)
-                Set(templates, "_shopItemContents" + n, Enumerable.Range(0, n).Select(i => Add<ShopItemContent>("Content" + n + i, owner.gameObject)).ToArray());
+            {
+                var group = new GameObject("Template" + n);
+                group.transform.SetParent(owner.transform, false);
+                Set(templates, "_shopItemContents" + n, Enumerable.Range(0, n).Select(i => Add<ShopItemContent>("Content" + n + i, group)).ToArray());
+            }
             Set(owner, "_resourcesRewardTemplates", templates);
         }
 
