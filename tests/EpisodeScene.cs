@@ -235,6 +235,14 @@ public static class EpisodeScene
         takeRoot.transform.SetParent(take.transform, false);
         takeRoot.SetActive(false);
         Set(take, "_root", takeRoot);
+        Set(take, "_advButton", Add<AdvButtonSimple>("_advButton", take.gameObject));
+        Set(take, "_chests", ((Welvalin.UI.Shop.Enums.ChestType[])Enum.GetValues(typeof(Welvalin.UI.Shop.Enums.ChestType))).Where(t => t > 0).Select(type =>
+        {
+            var chest = Add<UiRewardedChest>("Chest" + type, takeRoot);
+            chest.gameObject.AddComponent<RectTransform>();
+            chest.ChestType = type;
+            return Set(chest.gameObject.AddComponent<ChestAnimatorController>(), "_chestType", type).GetComponent<UiRewardedChest>();
+        }).ToList());
         foreach (var owner in new[] {Panel(root, typeof(ChestPopup)), take})
         {
             var templates = new ResourcesRewardTemplates();
@@ -242,7 +250,7 @@ public static class EpisodeScene
             {
                 var group = new GameObject("Template" + n);
                 group.transform.SetParent(owner.transform, false);
-                Set(templates, "_shopItemContents" + n, Enumerable.Range(0, n).Select(i => Add<ShopItemContent>("Content" + n + i, group)).ToArray());
+                Set(templates, "_shopItemContents" + n, Enumerable.Range(0, n).Select(i => Add<RectTransform>("Content" + n + i, group).gameObject.AddComponent<ShopItemContent>()).ToArray());
             }
             Set(owner, "_resourcesRewardTemplates", templates);
         }
@@ -257,6 +265,8 @@ public static class EpisodeScene
         Add<ChestIcon>("ChestIcon", root);
         Add<FlyingResourcesManager>("FlyingResourcesManager", root);
         Wire(root);
+        foreach (var adv in root.GetComponentsInChildren<AdvButtonSimple>(true))
+            ((AdvButtonContent)Get(adv, "_advButtonContent")).Setup(Add<Button>("Watch", adv.gameObject), Add<TMPro.TextMeshProUGUI>("Text", adv.gameObject));
         root.SetActive(true);
     }
 

@@ -1,6 +1,7 @@
 // Scene pieces LevelScene.cs lacks, played as the engine would load them: the moving brick's own animator
 // (MovableBrick casts its BrickAnimator to MovableBrickAnimator), the spell and resource sprites the SpriteManager
-// holds, the brick cards' infos and BuySpellPanel's spell-pack button and the EndLevelPanel video button's content.
+// holds, the bricks' idle weights, the slow-time zone's borders, the bombing spell's falling bomb, the brick cards'
+// infos and BuySpellPanel's spell-pack button and the EndLevelPanel video button's content.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -28,10 +29,37 @@ public static class LevelJobsScene
             LevelScene.Set(brick, "_brickAnimator", animator);
         }
 
+        var bricks = ((Welvalin.Shared.Scripts.PrefabFactory.BrickPrefab[])LevelScene.Get(UnityEngine.Object.FindObjectOfType<Welvalin.Shared.Scripts.PrefabFactory>(), "_bricks")).Select(p => p.Prefab);
+        foreach (var animator in bricks.Concat(UnityEngine.Object.FindObjectsOfType<Brick>().Select(b => b.gameObject)).SelectMany(go => go.GetComponentsInChildren<BrickAnimator>(true)))
+            if (((Array)LevelScene.Get(animator, "_weights")).Length == 0)
+            {
+                var weights = Array.CreateInstance(typeof(BrickAnimator).GetNestedType("Weight", BindingFlags.NonPublic), 1);
+                var weight = Activator.CreateInstance(weights.GetType().GetElementType());
+                weight.GetType().GetField("TriggerName").SetValue(weight, "Idle1");
+                weight.GetType().GetField("Value").SetValue(weight, 1);
+                weights.SetValue(weight, 0);
+                LevelScene.Set(animator, "_weights", weights);
+            }
+
         var sprites = MonoSingleton<SpriteManager>.Instance;
         Fill(sprites, "_spellSprites", "SpellCategory", typeof(SpellCategory), item => item.GetType().GetField("Sprite").SetValue(item, Activator.CreateInstance(typeof(Sprite), true)));
         Fill(sprites, "_resourceTypeSprites", "ResourceType", typeof(ResourceType), item => item.GetType().GetField("Sprite").SetValue(item, Activator.CreateInstance(typeof(Sprite), true)));
         Fill(UnityEngine.Object.FindObjectOfType<BrickInfoController>(), "_bricksInfo", "_brickName", typeof(Welvalin.Bricks.Enums.BrickName), item => { });
+
+        var slow = UnityEngine.Object.FindObjectOfType<Welvalin.BuffsDebuffs.Spells.SlowTimeBuff>();
+        ((Transform)LevelScene.Get(slow, "_bottomBorderTransform")).position = new Vector3(0, 0, -3);
+        ((Transform)LevelScene.Get(slow, "_topBorderTransform")).position = new Vector3(0, 0, 5);
+        var prefabs = new GameObject("SpellPrefabs");
+        prefabs.SetActive(false);
+        var comet = new GameObject("Bombing");
+        comet.transform.SetParent(prefabs.transform, false);
+        var bomb = new GameObject("Bomb");
+        bomb.transform.SetParent(comet.transform, false);
+        bomb.transform.localPosition = new Vector3(0, 5, 0);
+        var falling = bomb.AddComponent<Welvalin.BuffsDebuffs.Spells.Bomb>();
+        foreach (var (name, value) in new[] { ("_gravityFrom", 0.25f), ("_gravityTo", 0.25f), ("_damageMultiplier", 1f) })
+            LevelScene.Set(falling, name, value);
+        LevelScene.Set(UnityEngine.Object.FindObjectOfType<Welvalin.BuffsDebuffs.Spells.BombingBuff>(), "_bombingPrefab", comet);
 
         var panel = UnityEngine.Object.FindObjectOfType<global::Shared.Scripts.Panels.PanelsManager>().GetComponentsInChildren<Welvalin.BuySpellPanel.BuySpellPanel>(true).First();
         if (((Array)LevelScene.Get(panel, "_buySpellButtons")).Length == 0)

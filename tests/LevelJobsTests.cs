@@ -213,6 +213,79 @@ namespace Tests
             }
         }
 
+        static Collider Body(Brick brick) => brick.GetComponentInChildren<BrickCollisionController>().GetComponent<Collider>();
+
+        [Fact]
+        public void L8_SlowTimeSlowsTheBallInItsZone_BombingDropsABombOnThreeBricks()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(2);
+                Game.Player.IncreaseSpell(SpellCategory.SlowTime, 1);
+                Game.Player.IncreaseSpell(SpellCategory.Bombing, 1);
+                var slow = One<SlowTimeBuff>();
+                slow.Activate();
+                var ball = Launch(level);
+                Engine.Run(2);
+                var body = ball.GetComponent<Rigidbody>();
+                var slowed = body.velocity.magnitude;
+                Assert.True(slowed > 0);
+                slow.Deactivate();
+                Engine.Run(2);
+                Assert.Equal(body.velocity.magnitude / slow.BallSpeedDivider, slowed, 3);
+
+                var count = Game.Player.GetSpellCount(SpellCategory.Bombing);
+                One<BombingBuff>().Activate();
+                Assert.Equal(count - 1, Game.Player.GetSpellCount(SpellCategory.Bombing));
+                var bombs = Object.FindObjectsOfType<Bomb>();
+                var targets = bombs.Select(b => b.GetComponentInParent<Brick>()).Distinct().ToArray();
+                Assert.Equal(3, targets.Length);
+                var fallen = new System.Collections.Generic.HashSet<Bomb>();
+                Assert.True(Engine.RunUntil(() =>
+                {
+                    foreach (var bomb in bombs)
+                        if (bomb.transform.position.y <= 0.5f && fallen.Add(bomb)) LevelScene.Collide(bomb, Body(bomb.GetComponentInParent<Brick>()));
+                    return fallen.Count == bombs.Length;
+                }, 300));
+                Assert.All(targets, t => Assert.Equal(0, t.Health));
+            }
+        }
+
+        [Fact]
+        public void L10_TheWagonSlidesBackUntilItsFrontIsBlocked_TheCannonShootsACoreAtTheBricks()
+        {
+            using (new TestGame())
+            {
+                var level = StartLevel(3);
+                var ball = Launch(level);
+                var wagon = One<Welvalin.Bricks.LevelObjects.WagonObject>();
+                var z = wagon.transform.position.z;
+                LevelScene.Collide(wagon, ball.Collider);
+                Engine.Run(60);
+                Assert.Equal(z - wagon.LevelObjectConfig.WagonDistance, wagon.transform.position.z, 3);
+                z = wagon.transform.position.z;
+                LevelScene.Collide(wagon, ball.Collider);
+                Engine.Run(5);
+                LevelScene.Collide(wagon.GetComponentInChildren<Welvalin.Bricks.LevelObjects.WagonFront>(), Body(Brick<ShieldBrick>(level)));
+                var stopped = wagon.transform.position.z;
+                LevelScene.Collide(wagon, ball.Collider);
+                Engine.Run(40);
+                Assert.InRange(wagon.transform.position.z, z - wagon.LevelObjectConfig.WagonDistance + 0.1f, z - 0.1f);
+                Assert.Equal(stopped, wagon.transform.position.z);
+
+                LevelScene.Collide(One<Welvalin.Bricks.LevelObjects.CannonObject>(), ball.Collider);
+                var core = One<Welvalin.Bricks.LevelObjects.CannonCore>();
+                var start = core.transform.position;
+                Engine.Run(5);
+                Assert.NotEqual(start, core.transform.position);
+                var brick = level.GetBricks().First(b => b.CompareTag("SimpletonBrickUnit1"));
+                LevelScene.Collide(core, Body(brick));
+                Assert.Equal(0, brick.Health);
+                Engine.Frame();
+                Assert.True(core == null);
+            }
+        }
+
         [Fact]
         public void L9_TheKingsSuperHitDisablesThePaddle_TheBossLevelIsWonWhenTheKingDies()
         {

@@ -286,6 +286,32 @@ namespace Tests
         }
 
         [Fact]
+        public void M5_RewardedVideoGivesTheEnergyToStartTheHouse_OnlyWhenTheVideoIsReady()
+        {
+            using (OnMap(1, () => Game.Player.DecreaseEnergyCount(Game.Player.GetEnergyCount())))
+            {
+                EpisodeScene.Controller.SelectLevel(House(1));
+                Run(30);
+                EpisodeScene.Panel<StartLevelModal>().PlayButton.onClick.Invoke();
+                Run(30);
+                var video = (Button)EpisodeScene.Get(EpisodeScene.Get(EpisodeScene.Panel<NoEnergyToStartModal>(), "_advButton"), "_watchAndGetRewardButton");
+                Assert.False(video.interactable);
+                video.onClick.Invoke();
+                Run(100);
+                Assert.Equal(0, Game.Player.GetEnergyCount());
+                Assert.Equal("Episode1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+                AppodealAds.Unity.Api.Appodeal.LoadedAdTypes = AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO;
+                video.onClick.Invoke();
+                Run(100);
+                Assert.Equal("ENERGY_REWARD", AppodealAds.Unity.Api.Appodeal.Shown.Single().placement);
+                Assert.Equal("Empty", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Equal(1, Game.SceneManager.CurrentLevelId);
+                Assert.Equal(0, Game.Player.GetEnergyCount());
+            }
+        }
+
+        [Fact]
         public void M6_RepairTakesThePrice_ShortOfResourcesOrConsumableShowsTheirModals()
         {
             using (OnMap(1, () => WinAndClean(1, 2, 3, 4)))
@@ -468,6 +494,60 @@ namespace Tests
                 Assert.Equal(1, daily.CurrentRewardId);
                 Assert.Equal(elixir + 40, Game.Player.Elixir);
                 Assert.False(daily.IsReadyToOpen());
+            }
+        }
+
+        /// <summary>The full-screen chest: its chest clip ends, Take is tapped, its close clip ends.</summary>
+        static void TakeChest()
+        {
+            var take = EpisodeScene.Find<Welvalin.UI.GetShopItemPanel.TakeShopItemPanel>();
+            var chest = take.GetComponentsInChildren<Welvalin.UI.GetShopItemPanel.ChestAnimatorController>().Single();
+            chest.OnChestAnimationCompleted();
+            Tap(take, "_takeButton");
+            Run(30);
+            chest.OnClose();
+            Run(150);
+        }
+
+        [Fact]
+        public void M11_ChestRewardIsTakenThroughTheFullScreenPanel_AdChestNeedsAReadyVideo()
+        {
+            using (OnMap(1, () => { WinAndClean(1, 2, 3); House(8).OnLevelEnter(); }))
+            {
+                var daily = Map.DailyChest;
+                var elixir = Game.Player.Elixir + daily.GetRewardItems()[0].Count;
+                TakeChest(); // the ready daily chest opened full-screen on entering the episode
+                Assert.Equal(elixir, Game.Player.Elixir);
+                Assert.False(daily.IsReadyToOpen());
+
+                daily.MakeReadyToOpen();
+                elixir = Game.Player.Elixir + daily.GetRewardItems()[0].Count;
+                daily.TryCollectReward();
+                Run(10);
+                var popup = EpisodeScene.Panel<Welvalin.UI.ChestPopup>();
+                Tap(popup, "_claimChestButton");
+                TakeChest();
+                Assert.Equal(elixir, Game.Player.Elixir);
+                Assert.False(daily.IsReadyToOpen());
+
+                elixir = Game.Player.Elixir;
+                Tap(EpisodeScene.Find<ChestIcon>(), "_button");
+                Run(10);
+                Assert.True(Shown(popup));
+                var video = (Button)EpisodeScene.Get(EpisodeScene.Get(EpisodeScene.Get(popup, "_advButton"), "_advButtonContent"), "_watchAndGetRewardButton");
+                Assert.False(video.interactable);
+                video.onClick.Invoke();
+                Run(10);
+                Assert.Equal(elixir, Game.Player.Elixir);
+                Assert.True(Map.AdvChest.IsReadyToOpen());
+
+                AppodealAds.Unity.Api.Appodeal.LoadedAdTypes = AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO;
+                video.onClick.Invoke();
+                Run(10);
+                TakeChest();
+                Assert.Equal(elixir + 20, Game.Player.Elixir);
+                Assert.Equal(240 * 60, Map.AdvChest.SecondsToChestReady());
+                Assert.False(Shown(popup));
             }
         }
 
