@@ -302,6 +302,10 @@ public static class LevelScene
             wall.transform.localPosition = pos;
             wall.AddComponent<BoxCollider>().size = size;
         }
+        var touchPlane = Go("TouchPlane", field);
+        touchPlane.layer = LayerMask.NameToLayer("Raycast");
+        touchPlane.transform.localPosition = new Vector3(0, -1, 9);
+        touchPlane.AddComponent<BoxCollider>().size = new Vector3(30, 0.1f, 40);
 
         var levelGo = Go("Level", s);
         levelGo.AddComponent<Level>();
@@ -338,7 +342,7 @@ public static class LevelScene
             effect.SetActive(false);
         }
 
-        var camera = Go("Camera", s);
+        var camera = Go("Camera", s, "MainCamera");
         camera.AddComponent<Camera>();
         camera.AddComponent<FlyingCameraController>();
         camera.AddComponent<ShakeController>();
@@ -375,9 +379,14 @@ public static class LevelScene
         foreach (var type in new[] { typeof(SpellInfoController), typeof(BrickInfoController), typeof(BonusInfoController), typeof(LevelObjectInfoController), typeof(ResourceInfoController), typeof(ComboInfoController) })
             Go(type.Name, info.transform).AddComponent(type);
 
+        Add<Lean.Touch.LeanTouch>("LeanTouch", s);
         var balls = Add<BallController>("BallController", s);
         Set(balls, "_startPoint", new Vector3(0, 0.5f, 0));
         var slingshot = Add<SlingshotController>("Slingshot", s);
+        Set(slingshot, "_maxRadius", 3f); Set(slingshot, "_holderSpeed", 20f); Set(slingshot, "_holderCurve", new AnimationCurve());
+        var aim = Go("Aim", slingshot.transform).transform;
+        aim.localPosition = new Vector3(0, 0.5f, 0);
+        Set(slingshot, "_aim", aim);
         foreach (var side in new[] { "LeftRope", "RightRope" })
             Add<SlingshotRopePositioner>(side, slingshot.transform).gameObject.AddComponent<LineRenderer>();
 

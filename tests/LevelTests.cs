@@ -86,7 +86,15 @@ namespace Tests
             {
                 var level = StartLevel(1);
                 var before = Game.Player.GetBallCount(BallCategory.Simple);
-                var ball = Launch(level);
+                Camera.main.transform.position = new Vector3(0, 40, 9); // where the intro's flight ends
+                Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
+                Vector2 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+                var finger = Lean.Touch.LeanTouch.Down(Screen(new Vector3(0, 0, 0)));
+                Lean.Touch.LeanTouch.Move(finger, Screen(new Vector3(1, 0, -2)));
+                Lean.Touch.LeanTouch.Up(finger);
+                Engine.Frame();
+                var ball = level.Balls[0];
+                Assert.True(ball.Direction.x < 0 && ball.Direction.z > 0);
                 Assert.Equal(LevelPhase.Game, level.LevelPhase);
                 Assert.True(ball.Used);
                 Assert.False(ball.Sleeping);

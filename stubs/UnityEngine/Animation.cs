@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine's animation types (Animator, Animation, clips, controllers): there are no clips, so a
-// transition completes at once; the parameters and states the game sets are kept so they can be read back.
+// Stand-in for UnityEngine's animation types (Animator, Animation, clips, controllers): clips are blank (no clips unless
+// the scene gives a controller some), so a transition completes at once; the parameters and states the game sets are kept
+// so they can be read back.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,7 +12,7 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips => new AnimationClip[0];
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 
     public struct AnimatorClipInfo

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine's 3D physics (Physics, colliders, Rigidbody, Collision, RaycastHit): there is no solver;
-// queries answer "nothing hit", bodies hold the values the game writes, and tests build Collision values to deliver.
+// queries test the active, enabled colliders' world bounds (rotation ignored), bodies hold the values the game writes,
+// and tests build Collision values to deliver.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -18,7 +20,7 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        public override Bounds bounds => new Bounds(transform.position + center, Vector3.Scale(size, transform.lossyScale));
+        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
     }
 
     public class Rigidbody : Component
@@ -57,16 +59,18 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
+        public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
     }
 
-    // No physics world: every query answers "nothing hit".
+    // No physics world: queries sweep a ray, a sphere or a box against the colliders' axis-aligned world bounds.
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
         static readonly List<(Collider, Collider)> _ignored = new List<(Collider, Collider)>();
 
+        // Pairs only matter to the solver, which the stand-in lacks: queries ignore them, as Unity's do.
         public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
         {
             _ignored.RemoveAll(p => p == (a, b) || p == (b, a));
@@ -75,9 +79,57 @@ namespace UnityEngine
         internal static void ClearIgnored() => _ignored.Clear();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        { hitInfo = default; return false; }
+            => First(Cast(ray.origin, ray.direction, Vector3.zero, maxDistance, layerMask, false), out hitInfo);
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        { hitInfo = default; return false; }
-        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => new RaycastHit[0];
+            => First(Cast(origin, direction, Vector3.one * radius, maxDistance, layerMask, false), out hitInfo);
+        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Cast(center, direction, halfExtents, maxDistance, layerMask, true).ToArray();
+
+        static bool First(List<RaycastHit> hits, out RaycastHit hitInfo)
+        {
+            hitInfo = hits.Count > 0 ? hits.OrderBy(h => h.distance).First() : default;
+            return hits.Count > 0;
+        }
+
+        // Slab test of the ray against each collider's bounds grown by the swept shape's half extents. Like Unity, a cast
+        // does not report a collider it starts inside, except the *All box cast (distance 0, point zero, normal -direction).
+        static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, Vector3 grow, float maxDistance, int layerMask, bool keepStartInside)
+        {
+            var hits = new List<RaycastHit>();
+            var dir = direction.normalized;
+            if (dir == Vector3.zero) return hits;
+            foreach (Collider c in Engine.FindObjects(typeof(Collider)))
+            {
+                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                var b = c.bounds;
+                Vector3 min = b.min - grow, max = b.max + grow;
+                float near = float.NegativeInfinity, far = float.PositiveInfinity;
+                int axis = -1;
+                for (int i = 0; i < 3 && near <= far; i++)
+                {
+                    if (MathF.Abs(dir[i]) < 1e-7f)
+                    {
+                        if (origin[i] < min[i] || origin[i] > max[i]) far = float.NegativeInfinity;
+                        continue;
+                    }
+                    float t1 = (min[i] - origin[i]) / dir[i], t2 = (max[i] - origin[i]) / dir[i];
+                    if (t1 > t2) (t1, t2) = (t2, t1);
+                    if (t1 > near) { near = t1; axis = i; }
+                    far = MathF.Min(far, t2);
+                }
+                if (near > far || far < 0f || near > maxDistance) continue;
+                if (near < 0f)
+                {
+                    if (keepStartInside) hits.Add(new RaycastHit { collider = c, normal = -dir });
+                    continue;
+                }
+                var normal = Vector3.zero;
+                normal[axis] = dir[axis] > 0f ? -1f : 1f;
+                var point = origin + dir * near;
+                point[axis] -= normal[axis] * grow[axis];
+                hits.Add(new RaycastHit { point = point, normal = normal, distance = near, collider = c });
+            }
+            return hits;
+        }
     }
 }
