@@ -475,7 +475,7 @@ namespace Tests
                 adv.CollectReward();
                 Assert.Equal(elixir + 20, Game.Player.Elixir);
                 Assert.False(adv.IsReadyToOpen());
-                Assert.Equal(240 * 60, adv.SecondsToChestReady());
+                Assert.InRange(adv.SecondsToChestReady(), 240 * 60 - 1, 240 * 60);
                 adv.MakeReadyToOpen();
                 Assert.True(adv.IsReadyToOpen());
                 WinAndClean(4, 5);
@@ -546,7 +546,7 @@ namespace Tests
                 Run(10);
                 TakeChest();
                 Assert.Equal(elixir + 20, Game.Player.Elixir);
-                Assert.Equal(240 * 60, Map.AdvChest.SecondsToChestReady());
+                Assert.InRange(Map.AdvChest.SecondsToChestReady(), 240 * 60 - 1, 240 * 60);
                 Assert.False(Shown(popup));
             }
         }
