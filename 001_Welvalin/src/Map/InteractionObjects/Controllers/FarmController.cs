@@ -128,26 +128,6 @@ namespace Welvalin.Map.InteractionObjects.Controllers
             _infoPopup = PanelsManager.Instance.ShowPopup(ScriptLocalization.Get(localizationKey), PopupAnchor.position, gameObject);
         }
 
-        private IEnumerator ShowBuildingModal()
-        {
-            ScrollableCamera.MoveCameraToTarget(PopupAnchor);
-            yield return new WaitForSeconds(0.2f);
-            RepairInteractionObjectModal.Show(Model);
-        }
-
-        private RepairInfoIcon InitRepairInfoIcon()
-        {
-            var repairInfoIcon = Instantiate(EpisodeSceneController.EpisodeConfig.RepairInfoIcon.transform, EpisodeSceneController.WorldSpaceCanvas.transform);
-            repairInfoIcon.name = name + "_repairIcon";
-            repairInfoIcon.gameObject.SetActive(false);
-            repairInfoIcon.position = IconAnchor.position;
-            repairInfoIcon.localEulerAngles = Vector3.zero;
-            repairInfoIcon.localScale = Vector3.one;
-
-            var infoIcon = repairInfoIcon.GetComponent<RepairInfoIcon>();
-            infoIcon.Init(Model.Settings.RepairPrice);
-            return infoIcon;
-        }
 
         private GeneratedResourcesIcon InitGeneratedResourcesIcon()
         {

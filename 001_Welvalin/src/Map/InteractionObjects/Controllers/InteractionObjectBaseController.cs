@@ -1,7 +1,9 @@
+using System.Collections;
 using FMODUnity;
 using Lean.Touch;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Map.InteractionObjects.Models;
+using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.UI;
 using UnityEngine;
@@ -89,6 +91,27 @@ namespace Welvalin.Map.InteractionObjects.Controllers
         protected void PlayWorkMusic()
         {
             RuntimeManager.PlayOneShot(_workEvent);
+        }
+
+        protected IEnumerator ShowBuildingModal()
+        {
+            ScrollableCamera.MoveCameraToTarget(PopupAnchor);
+            yield return new WaitForSeconds(0.2f);
+            RepairInteractionObjectModal.Show(Model);
+        }
+
+        protected RepairInfoIcon InitRepairInfoIcon()
+        {
+            var repairInfoIcon = Instantiate(EpisodeSceneController.EpisodeConfig.RepairInfoIcon.transform, EpisodeSceneController.WorldSpaceCanvas.transform);
+            repairInfoIcon.name = name + "_repairIcon";
+            repairInfoIcon.gameObject.SetActive(false);
+            repairInfoIcon.position = IconAnchor.position;
+            repairInfoIcon.localEulerAngles = Vector3.zero;
+            repairInfoIcon.localScale = Vector3.one;
+
+            var infoIcon = repairInfoIcon.GetComponent<RepairInfoIcon>();
+            infoIcon.Init(Model.Settings.RepairPrice);
+            return infoIcon;
         }
     }
 }
