@@ -135,6 +135,8 @@ namespace Tests
                 Catch(BonusMode.SmallBall);
                 Assert.Equal(radius, ball.Radius, 3);
 
+                var dropper = level.GetBricks().Single(b => b.BrickConfig.CanDropBonus);
+                Assert.Equal(2, Enumerable.Range(0, 40).Select(_ => dropper.BrickConfig.SelectRandomBonusMode(dropper)).Distinct().Count());
                 var config = level.GetBricks()[1].BrickConfig;
                 config.BonusModes = new[] { new BrickBonusMode { BonusMode = BonusMode.BigBall, Weight = 0 }, new BrickBonusMode { BonusMode = BonusMode.QuickBall, Weight = 3 } };
                 Assert.All(Enumerable.Range(0, 20), _ => Assert.Equal(BonusMode.QuickBall, config.SelectRandomBonusMode(level.GetBricks()[1])));
@@ -220,6 +222,10 @@ namespace Tests
         {
             using (new TestGame())
             {
+                var spells = new[] { SpellCategory.Bombing, SpellCategory.SlowTime, SpellCategory.Earthshake };
+                Assert.DoesNotContain(spells, Game.MapManager.IsSpellUnlocked);
+                foreach (var id in new[] { 10, 15 }) Game.MapManager.GetHouseById(id).CompleteLevel(100);
+                Assert.All(spells, s => Assert.True(Game.MapManager.IsSpellUnlocked(s)));
                 var level = StartLevel(2);
                 Game.Player.IncreaseSpell(SpellCategory.SlowTime, 1);
                 Game.Player.IncreaseSpell(SpellCategory.Bombing, 1);

@@ -12,6 +12,7 @@ using Welvalin.UI.Arkanoid.Combo;
 using Welvalin.Level.Balls.Scripts;
 using Welvalin.Level.Scenes.Scripts;
 using Welvalin.Level.Scenes.Scripts.Enums;
+using Welvalin.Shared.Scripts.Save.Configs;
 using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Utils;
@@ -107,12 +108,22 @@ namespace Tests
         {
             using (new TestGame())
             {
-                var level = StartLevel(1);
+                var prefab = new GameObject("ProtectiveWall"); // the wall prefab house 11's layout names
+                prefab.SetActive(false);
+                Object.DontDestroyOnLoad(prefab);
+                LevelScene.Set(prefab.AddComponent<ProtectiveWall>(), "_wallConfig", prefab.AddComponent<WallConfig>());
+                Resources.Register("Level/Bricks/Prefabs/Walls/ProtectiveWall", prefab);
+                var level = StartLevel(11);
+                var wall = Object.FindObjectOfType<ProtectiveWall>();
+                Assert.Equal(ProtectiveWallCategory.Blue, wall.GetComponent<WallConfig>().ProtectiveWallCategory);
                 var ball = Launch(level);
-                foreach (var brick in level.GetBricks()) Kill(ball, brick);
-                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 600));
+                var bricks = level.GetBricks().OrderBy(b => b.BrickConfig.HasProtectiveWall()).ToArray();
+                foreach (var brick in bricks.Take(4)) Kill(ball, brick);
+                Assert.DoesNotContain("Hide", ((Animator)LevelScene.Get(wall, "_animator")).TriggersSet);
+                Kill(ball, bricks[4]);
+                Assert.True(Engine.RunUntil(() => wall == null && level.LevelPhase == LevelPhase.Win, 600));
                 Engine.Run(5);
-                var house = Game.MapManager.GetHouseById(1);
+                var house = Game.MapManager.GetHouseById(11);
                 Assert.Equal(1, house.TimesCompleted);
                 Assert.InRange(level.Points, 145, 150);
                 Assert.Equal(level.Points, level.TotalPoints);

@@ -94,7 +94,7 @@ namespace Tests
         {
             using (var game = new TestGame())
             {
-                Assert.Equal(8, Map.Houses.Count);
+                Assert.Equal(15, Map.Houses.Count);
                 Assert.Equal(HouseStatus.Current, House(1).Status);
                 Assert.Equal(HouseStatus.Closed, House(2).Status);
                 Assert.Equal(6, Map.InteractionObjects.Count);
@@ -201,7 +201,7 @@ namespace Tests
                 Assert.Equal(3, house.Level);
 
                 house.SetConsumable(InteractionObjectConsumable.MarketPlaceEpisode1);
-                Assert.Equal(1, house.GetEnergyCost());
+                Assert.Equal(3, house.GetEnergyCost());
                 Assert.Equal(2, House(5).GetEnergyCost());
             }
         }
@@ -314,7 +314,7 @@ namespace Tests
         [Fact]
         public void M6_RepairTakesThePrice_ShortOfResourcesOrConsumableShowsTheirModals()
         {
-            using (OnMap(1, () => WinAndClean(1, 2, 3, 4)))
+            using (OnMap(1, () => { WinAndClean(1, 2, 3, 4); TutorialTests.PlayDialog(); }))
             {
                 var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
                 blocker.SetDamaged();
@@ -479,6 +479,7 @@ namespace Tests
                 adv.MakeReadyToOpen();
                 Assert.True(adv.IsReadyToOpen());
                 WinAndClean(4, 5);
+                TutorialTests.PlayDialog();
                 Assert.Equal(40, adv.GetRewardItems()[0].Count);
 
                 var daily = Map.DailyChest;

@@ -255,6 +255,8 @@ namespace Tests
                 Assert.Equal("wood_chest", PurchaseManager.GetAppropriatePack(new[] {new PriceItem {Resource = ResourceType.Wood, Count = wood + 90}}).Name);
                 Assert.Equal("gold_chest", PurchaseManager.GetAppropriatePack(new[] {new PriceItem {Resource = ResourceType.Wood, Count = wood + 140}}).Name);
                 Assert.Equal("gold_chest", PurchaseManager.GetAppropriatePack(new[] {new PriceItem {Resource = ResourceType.Crystal, Count = 50}}).Name);
+                foreach (var (type, shortOf) in new[] {(ResourceType.Crystal, 150), (ResourceType.Coin, 10)})
+                    Assert.Equal("gold_chest", PurchaseManager.GetAppropriatePack(new[] {new PriceItem {Resource = type, Count = Game.Player.GetResources(type) + shortOf}}).Name);
             }
         }
 
@@ -445,8 +447,10 @@ namespace Tests
                 Bus.EnqueueMessage(new DialogCompleteMessage(2));
                 Engine.Run(2);
                 Assert.Equal(0, box.ShownCount);
-                Bus.EnqueueMessage(new DialogCompleteMessage(3));
+                Bus.EnqueueMessage(new LevelCompleteMessage(4, 100));
                 Engine.Run(2);
+                Assert.True(Welvalin.Dialogs.DialogsController.Instance.FindDialogById(3).IsShowed);
+                TutorialTests.PlayDialog();
                 Assert.Equal(1, box.ShownCount);
                 Assert.NotNull(box.ShownTextSettings.RejectButtonTitle);
 

@@ -39,7 +39,7 @@ namespace Tests
         private static DialogBehaviour OpenDialog => (DialogBehaviour)Field(DialogsController.Instance, "_tempInstance");
 
         // Plays the speakers' animation events and the player's taps until the open dialog has closed.
-        private static void PlayDialog()
+        internal static void PlayDialog()
         {
             Engine.Frame();
             for (var step = 0; step < 30 && OpenDialog != null; step++)
@@ -277,6 +277,9 @@ namespace Tests
                 Assert.False(paddle.IsComplete);
                 Send(new LevelCompleteMessage(6, 0));
                 Assert.True(paddle.IsComplete);
+
+                LevelTests.StartLevel(10);
+                Assert.NotNull(Tutorials.GetBehaviour(TutorialType.BombingSpellTutorial));
             }
         }
     }
