@@ -53,8 +53,6 @@ namespace Facebook.Unity
 
         // The token a sign-in answers with: null (not signed in) unless a test sets it.
         public static AccessToken SignInToken { get; set; }
-        // What the graph answers for the signed-in user.
-        public static readonly Dictionary<string, object> GraphData = new Dictionary<string, object>();
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
@@ -64,7 +62,6 @@ namespace Facebook.Unity
             {
                 SignInToken = null;
                 AccessToken.CurrentAccessToken = null;
-                GraphData.Clear();
                 IsInitialized = false;
             };
         }
@@ -88,7 +85,7 @@ namespace Facebook.Unity
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
             callback?.Invoke(IsLoggedIn
-                ? new Result { ResultDictionary = new Dictionary<string, object>(GraphData) }
+                ? new Result()
                 : new Result { Error = NotSignedIn });
         }
     }

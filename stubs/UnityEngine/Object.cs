@@ -126,13 +126,6 @@ namespace UnityEngine
         internal Coroutine() { }
     }
     public class YieldInstruction { }
-    public class CustomYieldInstruction : IEnumerator
-    {
-        public virtual bool keepWaiting => false;
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
 
     public sealed class GameObject : Object
     {

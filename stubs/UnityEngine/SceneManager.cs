@@ -14,14 +14,11 @@ namespace UnityEngine.SceneManagement
         internal static readonly List<Scene> loaded = new List<Scene>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         public static Scene GetActiveScene() => _active;
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(new Scene { name = sceneName, buildIndex = -1 }, mode);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Queue(new Scene { name = sceneBuildIndex.ToString(), buildIndex = sceneBuildIndex }, mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(new Scene { name = sceneName, buildIndex = -1 }, mode);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Queue(new Scene { name = sceneBuildIndex.ToString(), buildIndex = sceneBuildIndex }, mode);
 
         static AsyncOperation Queue(Scene scene, LoadSceneMode mode)
         {
@@ -36,7 +33,6 @@ namespace UnityEngine.SceneManagement
             _pending.Clear();
             loaded.Clear();
             sceneLoaded = null;
-            sceneUnloaded = null;
         }
 
         // Runs at the end of each frame: finishes the loads whose activation is allowed, in call order.
@@ -51,9 +47,7 @@ namespace UnityEngine.SceneManagement
                 if (mode == LoadSceneMode.Single)
                 {
                     Engine.UnloadSceneObjects();
-                    var old = loaded.ToArray();
                     loaded.Clear();
-                    foreach (var s in old) Engine.Guard(() => sceneUnloaded?.Invoke(s));
                     _active = scene;
                 }
                 loaded.Add(scene);

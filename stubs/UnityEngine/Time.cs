@@ -12,14 +12,13 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Reset()
         {
             inFixedStep = false; _timeScale = 1f; deltaTime = 0f; unscaledDeltaTime = 0f; time = 0f; unscaledTime = 0f;
-            realtimeSinceStartup = 0f; frameCount = 0; fixedDeltaTime = 0.02f;
+            frameCount = 0; fixedDeltaTime = 0.02f;
         }
 
         internal static void Advance()
@@ -28,7 +27,6 @@ namespace UnityEngine
             unscaledDeltaTime = Step;
             deltaTime = Step * _timeScale;
             unscaledTime += Step;
-            realtimeSinceStartup += Step;
             time += deltaTime;
         }
     }

@@ -22,10 +22,9 @@ namespace VoxelBusters.NativePlugins
         }
 
         public readonly Dictionary<string, string> Values = new Dictionary<string, string>();
-        public bool InitialiseSucceeds { get; set; } = true;
         public int SynchroniseCount { get; private set; }
 
-        public void Initialise() => KeyValueStoreDidInitialiseEvent?.Invoke(InitialiseSucceeds);
+        public void Initialise() => KeyValueStoreDidInitialiseEvent?.Invoke(true);
 
         public void SetString(string key, string value) => Values[key] = value;
 

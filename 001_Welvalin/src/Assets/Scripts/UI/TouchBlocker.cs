@@ -10,8 +10,6 @@ namespace Welvalin.Assets.Scripts.UI
     {
         [SerializeField] private Image _image;
 
-        public bool IsShown => gameObject.activeSelf;
-
         public void Show(bool isEnabled, float alpha)
         {
             var color = _image.color;

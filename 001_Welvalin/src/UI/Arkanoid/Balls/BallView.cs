@@ -15,8 +15,6 @@ namespace Welvalin.UI.Arkanoid.Balls
         [SerializeField] private TextMeshProUGUI _countText;
         [SerializeField] private GameObject _emptyState;
 
-        public BallCategory BallCategory => _ballCategory;
-
         public void Refresh()
         {
             var count = Game.Player.GetBallCount(_ballCategory);
