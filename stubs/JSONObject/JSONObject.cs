@@ -1,20 +1,21 @@
-// Stand-in for the JSONObject plug-in (a JSON tree in the global namespace): parses JSON text and prints it back.
-using System;
+// Stand-in for the JSONObject plug-in (a JSON tree in the global namespace): System.Text.Json parses the text, this
+// tree holds what the game reads, and prints it back.
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using System.Text.Json;
 
 public class JSONObject : IEnumerable<JSONObject>
 {
-    public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL, BAKED }
+    public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
-    public Type type = Type.NULL;
+    Type type = Type.NULL;
     public List<JSONObject> list;
-    public List<string> keys;
+    List<string> keys;
     public string str;
-    public float n;
-    public bool useInt;
+    float n;
+    bool useInt;
     public long i;
     public bool b;
 
@@ -40,11 +41,18 @@ public class JSONObject : IEnumerable<JSONObject>
         }
     }
 
-    public JSONObject(JSONObject[] objs) : this(Type.ARRAY) { list.AddRange(objs); }
-
     public JSONObject(string str, int maxDepth = -2, bool storeExcessLevels = false, bool strict = false)
     {
-        Parse(str, strict);
+        if (string.IsNullOrWhiteSpace(str)) return;
+        try
+        {
+            using var document = JsonDocument.Parse(str, new JsonDocumentOptions { AllowTrailingCommas = true });
+            CopyFrom(From(document.RootElement));
+        }
+        catch (JsonException e)
+        {
+            UnityEngine.Debug.LogWarning("Improper JSON formatting: " + e.Message);
+        }
     }
 
     public static JSONObject Create(string val, int maxDepth = -2, bool storeExcessLevels = false, bool strict = false)
@@ -52,19 +60,48 @@ public class JSONObject : IEnumerable<JSONObject>
         return new JSONObject(val, maxDepth, storeExcessLevels, strict);
     }
 
-    public static JSONObject StringObject(string val) => new JSONObject { type = Type.STRING, str = val };
+    static JSONObject StringObject(string val) => new JSONObject { type = Type.STRING, str = val };
+
+    static JSONObject From(JsonElement element)
+    {
+        switch (element.ValueKind)
+        {
+            case JsonValueKind.Object:
+                var obj = new JSONObject(Type.OBJECT);
+                foreach (var property in element.EnumerateObject())
+                {
+                    obj.keys.Add(property.Name);
+                    obj.list.Add(From(property.Value));
+                }
+                return obj;
+            case JsonValueKind.Array:
+                var arr = new JSONObject(Type.ARRAY);
+                foreach (var item in element.EnumerateArray()) arr.list.Add(From(item));
+                return arr;
+            case JsonValueKind.String: return StringObject(element.GetString());
+            case JsonValueKind.Number:
+                if (element.TryGetInt64(out var l)) return new JSONObject(l);
+                var d = element.GetDouble();
+                return new JSONObject((float)d) { i = (long)d };
+            case JsonValueKind.True: return new JSONObject(true);
+            case JsonValueKind.False: return new JSONObject(false);
+            default: return new JSONObject();
+        }
+    }
+
+    void CopyFrom(JSONObject other)
+    {
+        type = other.type; list = other.list; keys = other.keys; str = other.str;
+        n = other.n; useInt = other.useInt; i = other.i; b = other.b;
+    }
 
     public bool IsNull => type == Type.NULL;
     public bool IsArray => type == Type.ARRAY;
-    public bool IsObject => type == Type.OBJECT;
     public float f => n;
     public int Count => list == null ? -1 : list.Count;
 
     public static implicit operator bool(JSONObject o) => o != null;
 
-    public void Add(bool val) => Add(new JSONObject(val));
-    public void Add(float val) => Add(new JSONObject(val));
-    public void Add(long val) => Add(new JSONObject(val));
     public void Add(int val) => Add(new JSONObject(val));
     public void Add(string val) => Add(StringObject(val));
 
@@ -82,7 +119,6 @@ public class JSONObject : IEnumerable<JSONObject>
     public void AddField(string name, bool val) => AddField(name, new JSONObject(val));
     public void AddField(string name, float val) => AddField(name, new JSONObject(val));
     public void AddField(string name, long val) => AddField(name, new JSONObject(val));
-    public void AddField(string name, int val) => AddField(name, new JSONObject(val));
     public void AddField(string name, string val) => AddField(name, StringObject(val));
 
     public void AddField(string name, JSONObject obj)
@@ -108,7 +144,7 @@ public class JSONObject : IEnumerable<JSONObject>
 
     public void RemoveField(string name)
     {
-        var index = IsObject ? keys.IndexOf(name) : -1;
+        var index = type == Type.OBJECT ? keys.IndexOf(name) : -1;
         if (index < 0) return;
         keys.RemoveAt(index);
         list.RemoveAt(index);
@@ -116,7 +152,7 @@ public class JSONObject : IEnumerable<JSONObject>
 
     public JSONObject GetField(string name)
     {
-        var index = IsObject ? keys.IndexOf(name) : -1;
+        var index = type == Type.OBJECT ? keys.IndexOf(name) : -1;
         return index >= 0 ? list[index] : null;
     }
 
@@ -136,60 +172,34 @@ public class JSONObject : IEnumerable<JSONObject>
         return true;
     }
 
-    public bool HasField(string name) => IsObject && keys.Contains(name);
+    public bool HasField(string name) => type == Type.OBJECT && keys.Contains(name);
 
     public bool HasFields(params string[] names)
     {
-        if (!IsObject) return false;
+        if (type != Type.OBJECT) return false;
         foreach (var name in names)
             if (!keys.Contains(name)) return false;
         return true;
     }
 
-    public JSONObject this[int index]
-    {
-        get => list != null && index >= 0 && index < list.Count ? list[index] : null;
-        set { if (list != null && index >= 0 && index < list.Count) list[index] = value; }
-    }
+    public JSONObject this[int index] => list != null && index >= 0 && index < list.Count ? list[index] : null;
 
-    public JSONObject this[string name]
-    {
-        get => GetField(name);
-        set => SetField(name, value);
-    }
-
-    public void Clear()
-    {
-        type = Type.NULL;
-        list?.Clear();
-        keys?.Clear();
-        str = null;
-        n = 0;
-        i = 0;
-        useInt = false;
-        b = false;
-    }
+    public JSONObject this[string name] => GetField(name);
 
     public IEnumerator<JSONObject> GetEnumerator() => (list ?? new List<JSONObject>()).GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-    public override string ToString() => Print();
-    public string ToString(bool pretty) => Print(pretty);
-
-    public string Print(bool pretty = false)
+    public override string ToString()
     {
         var builder = new StringBuilder();
-        Write(builder, pretty, 0);
+        Write(builder);
         return builder.ToString();
     }
 
-    void Write(StringBuilder builder, bool pretty, int depth)
+    void Write(StringBuilder builder)
     {
         switch (type)
         {
-            case Type.BAKED:
-                builder.Append(str);
-                break;
             case Type.STRING:
                 if (str == null) builder.Append("null");
                 else WriteString(builder, str);
@@ -215,16 +225,14 @@ public class JSONObject : IEnumerable<JSONObject>
                 for (var index = 0; index < count; index++)
                 {
                     if (index > 0) builder.Append(',');
-                    if (pretty) builder.Append('\n').Append('\t', depth + 1);
                     if (isObject)
                     {
                         WriteString(builder, keys[index]);
-                        builder.Append(pretty ? " : " : ":");
+                        builder.Append(':');
                     }
                     if (list[index] == null) builder.Append("null");
-                    else list[index].Write(builder, pretty, depth + 1);
+                    else list[index].Write(builder);
                 }
-                if (pretty && count > 0) builder.Append('\n').Append('\t', depth);
                 builder.Append(isObject ? '}' : ']');
                 break;
         }
@@ -251,128 +259,5 @@ public class JSONObject : IEnumerable<JSONObject>
             }
         }
         builder.Append('"');
-    }
-
-    void Parse(string text, bool strict)
-    {
-        if (string.IsNullOrEmpty(text)) return;
-        var start = 0;
-        SkipSpace(text, ref start);
-        if (start >= text.Length) return;
-        if (strict && text[start] != '[' && text[start] != '{')
-        {
-            UnityEngine.Debug.LogWarning("Improper (strict) JSON formatting. First character must be [ or {");
-            return;
-        }
-        try
-        {
-            var pos = start;
-            CopyFrom(ReadValue(text, ref pos));
-        }
-        catch (FormatException e)
-        {
-            Clear();
-            UnityEngine.Debug.LogWarning("Improper JSON formatting: " + e.Message);
-        }
-    }
-
-    void CopyFrom(JSONObject other)
-    {
-        type = other.type; list = other.list; keys = other.keys; str = other.str;
-        n = other.n; useInt = other.useInt; i = other.i; b = other.b;
-    }
-
-    static void SkipSpace(string text, ref int pos)
-    {
-        while (pos < text.Length && char.IsWhiteSpace(text[pos])) pos++;
-    }
-
-    static JSONObject ReadValue(string text, ref int pos)
-    {
-        SkipSpace(text, ref pos);
-        if (pos >= text.Length) throw new FormatException("unexpected end of text");
-        var c = text[pos];
-        if (c == '{')
-        {
-            var obj = new JSONObject(Type.OBJECT);
-            pos++;
-            while (true)
-            {
-                SkipSpace(text, ref pos);
-                if (pos >= text.Length) throw new FormatException("unterminated object");
-                if (text[pos] == '}') { pos++; return obj; }
-                if (text[pos] == ',') { pos++; continue; }
-                if (text[pos] != '"') throw new FormatException("expected a key at " + pos);
-                var key = ReadString(text, ref pos);
-                SkipSpace(text, ref pos);
-                if (pos >= text.Length || text[pos] != ':') throw new FormatException("expected ':' at " + pos);
-                pos++;
-                obj.keys.Add(key);
-                obj.list.Add(ReadValue(text, ref pos));
-            }
-        }
-        if (c == '[')
-        {
-            var arr = new JSONObject(Type.ARRAY);
-            pos++;
-            while (true)
-            {
-                SkipSpace(text, ref pos);
-                if (pos >= text.Length) throw new FormatException("unterminated array");
-                if (text[pos] == ']') { pos++; return arr; }
-                if (text[pos] == ',') { pos++; continue; }
-                arr.list.Add(ReadValue(text, ref pos));
-            }
-        }
-        if (c == '"') return StringObject(ReadString(text, ref pos));
-
-        var end = pos;
-        while (end < text.Length && ",]}".IndexOf(text[end]) < 0 && !char.IsWhiteSpace(text[end])) end++;
-        var token = text.Substring(pos, end - pos);
-        pos = end;
-        switch (token)
-        {
-            case "true": return new JSONObject(true);
-            case "false": return new JSONObject(false);
-            case "null": return new JSONObject();
-            case "NaN": return new JSONObject(float.NaN);
-            case "Infinity": return new JSONObject(float.PositiveInfinity);
-            case "-Infinity": return new JSONObject(float.NegativeInfinity);
-        }
-        if (token.IndexOfAny(new[] { '.', 'e', 'E' }) < 0 &&
-            long.TryParse(token, NumberStyles.Integer, CultureInfo.InvariantCulture, out var l))
-            return new JSONObject(l);
-        if (double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out var d))
-            return new JSONObject((float)d) { i = (long)d };
-        throw new FormatException("bad value '" + token + "'");
-    }
-
-    static string ReadString(string text, ref int pos)
-    {
-        var builder = new StringBuilder();
-        pos++;
-        while (pos < text.Length)
-        {
-            var c = text[pos++];
-            if (c == '"') return builder.ToString();
-            if (c != '\\') { builder.Append(c); continue; }
-            if (pos >= text.Length) break;
-            var e = text[pos++];
-            switch (e)
-            {
-                case 'n': builder.Append('\n'); break;
-                case 'r': builder.Append('\r'); break;
-                case 't': builder.Append('\t'); break;
-                case 'b': builder.Append('\b'); break;
-                case 'f': builder.Append('\f'); break;
-                case 'u':
-                    if (pos + 4 > text.Length) throw new FormatException("bad \\u escape");
-                    builder.Append((char)int.Parse(text.Substring(pos, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
-                    pos += 4;
-                    break;
-                default: builder.Append(e); break;
-            }
-        }
-        throw new FormatException("unterminated string");
     }
 }
