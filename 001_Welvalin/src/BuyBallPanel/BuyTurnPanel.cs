@@ -8,7 +8,6 @@ using Welvalin.Level.Balls.Scripts;
 using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;

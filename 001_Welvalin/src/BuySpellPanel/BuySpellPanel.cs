@@ -5,7 +5,6 @@ using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Purchasing;
 using Welvalin.Services.DevToDevStatistic;
 using Welvalin.Shared.Scripts.Enums;
-using static Welvalin.Shared.Scripts.Game;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Settings;

@@ -2,7 +2,7 @@
  * Models a long-running quest that is finished once the player links a Facebook account.
  * BindListener is the entry point after loading. It first checks the stored connection flag and
  * finishes a Started or Opening quest at once. It then subscribes to messages only while the quest
- * is still open. A TutorialActivated message for the Facebook tutorial moves an Inactive quest to
+ * is still open. A TutorialActivated message for the Facebook tutorial moves a Pending quest to
  * Opening, or straight to Closed if the account is already linked. A SocialNetworkConnected
  * message for Facebook finishes the quest and drops both listeners. GoToTarget opens the quest
  * pop-up if one is in the scene, then shows the Facebook connect modal.
@@ -84,7 +84,7 @@ namespace Welvalin.Quests.LongTimeQuests
                 }
             }
 
-            // Finished and Closed quests never subscribe, while Inactive ones do because they
+            // Finished and Closed quests never subscribe, while Pending ones do because they
             // still wait for the Facebook tutorial to open them.
             if (QuestState == QuestState.Finished ||
                 QuestState == QuestState.Closed)
@@ -105,7 +105,7 @@ namespace Welvalin.Quests.LongTimeQuests
         // Private methods
         private bool HandleTutorialActivatedMessage(IMessage msg)
         {
-            // Only an Inactive quest reacts, so a repeated tutorial message cannot move an Opening
+            // Only a Pending quest reacts, so a repeated tutorial message cannot move an Opening
             // or Finished quest back.
             if (QuestState != QuestState.Pending)
             {
@@ -119,7 +119,7 @@ namespace Welvalin.Quests.LongTimeQuests
             }
 
             // Example: the tutorial fires with the account already linked, so the quest goes from
-            // Inactive to Closed and skips Opening; otherwise it becomes Opening and waits for the
+            // Pending to Closed and skips Opening; otherwise it becomes Opening and waits for the
             // connect message.
             QuestState = MonoSingleton<RequestsManager>.Instance.LocalDataManager.IsFbConnected() ? 
                 QuestState.Closed : 
