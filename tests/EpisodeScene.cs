@@ -133,7 +133,6 @@ public static class EpisodeScene
         }).ToArray());
         Add<ScrollableCamera>("Camera", root);
         Add<Lean.Touch.LeanTouch>("LeanTouch", root);
-        Add<Welvalin.App.TouchInputSwitcher>("TouchInputSwitcher", root);
         Add<EnergyRecoveryController>("EnergyRecovery", root);
         Add<RewardsController>("RewardsController", root);
         var episode = Add<EpisodeSceneController>("EpisodeSceneController", root);
@@ -210,6 +209,19 @@ public static class EpisodeScene
             Set(panel, "_popUpPanelType", popup.Item2);
         }
 
+        var dummy = Panel(root, typeof(DummyPopUpPanel));
+        var containers = Array.CreateInstance(typeof(DummyPopUpPanel).GetNestedType("DummyPopupPanelContainer"), 2);
+        for (var i = 0; i < 2; i++)
+        {
+            var container = Activator.CreateInstance(containers.GetType().GetElementType());
+            var style = (DummyPopupPanelStyle)(i + 1);
+            var box = Add<RectTransform>(style.ToString(), dummy.gameObject);
+            foreach (var (name, value) in new (string, object)[] {("Style", style), ("RectTransform", box), ("Text", Add<TMPro.TextMeshProUGUI>("Text", box.gameObject))})
+                container.GetType().GetField(name).SetValue(container, value);
+            containers.SetValue(container, i);
+        }
+        Set(dummy, "_containers", containers);
+
         foreach (var template in new[] {("_priceItemPrefab", typeof(InteractionObjectPriceItem)), ("_upgradeTabPriceItemTemplate", typeof(InteractionObjectPriceItem)),
                      ("_exchangeTabPositionTemplate", typeof(MarketPlacePositionItem)), ("_advButtonTemplate", typeof(AdvButton))})
         {
@@ -263,11 +275,36 @@ public static class EpisodeScene
         Add<PanelsManager>("PanelsManager", root);
         Add<EnergyRecoverySlotView>("EnergyRecoverySlotView", root);
         Add<ChestIcon>("ChestIcon", root);
-        Add<FlyingResourcesManager>("FlyingResourcesManager", root);
+        FlyingResources(Add<FlyingResourcesManager>("FlyingResourcesManager", root));
+        Add<Camera>("UICamera", root).tag = "UICamera";
         Wire(root);
         foreach (var adv in root.GetComponentsInChildren<AdvButtonSimple>(true))
             ((AdvButtonContent)Get(adv, "_advButtonContent")).Setup(Add<Button>("Watch", adv.gameObject), Add<TMPro.TextMeshProUGUI>("Text", adv.gameObject));
         root.SetActive(true);
+    }
+
+    /// <summary>The flight settings the scene gives FlyingResourcesManager: one blank flight for each resource type.</summary>
+    public static void FlyingResources(FlyingResourcesManager flying)
+    {
+        var flyingParams = Array.CreateInstance(typeof(FlyingResourcesManager).GetNestedType("FlyingResourcesParams", All), Enum.GetValues(typeof(ResourceType)).Length);
+        for (var i = 0; i < flyingParams.Length; i++)
+        {
+            object Entry(string type, params (string, object)[] values)
+            {
+                var entry = Activator.CreateInstance(typeof(FlyingResourcesManager).GetNestedType(type, All));
+                foreach (var (name, value) in values) entry.GetType().GetField(name).SetValue(entry, value);
+                return entry;
+            }
+            Array One(object item) { var array = Array.CreateInstance(item.GetType(), 1); array.SetValue(item, 0); return array; }
+            var group = Entry("ResourceSpownParametersContainer", ("Count", 1), ("FirstTime", 0.2f), ("SecondTime", 0.2f), ("SpeedCurve", new AnimationCurve()));
+            var container = Entry("ResourceContainer", ("MaxValue", int.MaxValue), ("ElementsCount", 1), ("MinSize", 50), ("MaxSize", 50), ("Groups", One(group)));
+            flyingParams.SetValue(Entry("FlyingResourcesParams", ("ResourceType", Enum.GetValues(typeof(ResourceType)).GetValue(i)), ("ResourceContainer", One(container))), i);
+        }
+        Set(flying, "_flyingResourcesParams", flyingParams);
+        var flyingPrefab = Engine.NewPrefab("FlyingResource");
+        flyingPrefab.AddComponent<RectTransform>();
+        Set(flying, "_flyingResourcePrefab", flyingPrefab.AddComponent<FlyingResource>());
+        Wire(flyingPrefab, true);
     }
 
     /// <summary>The sprite table the scene gives SpriteManager: one blank sprite for each key.</summary>
@@ -334,7 +371,8 @@ public static class EpisodeScene
                     else if (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.Assembly == GameAssembly && !ft.IsAbstract)
                     {
                         var existing = mb.GetComponentsInChildren<Component>(true).Concat(mb.GetComponentsInParent<Component>(true))
-                            .Concat(root.GetComponentsInChildren<Component>(true)).FirstOrDefault(ft.IsInstanceOfType);
+                            .Concat(root.GetComponentsInChildren<Component>(true).Where(c => c.GetComponentInParent<PanelBase>(true) == mb.GetComponentInParent<PanelBase>(true)))
+                            .FirstOrDefault(ft.IsInstanceOfType);
                         if (existing == null && depth < 3)
                         {
                             var child = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);

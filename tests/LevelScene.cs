@@ -201,7 +201,11 @@ public static class LevelScene
             Set(go.AddComponent<BricksRecoverySkill>(), "_maxBricks", 100f);
             Set(go.GetComponent<BricksRecoverySkill>(), "_minBricks", 100f);
             go.AddComponent<FogSkill>();
-            Set(go.GetComponent<BricksRecoverySkill>(), "_areas", new Area[0]);
+            Set(go.GetComponent<BricksRecoverySkill>(), "_areas", new[] { new Area { Regions = new[] { new Region { Position = new Vector3(0, 0, 9), Size = new Vector2(12, 12) } } } });
+            var move = new AnimationClip { name = "move" };
+            var controller = go.GetComponentInChildren<Animator>(true).runtimeAnimatorController;
+            controller.animationClips = new[] { move };
+            controller.clipWhileTrue["MoveLeft"] = controller.clipWhileTrue["MoveRight"] = move;
         });
         var unit4 = BrickPrefab<SimpletonBrick>("SimpletonBrickUnit4", go => go.AddComponent<MovableBrick>());
         var list = new[]

@@ -161,7 +161,9 @@ namespace Tests
                 var healths = new System.Collections.Generic.List<int>();
                 MonoSingleton<MessagingSystem>.Instance.AddListener(MessageType.KingBrickHealthChanged, m => { healths.Add(((KingBrickHealthChangedMessage)m).Value); return false; });
                 var ball = Launch(level);
+                var from = king.transform.position;
                 Engine.Run(30);
+                Assert.True(king.transform.position.x < from.x);
                 Assert.Same(king.Config.KingStates[0], king.CurrentState);
                 Hit(ball, king);
                 Engine.Run(2);

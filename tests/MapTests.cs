@@ -352,6 +352,7 @@ namespace Tests
                 RepairInteractionObjectModal.Show(decoration);
                 Run(5);
                 var find = (InteractionObjectFindButton)EpisodeScene.Get(modal, "_findButton");
+                Assert.True(find.gameObject.activeInHierarchy);
                 ((Button)EpisodeScene.Get(find, "_button")).onClick.Invoke();
                 Run(30);
                 Assert.True(Game.SceneManager.IsInArcanoid);
@@ -459,6 +460,7 @@ namespace Tests
                 Tap(second, "_button");
                 Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Controller.EpisodeId == 2, 600);
                 Assert.Equal("Episode2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<EpisodeSceneController>());
                 Assert.Equal(2, Game.SceneManager.CurrentEpisodeId);
             }
         }
@@ -548,6 +550,7 @@ namespace Tests
                 Assert.Equal(elixir + 20, Game.Player.Elixir);
                 Assert.InRange(Map.AdvChest.SecondsToChestReady(), 240 * 60 - 1, 240 * 60);
                 Assert.False(Shown(popup));
+                Assert.Equal("", _errors);
             }
         }
 

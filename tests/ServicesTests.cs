@@ -373,6 +373,8 @@ namespace Tests
                 cloudSave = NPBinding.CloudServices.GetString("WelvalinSave");
                 Assert.False(string.IsNullOrEmpty(cloudSave));
                 Assert.True(NPBinding.CloudServices.SynchroniseCount > 0);
+                Assert.Null(Object.FindObjectOfType<Welvalin.Services.CloudService.CloudSaveFoundModal>());
+                Assert.Null(Object.FindObjectOfType<Welvalin.Services.CloudService.ConfirmSaveLoadModal>());
             }
 
             using (var fresh = new TestGame(giveConsent: false))

@@ -13,6 +13,9 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+        /// <summary>Not a Unity API: the state machine's looping states as the scene gives them, each the clip that
+        /// plays while its bool parameter is true (a triggered state's blank clip ends at once).</summary>
+        public Dictionary<string, AnimationClip> clipWhileTrue { get; } = new Dictionary<string, AnimationClip>();
     }
 
     public struct AnimatorClipInfo
@@ -57,7 +60,12 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            foreach (var state in runtimeAnimatorController?.clipWhileTrue ?? new Dictionary<string, AnimationClip>())
+                if (_parameters.TryGetValue(StringToHash(state.Key), out var on) && on is true) return new[] { new AnimatorClipInfo { clip = state.Value } };
+            return new AnimatorClipInfo[0];
+        }
     }
 
     public class AnimationState

@@ -458,19 +458,12 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate) =>
             _invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay, rate = rate });
 
-        internal static void CancelInvokes(MonoBehaviour owner, string method) =>
-            _invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            _invokes.Any(i => i.owner == owner && (method == null || i.method == method));
-
         static void RunInvokes()
         {
             foreach (var entry in _invokes.ToArray())
             {
                 if (!_invokes.Contains(entry) || entry.time > Time.time) continue;
                 if (entry.owner.destroyed) { _invokes.Remove(entry); continue; }
-                if (!entry.owner.gameObject.activeInHierarchy) continue;
                 if (entry.rate > 0f) entry.time += entry.rate;
                 else _invokes.Remove(entry);
                 var m = FindMethod(entry.owner.GetType(), entry.method, 0);

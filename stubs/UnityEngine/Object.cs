@@ -35,7 +35,8 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
+            if (go != null && go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+            else if (go != null) go.dontDestroyOnLoad = true;
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false, null);
@@ -72,7 +73,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -108,9 +108,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName);
         public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-        public void CancelInvoke() => Engine.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -197,14 +194,6 @@ namespace UnityEngine
             for (var t = transform; t != null; t = t.parent)
                 if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.components.OfType<T>());
             return list.ToArray();
-        }
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
-            {
-                var m = Engine.FindMethod(mb.GetType(), methodName, 1) ?? Engine.FindMethod(mb.GetType(), methodName, 0);
-                if (m != null) Engine.Guard(() => m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { value } : null));
-            }
         }
         public static GameObject CreatePrimitive(PrimitiveType type) { var go = new GameObject(type.ToString()); go.AddComponent<BoxCollider>(); return go; }
         // A name with '/' is a path: its last parts name the object and its parents; a leading '/' starts at a root.
