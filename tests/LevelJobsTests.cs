@@ -81,7 +81,7 @@ namespace Tests
                 Kill(ball, healer);
                 Engine.Run(30);
                 Assert.Equal(2, unit1.Health);
-                unit1.CauseDamage(2, true);
+                MonoSingleton<Welvalin.App.Cheats.CheatManager>.Instance.DestroyAllBricks();
                 Assert.Equal(0, unit1.Health);
             }
         }
@@ -272,6 +272,10 @@ namespace Tests
                 Engine.Run(40);
                 Assert.InRange(wagon.transform.position.z, z - wagon.LevelObjectConfig.WagonDistance + 0.1f, z - 0.1f);
                 Assert.Equal(stopped, wagon.transform.position.z);
+                var shield = Body(Brick<ShieldBrick>(level));
+                LevelScene.Call(wagon.GetComponentInChildren<Welvalin.Bricks.LevelObjects.WagonFront>(), "OnCollisionExit", new Collision(shield, new ContactPoint(shield.transform.position, Vector3.back)));
+                for (var i = 0; i < 4; i++, Engine.Run(40)) LevelScene.Collide(wagon, ball.Collider);
+                Assert.InRange(wagon.transform.position.z - wagon.GetComponent<BoxCollider>().size.z / 2, level.BottomWallBounds.max.z, z);
 
                 LevelScene.Collide(One<Welvalin.Bricks.LevelObjects.CannonObject>(), ball.Collider);
                 var core = One<Welvalin.Bricks.LevelObjects.CannonCore>();
@@ -300,6 +304,18 @@ namespace Tests
                 var superHit = new GameObject("SuperHit") { tag = "SuperHit" }.AddComponent<BoxCollider>();
                 LevelScene.Trigger(paddle, superHit);
                 Assert.False(paddle.GetComponent<BoxCollider>().enabled);
+
+                LevelScene.Set(king.KingJumpBehaviour, "_curve", new AnimationCurve()); // the jump's arc, art the scene loader leaves out
+                king.CauseDamage(5, true); // the second state: Jump, then MoveBack along the jump's path
+                king.KingMoveBehaviour.Stop(); // ends the first state's walk
+                Assert.True(Engine.RunUntil(() => king.KingBrickAnimator.IsJump, 60));
+                var start = king.transform.position;
+                king.KingBrickAnimator.OnJumpStart(); // the takeoff event of the jump clip
+                Assert.True(Engine.RunUntil(() => king.KingMoveBehaviour.IsMove, 300));
+                Assert.NotEqual(start, king.transform.position);
+                var route = ((System.Collections.Generic.Queue<Vector3>)LevelScene.Get(king.KingMoveBehaviour, "_targetPositions"))
+                    .Prepend((Vector3)LevelScene.Get(king.KingMoveBehaviour, "_targetToMove"));
+                Assert.Equal(start, route.Last());
                 king.CauseDamage(king.Health, true);
                 Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 1200));
             }

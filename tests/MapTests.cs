@@ -281,7 +281,7 @@ namespace Tests
                 Run(5);
                 Tap(EpisodeScene.Panel<NoEnergyToStartModal>(), "_buyEnergyWithCoins");
                 Assert.Equal(max, Game.Player.GetEnergyCount());
-                Assert.True(Game.Player.Coin < coins);
+                Assert.Equal(coins - Game.Player.SecondsToCoins(2 * 1800), Game.Player.Coin);
             }
         }
 
@@ -352,10 +352,12 @@ namespace Tests
                 RepairInteractionObjectModal.Show(decoration);
                 Run(5);
                 var find = (InteractionObjectFindButton)EpisodeScene.Get(modal, "_findButton");
+                var energy = Game.Player.GetEnergyCount();
                 ((Button)EpisodeScene.Get(find, "_button")).onClick.Invoke();
                 Run(30);
                 Assert.True(Game.SceneManager.IsInArcanoid);
                 Assert.Equal(Map.GetLastOpenedHouseId(), Game.SceneManager.CurrentLevelId);
+                Assert.Equal(energy - House(Game.SceneManager.CurrentLevelId).GetEnergyCost(), Game.Player.GetEnergyCount());
 
             }
         }
@@ -497,12 +499,18 @@ namespace Tests
             }
         }
 
-        /// <summary>The full-screen chest: its chest clip ends, Take is tapped, its close clip ends.</summary>
-        static void TakeChest()
+        /// <summary>The full-screen chest: its chest clip ends, (the reward is doubled by a video,) Take is tapped, its close clip ends.</summary>
+        static void TakeChest(bool doubledByVideo = false)
         {
             var take = EpisodeScene.Find<Welvalin.UI.GetShopItemPanel.TakeShopItemPanel>();
             var chest = take.GetComponentsInChildren<Welvalin.UI.GetShopItemPanel.ChestAnimatorController>().Single();
             chest.OnChestAnimationCompleted();
+            if (doubledByVideo)
+            {
+                AppodealAds.Unity.Api.Appodeal.LoadedAdTypes = AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO;
+                ((Button)EpisodeScene.Get(EpisodeScene.Get(EpisodeScene.Get(take, "_advButton"), "_advButtonContent"), "_watchAndGetRewardButton")).onClick.Invoke();
+                Run(10);
+            }
             Tap(take, "_takeButton");
             Run(30);
             chest.OnClose();
@@ -521,12 +529,12 @@ namespace Tests
                 Assert.False(daily.IsReadyToOpen());
 
                 daily.MakeReadyToOpen();
-                elixir = Game.Player.Elixir + daily.GetRewardItems()[0].Count;
+                elixir = Game.Player.Elixir + 2 * daily.GetRewardItems()[0].Count;
                 daily.TryCollectReward();
                 Run(10);
                 var popup = EpisodeScene.Panel<Welvalin.UI.ChestPopup>();
                 Tap(popup, "_claimChestButton");
-                TakeChest();
+                TakeChest(doubledByVideo: true);
                 Assert.Equal(elixir, Game.Player.Elixir);
                 Assert.False(daily.IsReadyToOpen());
 

@@ -369,6 +369,7 @@ namespace Tests
                 MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).IsComplete = true;
                 Game.Player.AddResources(ResourceType.Wood, 25);
                 wood = Game.Player.Wood;
+                RequestsManager.Instance.LocalDataManager.ConnectFb("fb-7", "token-1");
                 Game.SaveManager.SaveAll();
                 cloudSave = NPBinding.CloudServices.GetString("WelvalinSave");
                 Assert.False(string.IsNullOrEmpty(cloudSave));
@@ -381,11 +382,13 @@ namespace Tests
                 Start.StartScenePlayer.Tap("_agreeTick");
                 Start.StartScenePlayer.Tap("_agreeButton");
                 Assert.True(Engine.RunUntil(() => Game.SaveManager != null, 600));
+                Assert.False(RequestsManager.Instance.LocalDataManager.IsFbConnected());
                 Assert.Equal(Start.StartScenePlayer.StartSceneName, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
                 Assert.True(Start.StartScenePlayer.Tap("_loadSaveButton"));
                 Assert.True(Start.StartScenePlayer.Tap("_confirmButton"));
                 Assert.True(Engine.RunUntil(() => Start.StartScenePlayer.IsFirstSceneLoaded && Game.Player?.Wood == wood, 3000));
                 Assert.Equal("Episode1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Equal("fb-7", RequestsManager.Instance.LocalDataManager.GetFbUserId());
             }
         }
 
@@ -481,6 +484,7 @@ namespace Tests
                 Assert.True(RequestsManager.Instance.LocalDataManager.IsFbConnected());
                 Assert.Equal("token-1", RequestsManager.Instance.LocalDataManager.GetFbAccessToken());
                 settings = Make<FacebookSettingsController>("Facebook");
+                Assert.True(settings.gameObject.activeSelf);
                 Click(settings, "_button");
                 Assert.False(RequestsManager.Instance.LocalDataManager.IsFbConnected());
             }
@@ -491,7 +495,7 @@ namespace Tests
         [Fact]
         public void Q14_DebugPanelStaysOffWithDebugInfoDisabled_CheatsChangeTheState()
         {
-            using (new TestGame())
+            using (var game = new TestGame())
             {
                 Assert.False(Game.Config.IsDebugInfoEnabled);
                 var panel = Make<DebugPanel>("DebugPanel");
@@ -512,6 +516,13 @@ namespace Tests
                 Assert.True(Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.Quest));
                 cheats.ResetAdvertisingViewHistory();
                 Assert.False(Game.AdvertisingManager.IsVideoAdvLimitExceededOnEpisode(EpisodeAdvPlacement.Quest));
+
+                RequestsManager.Instance.LocalDataManager.ConnectFb("fb-7", "token-1");
+                var player = Game.Player;
+                cheats.ResetSave();
+                Assert.True(Engine.RunUntil(() => TestGame.IsConsentModalShown || Game.Player != player && Start.StartScenePlayer.IsFirstSceneLoaded, TestGame.MaxFrames));
+                game.GiveConsent();
+                Assert.False(RequestsManager.Instance.LocalDataManager.IsFbConnected());
             }
         }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Start;
 using UnityEngine;
 using Welvalin.EventSystem;
@@ -7,6 +8,7 @@ using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Save;
 using Welvalin.Shared.Scripts.Save.JsonStructures;
+using Welvalin.Shared.Scripts.Save.JsonStructures.Player;
 using Welvalin.Shared.Scripts.Settings;
 using Welvalin.Shared.Utils;
 using Welvalin.Tutorial;
@@ -54,6 +56,7 @@ namespace Tests
                 Game.Player.AddResources(ResourceType.Coin, 7);
                 Game.Player.DecreaseEnergyCount(2);
                 MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new LevelCompleteMessage(1, 150));
+                Game.Player.SetNextReward(new RewardToTake {LevelId = 1, Rewards = new[] {new Reward {ResourceType = ResourceType.Coin, Value = 10}}});
                 Engine.Run(5);
                 var wood = Game.Player.Wood;
                 var energy = Game.Player.GetEnergyCount();
@@ -65,6 +68,9 @@ namespace Tests
                 Assert.Equal("Episode1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
                 Assert.Equal(wood, Game.Player.Wood);
                 Assert.Equal(7, Game.Player.Coin);
+                Assert.Equal(150, Game.Player.TotalScore);
+                var reward = Game.Player.GetNextReward().Rewards.Single();
+                Assert.Equal((ResourceType.Coin, 10), (reward.ResourceType, reward.Value));
                 Assert.Equal(energy, Game.Player.GetEnergyCount());
                 var house = Game.MapManager.GetHouseById(1);
                 Assert.Equal(1, house.Level);

@@ -12,6 +12,11 @@ namespace Welvalin.Services
     {
         private static readonly string[] ReadPermissions = {"public_profile", "user_gender", "user_birthday"};
 
+        private void Start()
+        {
+            Activate();
+        }
+
         public static bool IsAvailable()
         {
             return FB.IsInitialized;

@@ -81,7 +81,7 @@ namespace Welvalin.App.Cheats
 
             foreach (var b in brick)
             {
-                b.CauseDamage(b.Health, false);
+                b.CauseDamage(b.Health, true);
             }
         }
 

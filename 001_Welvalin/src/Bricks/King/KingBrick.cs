@@ -6,6 +6,7 @@
  * when its behaviour raises OnEnd. Every health change is announced by
  * KingBrickHealthChangedMessage.
  */
+using System.Linq;
 using Welvalin.Bricks.Animations;
 using Welvalin.Bricks.BrickSkills;
 using Welvalin.EventSystem;
@@ -207,7 +208,7 @@ namespace Welvalin.Bricks.King
                 case State.MoveBack:
                     var path = _kingJumpBehaviour.LastPath;
                     if (path != null && path.Length > 0)
-                        _kingMoveBehaviour.MoveBack(path);
+                        _kingMoveBehaviour.MoveBack(path.Reverse().ToArray());
                     else
                         _isStepRunning = false;
                     break;

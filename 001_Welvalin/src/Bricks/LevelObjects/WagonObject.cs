@@ -124,7 +124,7 @@ namespace Welvalin.Bricks.LevelObjects
             var leftBound = Level.LeftWallBounds.max.x + _colliderBounds.size.x / 1.5f;
             var rightBound = Level.RightWallBounds.min.x - _colliderBounds.size.x / 1.5f;
             var topBound = Level.TopWallBounds.min.z - _colliderBounds.size.z / 1.5f;
-            var bottomBound = Level.BottomWallBounds.min.z - _colliderBounds.size.z / 1.5f;
+            var bottomBound = Level.BottomWallBounds.max.z + _colliderBounds.size.z / 1.5f;
 
             var endpoint = transform.position + -transform.forward * LevelObjectConfig.WagonDistance;
             endpoint = new Vector3(Mathf.Clamp(endpoint.x, leftBound, rightBound), endpoint.y,

@@ -3,6 +3,7 @@ using System.Collections;
 using Welvalin.App;
 using Welvalin.App.Advertising;
 using Welvalin.App.RateApp;
+using Welvalin.App.Server.Managers;
 using Welvalin.Dialogs;
 using Welvalin.EventSystem;
 using Welvalin.Managers;
@@ -93,6 +94,7 @@ namespace Welvalin.Shared.Scripts
             MonoSingleton<QuestController>.Instance.ResetInstance();
             MonoSingleton<DialogsController>.Instance.ResetInstance();
             MonoSingleton<MusicController>.Instance.ResetInstance();
+            MonoSingleton<RequestsManager>.Instance.ResetInstance();
 
             SaveManager = null;
             SceneManager = null;

@@ -20,6 +20,11 @@ namespace Welvalin.App.Server.Managers
             get { return _localDataManager ?? (_localDataManager = new LocalDataManager()); }
         }
 
+        protected override void OnReset()
+        {
+            _localDataManager = null;
+        }
+
 
         public void CheckInternetAccessAndDo(Action internetEnabledAction, Action internetDisabledAction)
         {

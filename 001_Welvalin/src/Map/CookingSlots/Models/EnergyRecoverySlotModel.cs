@@ -116,7 +116,7 @@ namespace Welvalin.Map.CookingSlots.Models
 
 		public int SecondsToFullStorage(int currentBallsCount)
 		{
-			return SecondsToFinishCooking() + (Settings.CookingTime * (Settings.MaxAmount - currentBallsCount));
+			return SecondsToFinishCooking() + (Settings.CookingTime * (Settings.MaxAmount - currentBallsCount - 1));
 		}
 		
 		#endregion

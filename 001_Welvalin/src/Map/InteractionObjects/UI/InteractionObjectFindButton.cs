@@ -119,6 +119,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 return;
             }
             
+            Player.DecreaseEnergyCount(house.GetEnergyCost());
             Game.SceneManager.LoadLevel(house.Settings.Id);
         }
     }

@@ -97,6 +97,7 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
             LastRefreshDate = data["LastRefreshDate"].i;
             IsRatedApp = data.GetIsAppRated();
             IsPaying = data.GetIsPayingUser();
+            TotalScore = data.HasField("TotalScore") ? (int) data["TotalScore"].i : 0;
             Energy = data.GetEnergySave();
             
             if (!data["Quests"].IsNull)
@@ -221,6 +222,7 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
 
             payload.AddField(IsAppRatedKey, data.IsRatedApp);
             payload.AddField(IsPayingUserKey, data.IsPaying);
+            payload.AddField("TotalScore", data.TotalScore);
 
             return payload;
         }
@@ -234,11 +236,10 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
 
             foreach (var reward in data.Rewards)
             {
-                rewardsArray.Add(new JSONObject(new Dictionary<string, string>
-                {
-                    {ResourceTypeKey, ((int) reward.ResourceType).ToString()},
-                    {ValueKey, reward.Value.ToString()}
-                }));
+                var rewardJson = new JSONObject();
+                rewardJson.AddField(ResourceTypeKey, (int) reward.ResourceType);
+                rewardJson.AddField(ValueKey, reward.Value);
+                rewardsArray.Add(rewardJson);
             }
 
             payload.AddField(RewardsKey, rewardsArray);
