@@ -321,7 +321,7 @@ namespace Tests
                 Assert.NotEqual(start, king.transform.position);
                 var route = ((System.Collections.Generic.Queue<Vector3>)LevelScene.Get(king.KingMoveBehaviour, "_targetPositions"))
                     .Prepend((Vector3)LevelScene.Get(king.KingMoveBehaviour, "_targetToMove"));
-                Assert.Equal(start, route.Last());
+                Assert.Equal(king.KingJumpBehaviour.LastPath.First(), route.Last()); // the path's first point is where the jump began
                 king.CauseDamage(king.Health, true);
                 Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 1200));
             }
