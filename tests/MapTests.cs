@@ -328,14 +328,6 @@ namespace Tests
 
                 var decoration = Building<DecorationObject>(InteractionObjectAlias.DecorationBuildingEpisode2);
                 decoration.SetDamaged();
-                RepairInteractionObjectModal.Show(decoration);
-                Run(5);
-                modal.BuildButton.onClick.Invoke();
-                Run(10);
-                Assert.False(decoration.IsWorking());
-                Assert.True(Shown(EpisodeScene.Panel<NotEnoughConsumableModal>()), _errors);
-                EpisodeScene.Panel<NotEnoughConsumableModal>().Close(false);
-                Run(5);
 
                 Game.Player.AddResources(ResourceType.Elixir, 50);
                 Game.Player.AddResources(ResourceType.Wood, 50);
@@ -351,6 +343,7 @@ namespace Tests
                 Run(700);
                 RepairInteractionObjectModal.Show(decoration);
                 Run(5);
+                Assert.False(modal.BuildButton.transform.parent.gameObject.activeInHierarchy); // a consumable is short
                 var find = (InteractionObjectFindButton)EpisodeScene.Get(modal, "_findButton");
                 Assert.True(find.gameObject.activeInHierarchy);
                 var energy = Game.Player.GetEnergyCount();
@@ -442,17 +435,19 @@ namespace Tests
         [Fact]
         public void M10_PortalWorksOnceItsConditionsHold_AndTheWorldsModalTravels()
         {
-            using (OnMap(1, () => WinAndClean(1, 2, 3, 4)))
+            using (OnMap(1, () => { WinAndClean(1, 2, 3, 4); TutorialTests.PlayDialog(); }))
             {
                 var portal = EpisodeScene.Find<Welvalin.Map.InteractionObjects.Models.Portal.PortalModel>();
                 Assert.Equal(1, portal.State);
                 Assert.False(portal.IsWorking());
                 var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
                 blocker.SetDamaged();
-                blocker.SetWorking();
-                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(
-                    new Welvalin.EventSystem.Messages.AfterInteractionBuildingCompletedMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
+                Game.Player.AddResources(ResourceType.Elixir, 50);
+                Game.Player.AddResources(ResourceType.Wood, 50);
+                RepairInteractionObjectModal.Show(blocker);
                 Run(5);
+                EpisodeScene.Panel<RepairInteractionObjectModal>().BuildButton.onClick.Invoke();
+                Run(10);
                 Assert.Equal(2, portal.State);
                 Assert.True(portal.IsWorking());
 
