@@ -87,10 +87,10 @@ namespace Tests
 
         static bool Shown(Component panel) => panel.gameObject.activeInHierarchy;
 
-        // ---- M1 map state, M3 level result, and the house status rules they rest on ----
+        // ---- map state, level result, and the house status rules they rest on ----
 
         [Fact]
-        public void M1_MapIsBuiltFromSettingsAndSave_WithItsGates()
+        public void MapIsBuiltFromSettingsAndSave_WithItsGates()
         {
             using (var game = new TestGame())
             {
@@ -121,7 +121,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M3_LevelResultIsRecorded_WinOpensTheNextHouseAfterCleaning_LossIsCounted()
+        public void LevelResultIsRecorded_WinOpensTheNextHouseAfterCleaning_LossIsCounted()
         {
             using (new TestGame())
             {
@@ -206,10 +206,10 @@ namespace Tests
             }
         }
     
-        // ---- jobs that start in the episode scene ----
+        // ---- what starts in the episode scene ----
 
         [Fact]
-        public void M2_SelectedHouseStartsItsLevel_TooLittleEnergyOpensTheNoEnergyModal()
+        public void SelectedHouseStartsItsLevel_TooLittleEnergyOpensTheNoEnergyModal()
         {
             using (OnMap())
             {
@@ -237,7 +237,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M4_CleaningAWonHouseTakesItsPriceAndOpensTheNextHouse()
+        public void CleaningAWonHouseTakesItsPriceAndOpensTheNextHouse()
         {
             using (OnMap(1, () => { WinAndClean(1); Win(2); }))
             {
@@ -256,7 +256,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M5_EnergyIsRecoveredOfflineAndLive_AndRefilledForCoins()
+        public void EnergyIsRecoveredOfflineAndLive_AndRefilledForCoins()
         {
             using (var game = OnMap())
             {
@@ -286,7 +286,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M5_RewardedVideoGivesTheEnergyToStartTheHouse_OnlyWhenTheVideoIsReady()
+        public void RewardedVideoGivesTheEnergyToStartTheHouse_OnlyWhenTheVideoIsReady()
         {
             using (OnMap(1, () => Game.Player.DecreaseEnergyCount(Game.Player.GetEnergyCount())))
             {
@@ -312,7 +312,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M6_RepairTakesThePrice_ShortOfResourcesOrConsumableShowsTheirModals()
+        public void RepairTakesThePrice_ShortOfResourcesOrConsumableShowsFind()
         {
             using (OnMap(1, () => { WinAndClean(1, 2, 3, 4); TutorialTests.PlayDialog(); }))
             {
@@ -357,7 +357,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M7_MarketExchangeTakesFrom_PaysToAfterItsTime_OneAtATime_AndUpgrades()
+        public void MarketExchangeTakesFrom_PaysToAfterItsTime_OneAtATime_AndUpgrades()
         {
             using (OnMap())
             {
@@ -390,7 +390,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M8_FarmAccruesPerMinuteUpToItsCapacity_AndATapCollects()
+        public void FarmAccruesPerMinuteUpToItsCapacity_AndATapCollects()
         {
             using (OnMap())
             {
@@ -415,7 +415,7 @@ namespace Tests
         }
     
         [Fact]
-        public void M9_ObeliskSellsFireBallsForCoins()
+        public void ObeliskSellsFireBallsForCoins()
         {
             using (OnMap())
             {
@@ -433,7 +433,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M10_PortalWorksOnceItsConditionsHold_AndTheWorldsModalTravels()
+        public void PortalWorksOnceItsConditionsHold_AndTheWorldsModalTravels()
         {
             using (OnMap(1, () => { WinAndClean(1, 2, 3, 4); TutorialTests.PlayDialog(); }))
             {
@@ -463,7 +463,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M11_AdvChestWaitsForItsTimer_DailyChestRewardStepsFollowLevelsFinished()
+        public void AdvChestWaitsForItsTimer_DailyChestRewardStepsFollowLevelsFinished()
         {
             using (OnMap(1, () => WinAndClean(1, 2, 3)))
             {
@@ -516,7 +516,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M11_ChestRewardIsTakenThroughTheFullScreenPanel_AdChestNeedsAReadyVideo()
+        public void ChestRewardIsTakenThroughTheFullScreenPanel_AdChestNeedsAReadyVideo()
         {
             using (OnMap(1, () => { WinAndClean(1, 2, 3); House(8).OnLevelEnter(); }))
             {
@@ -559,7 +559,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M12_TheRewardQueuedByTheLevelIsCreditedOnTheMap()
+        public void TheRewardQueuedByTheLevelIsCreditedOnTheMap()
         {
             var wood = 0;
             using (OnMap(1, () =>

@@ -86,10 +86,10 @@ namespace Tests
 
         static void Click(Component owner, string button) => ((Button)LevelScene.Get(owner, button)).onClick.Invoke();
 
-        // ---- Q9 rewarded ads and the interstitial gate ----
+        // ---- rewarded ads and the interstitial gate ----
 
         [Fact]
-        public void Q9_RewardedVideoIsShownOnlyWhenLoaded_CountsAgainstItsPlacementLimits()
+        public void RewardedVideoIsShownOnlyWhenLoaded_CountsAgainstItsPlacementLimits()
         {
             using (OnMap())
             {
@@ -129,7 +129,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q9_PlacementState_LimitWindowCooldownAndStoredHistory()
+        public void PlacementState_LimitWindowCooldownAndStoredHistory()
         {
             using (new TestGame())
             {
@@ -165,7 +165,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q9_InterstitialGate_NeedsEnabledLevelAndRoomInItsLimit()
+        public void InterstitialGate_NeedsEnabledLevelAndRoomInItsLimit()
         {
             using (new TestGame())
             {
@@ -182,10 +182,10 @@ namespace Tests
             }
         }
 
-        // ---- Q7 shop and receipt validation ----
+        // ---- shop and receipt validation ----
 
         [Fact]
-        public void Q7_ShopSellsForCoins_StorePurchaseIsCreditedOnceOnlyWhenPaid()
+        public void ShopSellsForCoins_StorePurchaseIsCreditedOnceOnlyWhenPaid()
         {
             using (OnMap())
             {
@@ -221,7 +221,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q7_ReceiptValidation_RejectsMissingAndForgedReceipts()
+        public void ReceiptValidation_RejectsMissingAndForgedReceipts()
         {
             using (OnMap())
             {
@@ -247,7 +247,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q7_AppropriatePackIsTheFirstChestCoveringTheShortfall()
+        public void AppropriatePackIsTheFirstChestCoveringTheShortfall()
         {
             using (new TestGame())
             {
@@ -260,10 +260,10 @@ namespace Tests
             }
         }
 
-        // ---- Q8 offer ----
+        // ---- offer ----
 
         [Fact]
-        public void Q8_OfferStartsWhenHouse7IsCleaned_AndLastsItsWindow()
+        public void OfferStartsWhenHouse7IsCleaned_AndLastsItsWindow()
         {
             using (new TestGame())
             {
@@ -291,7 +291,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q8_OfferOlderThanTwoWindowsRestartsOnTheNextStart()
+        public void OfferOlderThanTwoWindowsRestartsOnTheNextStart()
         {
             using (var game = new TestGame())
             {
@@ -301,10 +301,10 @@ namespace Tests
             }
         }
 
-        // ---- Q10 notifications ----
+        // ---- notifications ----
 
         [Fact]
-        public void Q10_PauseSchedulesTheNotificationsWhoseConditionsHold_OutsideQuietHoursAndSpaced()
+        public void PauseSchedulesTheNotificationsWhoseConditionsHold_OutsideQuietHoursAndSpaced()
         {
             using (new TestGame())
             {
@@ -334,7 +334,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q10_CloseNotificationsArePushedToTheMinimumSpacing()
+        public void CloseNotificationsArePushedToTheMinimumSpacing()
         {
             using (new TestGame())
             {
@@ -359,10 +359,10 @@ namespace Tests
             }
         }
 
-        // ---- S4 cloud save ----
+        // ---- cloud save ----
 
         [Fact]
-        public void S4_SaveIsUploaded_AndAFreshInstallIsOfferedItAndReloadsWithIt()
+        public void SaveIsUploaded_AndAFreshInstallIsOfferedItAndReloadsWithIt()
         {
             string cloudSave;
             int wood;
@@ -396,10 +396,10 @@ namespace Tests
             }
         }
 
-        // ---- Q5 achievements, Q6 leaderboard, Q12 sharing ----
+        // ---- achievements, leaderboard, sharing ----
 
         [Fact]
-        public void Q5_Q6_SignedInPlayerGetsAchievementsFromMessagesAndPostsTotalScore()
+        public void SignedInPlayerGetsAchievementsFromMessagesAndPostsTotalScore()
         {
             using (new TestGame())
             {
@@ -428,7 +428,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q12_LevelShareSendsTheTextThroughTheShareIntent()
+        public void LevelShareSendsTheTextThroughTheShareIntent()
         {
             using (new TestGame())
             {
@@ -441,10 +441,10 @@ namespace Tests
             }
         }
 
-        // ---- Q11 rate prompt, Q13 Facebook ----
+        // ---- rate prompt, Facebook ----
 
         [Fact]
-        public void Q11_RatePromptAfterTheBossDialog_RatingIsRemembered()
+        public void RatePromptAfterTheBossDialog_RatingIsRemembered()
         {
             using (var game = new TestGame())
             {
@@ -472,7 +472,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q13_FacebookConnectIsSavedAndDisconnectClearsIt()
+        public void FacebookConnectIsSavedAndDisconnectClearsIt()
         {
             using (var game = new TestGame())
             {
@@ -496,10 +496,10 @@ namespace Tests
             }
         }
 
-        // ---- Q14 cheats, Q15 time scale and touch blocking ----
+        // ---- cheats, time scale and touch blocking ----
 
         [Fact]
-        public void Q14_DebugPanelStaysOffWithDebugInfoDisabled_CheatsChangeTheState()
+        public void DebugPanelStaysOffWithDebugInfoDisabled_CheatsChangeTheState()
         {
             using (var game = new TestGame())
             {
@@ -533,7 +533,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q15_TimeScaleEffectEasesBack_AndTouchBlockExpiresThroughTheSwitcher()
+        public void TimeScaleEffectEasesBack_AndTouchBlockExpiresThroughTheSwitcher()
         {
             using (new TestGame())
             {
@@ -567,10 +567,10 @@ namespace Tests
             }
         }
 
-        // ---- S5 settings ----
+        // ---- settings ----
 
         [Fact]
-        public void S5_AudioToggles_LanguageChangeReloads_EscapeOpensExitThatQuits()
+        public void AudioToggles_LanguageChangeReloads_EscapeOpensExitThatQuits()
         {
             using (OnMap())
             {
