@@ -379,7 +379,8 @@ namespace Tests
                 Assert.Equal(MarketPlaceExchangeStatus.Exchanging, exchange.GetStatus());
                 exchange.ExchangeStartedTime -= 60;
                 Assert.True(exchange.IsExchangingFinished());
-                exchange.FinishExchange();
+                Run(2);
+                Tap(EpisodeScene.Find<MarketPlaceExchangeTimeIcon>(), "_exchangeFinishedButton");
                 Assert.Equal(elixir + 5, Game.Player.Elixir);
                 Assert.False(exchange.IsExchanging());
 
@@ -453,6 +454,7 @@ namespace Tests
                 Run(5);
                 Assert.Equal(2, portal.State);
                 Assert.True(portal.IsWorking());
+                Assert.True(Engine.RunUntil(() => !Welvalin.App.TouchInputSwitcher.IsDisabled(), 120));
 
                 var worlds = Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModal.Show();
                 Run(5);

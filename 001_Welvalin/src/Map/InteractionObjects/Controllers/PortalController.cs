@@ -160,13 +160,13 @@ namespace Welvalin.Map.InteractionObjects.Controllers
         
         private void MoveCameraToHouse()
         {
+            TouchInputSwitcher.EnabledInput(DisabledTag);
+
             if (_houseTransform == null)
             {
                 SendWorkingMessage();
                 return;
             }
-            
-            TouchInputSwitcher.EnabledInput(DisabledTag);
             
             ScrollableCamera.MoveCameraToTarget(_houseTransform, null, true, SendWorkingMessage);
         }
