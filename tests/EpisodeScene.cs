@@ -22,6 +22,7 @@ using Welvalin.Map.InteractionObjects.Models.Portal;
 using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Map.InteractionObjects.UI.Worlds;
 using Welvalin.Map.ScriptableObjects;
+using Welvalin.Quests.Behaviour;
 using Welvalin.Map.Scripts.Controllers;
 using Welvalin.Map.Scripts.Views;
 using Welvalin.Shared.Scripts;
@@ -123,14 +124,7 @@ public static class EpisodeScene
         idle.transform.SetParent(config.MarketPlaceExchangeTimeIcon.transform, false);
         Set(config.MarketPlaceExchangeTimeIcon, "_idle", idle);
 
-        var resources = Add<ResourceController>("ResourceController", root);
-        Set(resources, "_items", new[] {ResourceType.Elixir, ResourceType.Wood, ResourceType.Crystal, ResourceType.Coin}.Select(type =>
-        {
-            var go = new GameObject(type.ToString());
-            go.transform.SetParent(resources.transform, false);
-            return new ResourceControllerItem {ResourceType = type, Text = go.AddComponent<TMPro.TextMeshProUGUI>(), IconTransform = go.transform,
-                Animator = go.AddComponent<Animator>(), Button = go.AddComponent<Button>()};
-        }).ToArray());
+        ResourceItems(Add<ResourceController>("ResourceController", root));
         Add<ScrollableCamera>("Camera", root);
         Add<Lean.Touch.LeanTouch>("LeanTouch", root);
         Add<EnergyRecoveryController>("EnergyRecovery", root);
@@ -198,6 +192,7 @@ public static class EpisodeScene
             Set(panel, "_modalPanelType", modal.Value);
         }
 
+        Shop(Panel(root, typeof(ShopPanel)));
         foreach (var episodeId in new[] {1, 2})
             Set(Add<WorldsModalItem>("World" + episodeId, Panel(root, typeof(WorldsModal)).gameObject), "_episodeId", episodeId);
 
@@ -272,6 +267,19 @@ public static class EpisodeScene
         Set(sprites, "_chestSprites", SpriteEntries(sprites, "_chestSprites", "Type", Enum.GetValues(typeof(Welvalin.UI.Shop.Enums.ChestType))));
         Set(sprites, "_consumableOutlinedSprites", SpriteEntries(sprites, "_consumableOutlinedSprites", "Consumable", Enum.GetValues(typeof(InteractionObjectConsumable))));
 
+        Set(sprites, "_questSprites", SpriteEntries(sprites, "_questSprites", "SpriteName", new[] {"Daily"}));
+        Set(sprites, "_namedSprites", SpriteEntries(sprites, "_namedSprites", "Name", new[] {"Coins", "Elixir", "Wood", "Crystal", "Coin"}));
+        var quests = Add<QuestPopUpPanel>("QuestPopUpPanel", root);
+        Set(quests, "_questItemsContainer", Add<VerticalLayoutGroup>("Items", quests.gameObject).transform);
+        var questItem = Engine.NewPrefab("QuestItem");
+        questItem.AddComponent<RectTransform>();
+        questItem.AddComponent<LayoutElement>();
+        var reward = Add<QuestReward>("Reward", questItem);
+        Set(reward, "_firstImage", Add<RectTransform>("FirstImage", reward.gameObject).gameObject.AddComponent<Image>());
+        Set(quests, "_questItemPrefab", questItem.AddComponent<QuestItem>());
+        Wire(questItem, true);
+        ((AdvButtonContent)Get(questItem.GetComponentInChildren<AdvButtonSimple>(true), "_advButtonContent")).Setup(Add<Button>("Watch", questItem), Add<TMPro.TextMeshProUGUI>("Text", questItem));
+
         Add<PanelsManager>("PanelsManager", root);
         Add<EnergyRecoverySlotView>("EnergyRecoverySlotView", root);
         Add<ChestIcon>("ChestIcon", root);
@@ -281,6 +289,23 @@ public static class EpisodeScene
         foreach (var adv in root.GetComponentsInChildren<AdvButtonSimple>(true))
             ((AdvButtonContent)Get(adv, "_advButtonContent")).Setup(Add<Button>("Watch", adv.gameObject), Add<TMPro.TextMeshProUGUI>("Text", adv.gameObject));
         root.SetActive(true);
+    }
+
+    /// <summary>A resource bar's four items: the count, icon and button of each resource the player holds.</summary>
+    public static void ResourceItems(Component bar) => Set(bar, "_items", new[] {ResourceType.Elixir, ResourceType.Wood, ResourceType.Crystal, ResourceType.Coin}.Select(type =>
+    {
+        var go = new GameObject(type.ToString());
+        go.transform.SetParent(bar.transform, false);
+        return new ResourceControllerItem {ResourceType = type, Text = go.AddComponent<TMPro.TextMeshProUGUI>(), IconTransform = go.transform,
+            Animator = go.AddComponent<Animator>(), Button = go.AddComponent<Button>()};
+    }).ToArray());
+
+    /// <summary>The shop as a scene holds it: its four tabs, one for each content, and its own resource bar.</summary>
+    public static void Shop(Component shop)
+    {
+        foreach (var tab in new[] {"_resourcesButton", "_coinsButton", "_chestsButton", "_spellsButton"})
+            Set(shop, tab, Add<ShopTab>(tab, shop.gameObject));
+        ResourceItems(Set(shop, "_resourceController", Add<ShopResourceController>("ShopResourceController", shop.gameObject)).GetComponentInChildren<ShopResourceController>(true));
     }
 
     /// <summary>The flight settings the scene gives FlyingResourcesManager: one blank flight for each resource type.</summary>
@@ -347,7 +372,7 @@ public static class EpisodeScene
     /// Unity's deserialization: arrays and lists are never null and [Serializable] classes are created; a null
     /// reference to a game component points at the one of that type under the root, else at a child holding one.
     /// </summary>
-    static void Wire(GameObject root, bool asset = false, int depth = 0)
+    public static void Wire(GameObject root, bool asset = false, int depth = 0)
     {
         foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
         {

@@ -44,7 +44,7 @@ public static class LevelJobsScene
         var sprites = MonoSingleton<SpriteManager>.Instance;
         Fill(sprites, "_spellSprites", "SpellCategory", typeof(SpellCategory), item => item.GetType().GetField("Sprite").SetValue(item, Activator.CreateInstance(typeof(Sprite), true)));
         Fill(sprites, "_resourceTypeSprites", "ResourceType", typeof(ResourceType), item => item.GetType().GetField("Sprite").SetValue(item, Activator.CreateInstance(typeof(Sprite), true)));
-        Fill(UnityEngine.Object.FindObjectOfType<BrickInfoController>(), "_bricksInfo", "_brickName", typeof(Welvalin.Bricks.Enums.BrickName), item => { });
+        Fill(UnityEngine.Object.FindObjectOfType<InfoCardController>().GetComponentInChildren<BrickInfoController>(true), "_bricksInfo", "_brickName", typeof(Welvalin.Bricks.Enums.BrickName), item => { });
 
         var slow = UnityEngine.Object.FindObjectOfType<Welvalin.BuffsDebuffs.Spells.SlowTimeBuff>();
         ((Transform)LevelScene.Get(slow, "_bottomBorderTransform")).position = new Vector3(0, 0, -3);

@@ -150,6 +150,8 @@ namespace Tests
             {
                 StartLevel(1);
                 Game.Player.AddResources(ResourceType.Coin, 1000);
+                One<Welvalin.UI.Arkanoid.Spells.BombingSpellController>().Button.onClick.Invoke();
+                Assert.True(One<Welvalin.UI.Arkanoid.Spells.CloseSpellController>().gameObject.activeInHierarchy);
                 One<UiController>().BuySpell(SpellCategory.Wall, () => { });
                 Welvalin.BuySpellPanel.BuySpellPanel panel = null;
                 Assert.True(Engine.RunUntil(() => (panel = One<Welvalin.BuySpellPanel.BuySpellPanel>()) != null && panel.IsOpened, 600));
@@ -195,12 +197,19 @@ namespace Tests
         {
             using (new TestGame())
             {
+                Game.MapManager.GetHouseById(1).Level = 1;
+                Game.MapManager.GetHouseById(8).CompleteLevel(100);
                 var level = StartLevel(1);
                 Game.Player.IncreaseSpell(SpellCategory.Wall, 1);
                 var count = Game.Player.GetSpellCount(SpellCategory.Wall);
                 var wall = One<WallSpell>();
                 var fence = One<Welvalin.Level.Scenes.Scripts.DecorationFenceCollider>();
-                wall.Activate();
+                One<Welvalin.UI.Arkanoid.Spells.WallSpellController>().Button.onClick.Invoke();
+                Welvalin.Arkanoid.InfoCard.SpellInfoController card = null;
+                Assert.True(Engine.RunUntil(() => (card = One<Welvalin.Arkanoid.InfoCard.SpellInfoController>()) != null, 60));
+                Assert.False(wall.IsSpellEnabled);
+                ((UnityEngine.UI.Button)LevelScene.Get(card, "_closeButton")).onClick.Invoke();
+                Assert.Contains("Spell_Wall", Game.Player.ShowedInfoCards);
                 Assert.Equal(count - 1, Game.Player.GetSpellCount(SpellCategory.Wall));
                 Assert.True(fence.BoxCollider.enabled);
                 wall.Deactivate();

@@ -12,6 +12,7 @@ using Welvalin.Arkanoid;
 using Welvalin.Arkanoid.FingerPaddle;
 using Welvalin.Arkanoid.FingerPaddle.Views;
 using Welvalin.Arkanoid.InfoCard;
+using Welvalin.ArkanoidLevel.InfoCard;
 using Welvalin.Arkanoid.LevelMessages;
 using Welvalin.Arkanoid.UI;
 using Welvalin.Arkanoid.UI.Camera;
@@ -365,13 +366,7 @@ public static class LevelScene
         Set(lightning, "_lightingSpellChainSpotPrefab", Prefab("ChainSpot").AddComponent<LightingSpellComponent>());
 
         var ui = Go("UI", s, ui: true);
-        var resourceBar = Add<ResourceController>("ResourceController", ui.transform);
-        Set(resourceBar, "_items", new[] { ResourceType.Elixir, ResourceType.Wood, ResourceType.Crystal, ResourceType.Coin }.Select(type =>
-        {
-            var go = Go(type.ToString(), resourceBar.transform);
-            return new Welvalin.UI.ResourcePanel.ResourceControllerItem { ResourceType = type, Text = go.AddComponent<TMPro.TextMeshProUGUI>(),
-                IconTransform = go.transform, Animator = go.AddComponent<Animator>(), Button = go.AddComponent<UnityEngine.UI.Button>() };
-        }).ToArray());
+        EpisodeScene.ResourceItems(Add<ResourceController>("ResourceController", ui.transform));
         Add<BallsCountPanel>("BallsCountPanel", ui.transform);
         Add<BallsCountPanelElement>("BallElement", ui.transform).gameObject.SetActive(false);
         Add<GamePhasePanel>("GamePhasePanel", ui.transform);
@@ -381,7 +376,15 @@ public static class LevelScene
         Add<Welvalin.Arkanoid.Replay.ReplayManager>("ReplayController", ui.transform).gameObject.AddComponent<Welvalin.Arkanoid.Replay.ReplayController>();
         var info = Add<InfoCardController>("InfoCards", ui.transform);
         foreach (var type in new[] { typeof(SpellInfoController), typeof(BrickInfoController), typeof(BonusInfoController), typeof(LevelObjectInfoController), typeof(ResourceInfoController), typeof(ComboInfoController) })
-            Go(type.Name, info.transform).AddComponent(type);
+            Go(type.Name, info.transform).AddComponent(type).gameObject.SetActive(false);
+        Set(info.GetComponentInChildren<SpellInfoController>(true), "_spellsInfo", ((SpellCategory[])Enum.GetValues(typeof(SpellCategory))).Select(c => Set(new SpellInfo(), "_spellCategory", c)).ToArray());
+        Set(info.GetComponentInChildren<LevelObjectInfoController>(true), "_levelObjectsInfo",
+            new[] { "BombBrick", "CannonBrick", "WagonBrick" }.Select(tag => Set(new LevelObjectInfo(), "_levelObjectTag", tag)).ToArray());
+        Add<Camera>("UICamera", ui.transform, "UICamera");
+        Add<CloseSpellController>("ClosedSpellPopup", ui.transform).gameObject.SetActive(false);
+        var fog = Add<FogController>("Fog", s);
+        for (var z = 0; z < 20; z += 4)
+            Add<FogSection>("FogSection" + z, fog.transform).transform.localPosition = new Vector3(0, 0, z);
 
         Add<Lean.Touch.LeanTouch>("LeanTouch", s);
         var balls = Add<BallController>("BallController", s);
@@ -428,12 +431,16 @@ public static class LevelScene
                      (typeof(GoalsPanel), ModalPanelType.LevelGoal), (typeof(Welvalin.EndLevelPanel.EndLevelPanel), ModalPanelType.EndLevel),
                      (typeof(BuyTurnPanel), ModalPanelType.BuyTurn), (typeof(Welvalin.BuySpellPanel.BuySpellPanel), ModalPanelType.BuySpell),
                      (typeof(UseSpellPanel), ModalPanelType.UseSpellPanel), (typeof(PauseModal), ModalPanelType.PauseModal),
+                     (typeof(Welvalin.UI.Shop.ShopPanel), ModalPanelType.Shop),
                  })
         {
             var go = Go(type.Name, panels.transform);
             Set(go.AddComponent(type), "_modalPanelType", panelType);
             go.SetActive(false);
         }
+        var shop = panels.GetComponentInChildren<Welvalin.UI.Shop.ShopPanel>(true);
+        EpisodeScene.Shop(shop);
+        EpisodeScene.Wire(shop.gameObject);
         Add<TouchBlocker>("TouchBlocker", panels.transform);
         Add<StarsProgressBar>("Progress", panels.transform);
         Add<Welvalin.EndLevelPanel.RewardTemplateController>("Rewards", panels.transform);

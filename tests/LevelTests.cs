@@ -153,7 +153,13 @@ namespace Tests
 
                 Lose(Launch(level));
                 Assert.True(Engine.RunUntil(() => (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null && panel.IsOpened, 600));
-                ((UnityEngine.UI.Button)LevelScene.Get(panel, "_closeButton")).onClick.Invoke();
+                Game.Player.TakeResources(new Welvalin.Shared.Scripts.Settings.PriceItem { Count = 800, Resource = ResourceType.Coin });
+                ((UnityEngine.UI.Button)LevelScene.Get(panel, "_buyWithCoins")).onClick.Invoke();
+                Welvalin.UI.Shop.ShopPanel shop = null;
+                Assert.True(Engine.RunUntil(() => (shop = Object.FindObjectOfType<Welvalin.UI.Shop.ShopPanel>()) != null && shop.IsOpened && !panel.IsOpened, 600));
+                Assert.True(((Component)LevelScene.Get(shop, "_coinsContent")).gameObject.activeSelf);
+                Assert.Equal(50, Game.Player.Coin);
+                shop.OnCancel();
                 Assert.True(Engine.RunUntil(() => Game.MapManager.GetHouseById(1).TimesLost == 1, 600));
                 Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<Welvalin.EndLevelPanel.EndLevelPanel>() != null, 600));
             }

@@ -1,10 +1,8 @@
-// Quests (job Q1): through the game as the start joins it; the quest panel is built as the episode scene holds it.
+// Quests (job Q1): through the game as the start joins it; the quest panel is the episode scene's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AppodealAds.Unity.Api;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Welvalin.Enums;
@@ -12,7 +10,6 @@ using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.EventSystem.Messages.LevelMessages;
-using Welvalin.Map.CookingSlots.UI;
 using Welvalin.Map.InteractionObjects.Enums;
 using Welvalin.Quests;
 using Welvalin.Quests.Behaviour;
@@ -82,14 +79,16 @@ namespace Tests
                 Assert.Equal(QuestState.Finished, small.QuestState);
 
                 Appodeal.LoadedAdTypes = Appodeal.REWARDED_VIDEO;
-                var panel = QuestPanel.Create();
-                Engine.Run(2);
+                EpisodeScene.Install();
+                Game.SceneManager.LoadEpisode(1);
+                QuestPopUpPanel panel = null;
+                Assert.True(Engine.RunUntil(() => (panel = EpisodeScene.Find<QuestPopUpPanel>()) != null && panel.QuestItems.Count > 0, 600));
                 Assert.Equal(Quests.GetActiveQuests().Count, panel.QuestItems.Count);
                 Assert.IsType<CompleteLevelAndBuildBuildingQuest>(panel.QuestItems[0].Quest);
                 var item = panel.QuestItems.Single(i => i.Quest == small);
 
                 var expected = Expected(small, 2);
-                QuestPanel.AdvButton(item).onClick.Invoke();
+                item.GetComponentsInChildren<Button>(true).Single(b => b.name == "Watch").onClick.Invoke();
                 Engine.Run(10);
                 AssertWallet(expected);
                 Assert.DoesNotContain(small, Quests.GetActiveQuests());
@@ -202,77 +201,5 @@ namespace Tests
                 Assert.Equal(QuestState.Finished, facebook.QuestState);
             }
         }
-    }
-
-    /// <summary>The quest panel and its row prefab, wired as the episode scene would.</summary>
-    internal static class QuestPanel
-    {
-        private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-        private static void Set(object target, string field, object value) => LevelScene.Set(target, field, value);
-
-        private static T Ui<T>(string name, Transform parent) where T : Component
-        {
-            var go = new GameObject(name);
-            go.AddComponent<RectTransform>();
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
-        }
-
-        // The sprite lists the scene gives SpriteManager: a quest icon and the reward icons by name.
-        private static void WireSprites()
-        {
-            var sprites = MonoSingleton<SpriteManager>.Instance;
-            object Entries(string field, string key, string[] names)
-            {
-                var f = typeof(SpriteManager).GetField(field, All);
-                var type = f.FieldType.GetElementType();
-                var array = Array.CreateInstance(type, names.Length);
-                for (var i = 0; i < names.Length; i++)
-                {
-                    var entry = Activator.CreateInstance(type, true);
-                    type.GetField(key).SetValue(entry, names[i]);
-                    type.GetField("Sprite").SetValue(entry, Resources.Load<Sprite>(names[i]));
-                    array.SetValue(entry, i);
-                }
-
-                return array;
-            }
-
-            Set(sprites, "_questSprites", Entries("_questSprites", "SpriteName", new[] {"Daily"}));
-            Set(sprites, "_namedSprites", Entries("_namedSprites", "Name", new[] {"Coins", "Elixir", "Wood", "Crystal", "Coin"}));
-        }
-
-        public static QuestPopUpPanel Create()
-        {
-            WireSprites();
-            Set(MonoSingleton<global::Shared.Scripts.Panels.PanelsManager>.Instance, "_touchBlocker",
-                Ui<Welvalin.Assets.Scripts.UI.TouchBlocker>("TouchBlocker", null));
-            var prefab = new GameObject("QuestItem");
-            prefab.SetActive(false);
-            prefab.AddComponent<RectTransform>();
-            prefab.AddComponent<LayoutElement>();
-            var reward = Ui<QuestReward>("Reward", prefab.transform);
-            Set(reward, "_firstImage", Ui<Image>("FirstImage", reward.transform));
-            var adv = Ui<AdvButtonSimple>("AdvButton", prefab.transform);
-            var advContent = new AdvButtonContent();
-            advContent.Setup(Ui<Button>("Watch", adv.transform), Ui<TextMeshProUGUI>("Text", adv.transform));
-            Set(adv, "_advButtonContent", advContent);
-            var item = prefab.AddComponent<QuestItem>();
-            Set(item, "_questRewards", new[] {reward});
-            Set(item, "_completeQuestReward", reward);
-            Set(item, "_advButton", adv);
-
-            var go = new GameObject("QuestPopUpPanel");
-            go.SetActive(false);
-            go.AddComponent<Animator>();
-            var panel = go.AddComponent<QuestPopUpPanel>();
-            Set(panel, "_questItemPrefab", item);
-            Set(panel, "_questItemsContainer", Ui<VerticalLayoutGroup>("Items", go.transform).transform);
-            go.SetActive(true);
-            return panel;
-        }
-
-        public static Button AdvButton(QuestItem item) => item.GetComponentsInChildren<Button>(true).Single(b => b.name == "Watch");
     }
 }
