@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -40,12 +39,10 @@ using Welvalin.UI.Shop;
 using Welvalin.UI.StartLevelPopUp;
 using Shared.Scripts.Panels;
 using Object = UnityEngine.Object;
+using static Reflect;
 
 public static class EpisodeScene
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-    static readonly Assembly GameAssembly = typeof(MapManager).Assembly;
-
     static readonly Dictionary<Type, ModalPanelType> Modals = new Dictionary<Type, ModalPanelType>
     {
         {typeof(StartLevelModal), ModalPanelType.StartLevelModal},
@@ -60,24 +57,6 @@ public static class EpisodeScene
         {typeof(ChestPopup), ModalPanelType.Chest},
         {typeof(ShopPanel), ModalPanelType.Shop},
     };
-
-    public static T Set<T>(T target, string field, object value)
-    {
-        FindField(target.GetType(), field).SetValue(target, value);
-        return target;
-    }
-
-    public static object Get(object target, string field) => FindField(target.GetType(), field).GetValue(target);
-
-    public static object Call(object target, string method) =>
-        target.GetType().GetMethod(method, All) is MethodInfo m ? m.Invoke(target, null) : throw new MissingMethodException(method);
-
-    static FieldInfo FindField(Type type, string name)
-    {
-        for (var t = type; t != null; t = t.BaseType)
-            if (t.GetField(name, All | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
-        throw new MissingFieldException(type.Name, name);
-    }
 
     /// <summary>The panels' open and close clips end: the animation events the engine would send.</summary>
     public static void Animate()
@@ -169,7 +148,7 @@ public static class EpisodeScene
         model.StateItems = new[] {PortalState(1, PortalStateConditionType.LevelCleaned, "_levelCleanedCondition", "_levelId", lastHouse)}
             .Concat(blocker == null ? new PortalStateItem[0] : new[] {PortalState(2, PortalStateConditionType.InteractionBuildingWorking,
                 "_interactoinBuildingWorkingCondition", "_objectAlias", blocker.Settings.Alias)}).ToArray();
-        Wire(root);
+        Wire(root, true);
         root.SetActive(true);
     }
 
@@ -222,7 +201,7 @@ public static class EpisodeScene
         {
             var prefab = Engine.NewPrefab(template.Item1);
             prefab.AddComponent(template.Item2);
-            Wire(prefab, true);
+            Wire(prefab, true, true);
             Set(Panel(root, template.Item1 == "_priceItemPrefab" ? typeof(RepairInteractionObjectModal) : typeof(MarketPlaceObjectModal)), template.Item1, prefab);
         }
 
@@ -277,7 +256,7 @@ public static class EpisodeScene
         var reward = Add<QuestReward>("Reward", questItem);
         Set(reward, "_firstImage", Add<RectTransform>("FirstImage", reward.gameObject).gameObject.AddComponent<Image>());
         Set(quests, "_questItemPrefab", questItem.AddComponent<QuestItem>());
-        Wire(questItem, true);
+        Wire(questItem, true, true);
         ((AdvButtonContent)Get(questItem.GetComponentInChildren<AdvButtonSimple>(true), "_advButtonContent")).Setup(Add<Button>("Watch", questItem), Add<TMPro.TextMeshProUGUI>("Text", questItem));
 
         Add<PanelsManager>("PanelsManager", root);
@@ -285,7 +264,7 @@ public static class EpisodeScene
         Add<ChestIcon>("ChestIcon", root);
         FlyingResources(Add<FlyingResourcesManager>("FlyingResourcesManager", root));
         Add<Camera>("UICamera", root).tag = "UICamera";
-        Wire(root);
+        Wire(root, true);
         foreach (var adv in root.GetComponentsInChildren<AdvButtonSimple>(true))
             ((AdvButtonContent)Get(adv, "_advButtonContent")).Setup(Add<Button>("Watch", adv.gameObject), Add<TMPro.TextMeshProUGUI>("Text", adv.gameObject));
         root.SetActive(true);
@@ -329,7 +308,7 @@ public static class EpisodeScene
         var flyingPrefab = Engine.NewPrefab("FlyingResource");
         flyingPrefab.AddComponent<RectTransform>();
         Set(flying, "_flyingResourcePrefab", flyingPrefab.AddComponent<FlyingResource>());
-        Wire(flyingPrefab, true);
+        Wire(flyingPrefab, true, true);
     }
 
     /// <summary>The sprite table the scene gives SpriteManager: one blank sprite for each key.</summary>
@@ -355,7 +334,7 @@ public static class EpisodeScene
     {
         var go = Engine.NewPrefab(name);
         var component = go.AddComponent<T>();
-        Wire(go, true);
+        Wire(go, true, true);
         return component;
     }
 
@@ -366,62 +345,5 @@ public static class EpisodeScene
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
         return go.AddComponent(type);
-    }
-
-    /// <summary>
-    /// Unity's deserialization: arrays and lists are never null and [Serializable] classes are created; a null
-    /// reference to a game component points at the one of that type under the root, else at a child holding one.
-    /// </summary>
-    public static void Wire(GameObject root, bool asset = false, int depth = 0)
-    {
-        foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-        {
-            for (var t = mb.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
-            {
-                foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
-                {
-                    var engineComponent = typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly != GameAssembly && f.FieldType != typeof(Transform) && !f.FieldType.IsAbstract;
-                    if (engineComponent && f.GetValue(mb) is Component held && held && (held.gameObject == mb.gameObject || held is Button && held.GetComponent<Image>() == null))
-                        f.SetValue(mb, null);
-                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(mb) is object v && !(v is Object o && !o) && !(v is Array a && a.Length == 0))
-                        continue;
-                    var ft = f.FieldType;
-                    if (ft.IsArray)
-                    {
-                        var found = root.GetComponentsInChildren<Component>(true).Where(ft.GetElementType().IsInstanceOfType).ToArray();
-                        var arr = Array.CreateInstance(ft.GetElementType(), ft.GetElementType().Assembly == GameAssembly ? found.Length : 0);
-                        if (arr.Length > 0) Array.Copy(found, arr, found.Length);
-                        f.SetValue(mb, arr);
-                    }
-                    else if (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.Assembly == GameAssembly && !ft.IsAbstract)
-                    {
-                        var existing = mb.GetComponentsInChildren<Component>(true).Concat(mb.GetComponentsInParent<Component>(true))
-                            .Concat(root.GetComponentsInChildren<Component>(true).Where(c => c.GetComponentInParent<PanelBase>(true) == mb.GetComponentInParent<PanelBase>(true)))
-                            .FirstOrDefault(ft.IsInstanceOfType);
-                        if (existing == null && depth < 3)
-                        {
-                            var child = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);
-                            child.transform.SetParent(mb.transform, false);
-                            existing = child.AddComponent(ft);
-                            Wire(child, asset, depth + 1);
-                        }
-                        f.SetValue(mb, existing);
-                    }
-                    else if (engineComponent)
-                    {
-                        var container = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);
-                        container.transform.SetParent(mb.transform, false);
-                        var child = asset ? Engine.NewPrefab(f.Name) : new GameObject(f.Name);
-                        child.transform.SetParent(container.transform, false);
-                        if (ft == typeof(Button)) child.AddComponent<Image>();
-                        f.SetValue(mb, child.GetComponent(ft) ?? child.AddComponent(ft));
-                    }
-                    else if (ft.IsClass && ft.Assembly == GameAssembly && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
-                        f.SetValue(mb, Activator.CreateInstance(ft));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-                        f.SetValue(mb, Activator.CreateInstance(ft));
-                }
-            }
-        }
     }
 }

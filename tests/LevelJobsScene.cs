@@ -26,19 +26,19 @@ public static class LevelJobsScene
             var brick = movable.GetComponent<Brick>();
             if (brick.BrickAnimator is MovableBrickAnimator) continue;
             var animator = brick.BrickAnimator.gameObject.AddComponent<MovableBrickAnimator>();
-            LevelScene.Set(brick, "_brickAnimator", animator);
+            Reflect.Set(brick, "_brickAnimator", animator);
         }
 
-        var bricks = ((Welvalin.Shared.Scripts.PrefabFactory.BrickPrefab[])LevelScene.Get(UnityEngine.Object.FindObjectOfType<Welvalin.Shared.Scripts.PrefabFactory>(), "_bricks")).Select(p => p.Prefab);
+        var bricks = ((Welvalin.Shared.Scripts.PrefabFactory.BrickPrefab[])Reflect.Get(UnityEngine.Object.FindObjectOfType<Welvalin.Shared.Scripts.PrefabFactory>(), "_bricks")).Select(p => p.Prefab);
         foreach (var animator in bricks.Concat(UnityEngine.Object.FindObjectsOfType<Brick>().Select(b => b.gameObject)).SelectMany(go => go.GetComponentsInChildren<BrickAnimator>(true)))
-            if (((Array)LevelScene.Get(animator, "_weights")).Length == 0)
+            if (((Array)Reflect.Get(animator, "_weights")).Length == 0)
             {
                 var weights = Array.CreateInstance(typeof(BrickAnimator).GetNestedType("Weight", BindingFlags.NonPublic), 1);
                 var weight = Activator.CreateInstance(weights.GetType().GetElementType());
                 weight.GetType().GetField("TriggerName").SetValue(weight, "Idle1");
                 weight.GetType().GetField("Value").SetValue(weight, 1);
                 weights.SetValue(weight, 0);
-                LevelScene.Set(animator, "_weights", weights);
+                Reflect.Set(animator, "_weights", weights);
             }
 
         var sprites = MonoSingleton<SpriteManager>.Instance;
@@ -47,8 +47,8 @@ public static class LevelJobsScene
         Fill(UnityEngine.Object.FindObjectOfType<InfoCardController>().GetComponentInChildren<BrickInfoController>(true), "_bricksInfo", "_brickName", typeof(Welvalin.Bricks.Enums.BrickName), item => { });
 
         var slow = UnityEngine.Object.FindObjectOfType<Welvalin.BuffsDebuffs.Spells.SlowTimeBuff>();
-        ((Transform)LevelScene.Get(slow, "_bottomBorderTransform")).position = new Vector3(0, 0, -3);
-        ((Transform)LevelScene.Get(slow, "_topBorderTransform")).position = new Vector3(0, 0, 5);
+        ((Transform)Reflect.Get(slow, "_bottomBorderTransform")).position = new Vector3(0, 0, -3);
+        ((Transform)Reflect.Get(slow, "_topBorderTransform")).position = new Vector3(0, 0, 5);
         var prefabs = new GameObject("SpellPrefabs");
         prefabs.SetActive(false);
         var comet = new GameObject("Bombing");
@@ -58,19 +58,19 @@ public static class LevelJobsScene
         bomb.transform.localPosition = new Vector3(0, 5, 0);
         var falling = bomb.AddComponent<Welvalin.BuffsDebuffs.Spells.Bomb>();
         foreach (var (name, value) in new[] { ("_gravityFrom", 0.25f), ("_gravityTo", 0.25f), ("_damageMultiplier", 1f) })
-            LevelScene.Set(falling, name, value);
-        LevelScene.Set(UnityEngine.Object.FindObjectOfType<Welvalin.BuffsDebuffs.Spells.BombingBuff>(), "_bombingPrefab", comet);
+            Reflect.Set(falling, name, value);
+        Reflect.Set(UnityEngine.Object.FindObjectOfType<Welvalin.BuffsDebuffs.Spells.BombingBuff>(), "_bombingPrefab", comet);
 
         var panel = UnityEngine.Object.FindObjectOfType<global::Shared.Scripts.Panels.PanelsManager>().GetComponentsInChildren<Welvalin.BuySpellPanel.BuySpellPanel>(true).First();
-        if (((Array)LevelScene.Get(panel, "_buySpellButtons")).Length == 0)
+        if (((Array)Reflect.Get(panel, "_buySpellButtons")).Length == 0)
         {
             var button = new GameObject("BuySpellButton", typeof(RectTransform));
             button.transform.SetParent(panel.transform, false);
-            LevelScene.Set(panel, "_buySpellButtons", new[] { button.AddComponent<Welvalin.BuySpellPanel.BuySpellButton>() });
+            Reflect.Set(panel, "_buySpellButtons", new[] { button.AddComponent<Welvalin.BuySpellPanel.BuySpellButton>() });
         }
         foreach (var simple in panel.transform.parent.GetComponentsInChildren<Welvalin.Map.CookingSlots.UI.AdvButtonSimple>(true))
-            if (LevelScene.Get(LevelScene.Get(simple, "_advButtonContent"), "_watchAndGetRewardButton") == null)
-                ((Welvalin.Map.CookingSlots.UI.AdvButtonContent)LevelScene.Get(simple, "_advButtonContent")).Setup(
+            if (Reflect.Get(Reflect.Get(simple, "_advButtonContent"), "_watchAndGetRewardButton") == null)
+                ((Welvalin.Map.CookingSlots.UI.AdvButtonContent)Reflect.Get(simple, "_advButtonContent")).Setup(
                     simple.gameObject.AddComponent<UnityEngine.UI.Button>(), simple.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
     }
 

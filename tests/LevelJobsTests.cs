@@ -155,7 +155,7 @@ namespace Tests
                 One<UiController>().BuySpell(SpellCategory.Wall, () => { });
                 Welvalin.BuySpellPanel.BuySpellPanel panel = null;
                 Assert.True(Engine.RunUntil(() => (panel = One<Welvalin.BuySpellPanel.BuySpellPanel>()) != null && panel.IsOpened, 600));
-                ((UnityEngine.UI.Button)LevelScene.Get(panel.GetComponentInChildren<Welvalin.BuySpellPanel.BuySpellButton>(), "_button")).onClick.Invoke();
+                ((UnityEngine.UI.Button)Reflect.Get(panel.GetComponentInChildren<Welvalin.BuySpellPanel.BuySpellButton>(), "_button")).onClick.Invoke();
                 Assert.Equal(995, Game.Player.Coin);
                 Assert.True(One<WallSpell>().IsSpellEnabled);
                 Assert.True(Engine.RunUntil(() => !panel.IsOpened && !LevelScene.Level.Paused, 600));
@@ -208,7 +208,7 @@ namespace Tests
                 Welvalin.Arkanoid.InfoCard.SpellInfoController card = null;
                 Assert.True(Engine.RunUntil(() => (card = One<Welvalin.Arkanoid.InfoCard.SpellInfoController>()) != null, 60));
                 Assert.False(wall.IsSpellEnabled);
-                ((UnityEngine.UI.Button)LevelScene.Get(card, "_closeButton")).onClick.Invoke();
+                ((UnityEngine.UI.Button)Reflect.Get(card, "_closeButton")).onClick.Invoke();
                 Assert.Contains("Spell_Wall", Game.Player.ShowedInfoCards);
                 Assert.Equal(count - 1, Game.Player.GetSpellCount(SpellCategory.Wall));
                 Assert.True(fence.BoxCollider.enabled);
@@ -288,7 +288,7 @@ namespace Tests
                 Assert.InRange(wagon.transform.position.z, z - wagon.LevelObjectConfig.WagonDistance + 0.1f, z - 0.1f);
                 Assert.Equal(stopped, wagon.transform.position.z);
                 var shield = Body(Brick<ShieldBrick>(level));
-                LevelScene.Call(wagon.GetComponentInChildren<Welvalin.Bricks.LevelObjects.WagonFront>(), "OnCollisionExit", new Collision(shield, new ContactPoint(shield.transform.position, Vector3.back)));
+                Reflect.Call(wagon.GetComponentInChildren<Welvalin.Bricks.LevelObjects.WagonFront>(), "OnCollisionExit", new Collision(shield, new ContactPoint(shield.transform.position, Vector3.back)));
                 for (var i = 0; i < 4; i++, Engine.Run(40)) LevelScene.Collide(wagon, ball.Collider);
                 Assert.InRange(wagon.transform.position.z - wagon.GetComponent<BoxCollider>().size.z / 2, level.BottomWallBounds.max.z, z);
 
@@ -320,7 +320,7 @@ namespace Tests
                 LevelScene.Trigger(paddle, superHit);
                 Assert.False(paddle.GetComponent<BoxCollider>().enabled);
 
-                LevelScene.Set(king.KingJumpBehaviour, "_curve", new AnimationCurve()); // the jump's arc, art the scene loader leaves out
+                Reflect.Set(king.KingJumpBehaviour, "_curve", new AnimationCurve()); // the jump's arc, art the scene loader leaves out
                 king.CauseDamage(5, true); // the second state: Jump, then MoveBack along the jump's path
                 king.KingMoveBehaviour.Stop(); // ends the first state's walk
                 Assert.True(Engine.RunUntil(() => king.KingBrickAnimator.IsJump, 60));
@@ -328,8 +328,8 @@ namespace Tests
                 king.KingBrickAnimator.OnJumpStart(); // the takeoff event of the jump clip
                 Assert.True(Engine.RunUntil(() => king.KingMoveBehaviour.IsMove, 300));
                 Assert.NotEqual(start, king.transform.position);
-                var route = ((System.Collections.Generic.Queue<Vector3>)LevelScene.Get(king.KingMoveBehaviour, "_targetPositions"))
-                    .Prepend((Vector3)LevelScene.Get(king.KingMoveBehaviour, "_targetToMove"));
+                var route = ((System.Collections.Generic.Queue<Vector3>)Reflect.Get(king.KingMoveBehaviour, "_targetPositions"))
+                    .Prepend((Vector3)Reflect.Get(king.KingMoveBehaviour, "_targetToMove"));
                 Assert.Equal(king.KingJumpBehaviour.LastPath.First(), route.Last()); // the path's first point is where the jump began
                 king.CauseDamage(king.Health, true);
                 Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 1200));
@@ -400,7 +400,7 @@ namespace Tests
                 var ball = Launch(level);
                 var controller = One<Welvalin.UI.Arkanoid.Pause.PauseModalController>();
                 Welvalin.UI.Arkanoid.Pause.PauseModal modal = null;
-                void Tap(object owner, string button) => ((UnityEngine.UI.Button)LevelScene.Get(owner, button)).onClick.Invoke();
+                void Tap(object owner, string button) => ((UnityEngine.UI.Button)Reflect.Get(owner, button)).onClick.Invoke();
                 Tap(controller, "_pauseButton");
                 Assert.True(Engine.RunUntil(() => (modal = One<Welvalin.UI.Arkanoid.Pause.PauseModal>()) != null && modal.IsOpened && level.Paused, 600));
                 Assert.True(ball.Sleeping);
@@ -427,7 +427,7 @@ namespace Tests
                 var ball = Launch(level);
                 Engine.Run(30);
                 var paddle = Paddle<FingerPaddleModel>();
-                LevelScene.Call(paddle, "OnCollisionExit", new Collision(ball.Collider, new ContactPoint(paddle.transform.position, Vector3.forward)));
+                Reflect.Call(paddle, "OnCollisionExit", new Collision(ball.Collider, new ContactPoint(paddle.transform.position, Vector3.forward)));
                 Assert.Equal(1, paddle.BallHitsCount);
 
                 var brick = level.GetBricks()[0];

@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Welvalin.Arkanoid;
@@ -48,12 +47,10 @@ using Welvalin.UI.StartsProgressBar;
 using Shared.Scripts.Panels;
 using Shared.Scripts.Panels.Controllers;
 using Level = Welvalin.Arkanoid.Level;
+using static Reflect;
 
 public static class LevelScene
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-    static readonly Assembly GameAssembly = typeof(Level).Assembly;
-
     public static Level Level => UnityEngine.Object.FindObjectOfType<Level>();
 
     /// <summary>Plays the scene loader for the level scene from now on (call after the game has started).</summary>
@@ -79,36 +76,6 @@ public static class LevelScene
         }
     }
 
-    // ---- reflection: what the engine does with serialized values and messages ----
-
-    public static T Set<T>(T target, string field, object value)
-    {
-        FindField(target.GetType(), field).SetValue(target, value);
-        return target;
-    }
-
-    public static object Get(object target, string field) => FindField(target.GetType(), field).GetValue(target);
-
-    public static object Call(object target, string method, params object[] args)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var m = t.GetMethods(All | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-            if (m != null) return m.Invoke(target, args);
-        }
-        throw new MissingMethodException(target.GetType().Name, method);
-    }
-
-    static FieldInfo FindField(Type type, string name)
-    {
-        for (var t = type; t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, All | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(type.Name, name);
-    }
-
     /// <summary>A collision of the ball (or any object) with the collider's object, delivered as the engine would.</summary>
     public static void Collide(Component receiver, Collider other) =>
         Call(receiver, "OnCollisionEnter", new Collision(other, new ContactPoint(other.transform.position, Vector3.back)));
@@ -124,40 +91,6 @@ public static class LevelScene
     }
 
     static T Add<T>(string name, Transform parent, string tag = null) where T : Component => Go(name, parent, tag).AddComponent<T>();
-
-    /// <summary>
-    /// Unity's deserialization: arrays and lists are never null and [Serializable] classes are created; a null
-    /// reference to a game component points at the one of that type in the same scene or prefab.
-    /// </summary>
-    static void Wire(GameObject root)
-    {
-        var components = root.GetComponentsInChildren<Component>(true);
-        foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-        {
-            for (var t = mb.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
-            {
-                foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                        continue;
-                    var ft = f.FieldType;
-                    var value = f.GetValue(mb);
-                    if (ft.IsArray && ft.GetElementType().Assembly == GameAssembly && typeof(Component).IsAssignableFrom(ft.GetElementType())
-                        && (value == null || ((Array)value).Length == 0))
-                    {
-                        var found = components.Where(ft.GetElementType().IsInstanceOfType).ToArray();
-                        var arr = Array.CreateInstance(ft.GetElementType(), found.Length);
-                        Array.Copy(found, arr, found.Length);
-                        f.SetValue(mb, arr);
-                    }
-                    else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == GameAssembly && !(value is UnityEngine.Object o && o))
-                        f.SetValue(mb, mb.GetComponent(ft) ?? mb.gameObject.GetComponentsInChildren<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
-                                       ?? mb.gameObject.GetComponentsInParent<Component>(true).FirstOrDefault(ft.IsInstanceOfType)
-                                       ?? components.FirstOrDefault(ft.IsInstanceOfType));
-                }
-            }
-        }
-    }
 
     // ---- prefabs ----
 
@@ -440,7 +373,7 @@ public static class LevelScene
         }
         var shop = panels.GetComponentInChildren<Welvalin.UI.Shop.ShopPanel>(true);
         EpisodeScene.Shop(shop);
-        EpisodeScene.Wire(shop.gameObject);
+        Wire(shop.gameObject, true);
         Add<TouchBlocker>("TouchBlocker", panels.transform);
         Add<StarsProgressBar>("Progress", panels.transform);
         Add<Welvalin.EndLevelPanel.RewardTemplateController>("Rewards", panels.transform);

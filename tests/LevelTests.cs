@@ -111,7 +111,7 @@ namespace Tests
                 var prefab = new GameObject("ProtectiveWall"); // the wall prefab house 11's layout names
                 prefab.SetActive(false);
                 Object.DontDestroyOnLoad(prefab);
-                LevelScene.Set(prefab.AddComponent<ProtectiveWall>(), "_wallConfig", prefab.AddComponent<WallConfig>());
+                Reflect.Set(prefab.AddComponent<ProtectiveWall>(), "_wallConfig", prefab.AddComponent<WallConfig>());
                 Resources.Register("Level/Bricks/Prefabs/Walls/ProtectiveWall", prefab);
                 var level = StartLevel(11);
                 var wall = Object.FindObjectOfType<ProtectiveWall>();
@@ -119,7 +119,7 @@ namespace Tests
                 var ball = Launch(level);
                 var bricks = level.GetBricks().OrderBy(b => b.BrickConfig.HasProtectiveWall()).ToArray();
                 foreach (var brick in bricks.Take(4)) Kill(ball, brick);
-                Assert.DoesNotContain("Hide", ((Animator)LevelScene.Get(wall, "_animator")).TriggersSet);
+                Assert.DoesNotContain("Hide", ((Animator)Reflect.Get(wall, "_animator")).TriggersSet);
                 Kill(ball, bricks[4]);
                 Assert.True(Engine.RunUntil(() => wall == null && level.LevelPhase == LevelPhase.Win, 600));
                 Engine.Run(5);
@@ -146,7 +146,7 @@ namespace Tests
 
                 BuyTurnPanel panel = null;
                 Assert.True(Engine.RunUntil(() => (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null && panel.IsOpened, 600));
-                ((UnityEngine.UI.Button)LevelScene.Get(panel, "_buyWithCoins")).onClick.Invoke();
+                ((UnityEngine.UI.Button)Reflect.Get(panel, "_buyWithCoins")).onClick.Invoke();
                 Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.SelectBall, 600));
                 Assert.Equal(1, level.BallsLeft);
                 Assert.Equal(850, Game.Player.Coin);
@@ -154,10 +154,10 @@ namespace Tests
                 Lose(Launch(level));
                 Assert.True(Engine.RunUntil(() => (panel = Object.FindObjectOfType<BuyTurnPanel>()) != null && panel.IsOpened, 600));
                 Game.Player.TakeResources(new Welvalin.Shared.Scripts.Settings.PriceItem { Count = 800, Resource = ResourceType.Coin });
-                ((UnityEngine.UI.Button)LevelScene.Get(panel, "_buyWithCoins")).onClick.Invoke();
+                ((UnityEngine.UI.Button)Reflect.Get(panel, "_buyWithCoins")).onClick.Invoke();
                 Welvalin.UI.Shop.ShopPanel shop = null;
                 Assert.True(Engine.RunUntil(() => (shop = Object.FindObjectOfType<Welvalin.UI.Shop.ShopPanel>()) != null && shop.IsOpened && !panel.IsOpened, 600));
-                Assert.True(((Component)LevelScene.Get(shop, "_coinsContent")).gameObject.activeSelf);
+                Assert.True(((Component)Reflect.Get(shop, "_coinsContent")).gameObject.activeSelf);
                 Assert.Equal(50, Game.Player.Coin);
                 shop.OnCancel();
                 Assert.True(Engine.RunUntil(() => Game.MapManager.GetHouseById(1).TimesLost == 1, 600));

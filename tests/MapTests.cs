@@ -71,7 +71,7 @@ namespace Tests
 
         static void Tap(Component panel, string button)
         {
-            ((Button)EpisodeScene.Get(panel, button)).onClick.Invoke();
+            ((Button)Reflect.Get(panel, button)).onClick.Invoke();
             Run(3);
         }
 
@@ -294,7 +294,7 @@ namespace Tests
                 Run(30);
                 EpisodeScene.Panel<StartLevelModal>().PlayButton.onClick.Invoke();
                 Run(30);
-                var video = (Button)EpisodeScene.Get(EpisodeScene.Get(EpisodeScene.Panel<NoEnergyToStartModal>(), "_advButton"), "_watchAndGetRewardButton");
+                var video = (Button)Reflect.Get(Reflect.Get(EpisodeScene.Panel<NoEnergyToStartModal>(), "_advButton"), "_watchAndGetRewardButton");
                 Assert.False(video.interactable);
                 video.onClick.Invoke();
                 Run(100);
@@ -322,7 +322,7 @@ namespace Tests
                 Game.Player.TakeResources(new Welvalin.Shared.Scripts.Settings.PriceItem {Resource = ResourceType.Elixir, Count = Game.Player.Elixir});
                 RepairInteractionObjectModal.Show(blocker);
                 Run(5);
-                Assert.True(((Component)EpisodeScene.Get(modal, "_findButton")).gameObject.activeSelf);
+                Assert.True(((Component)Reflect.Get(modal, "_findButton")).gameObject.activeSelf);
                 modal.Close(false);
                 Run(5);
 
@@ -344,10 +344,10 @@ namespace Tests
                 RepairInteractionObjectModal.Show(decoration);
                 Run(5);
                 Assert.False(modal.BuildButton.transform.parent.gameObject.activeInHierarchy); // a consumable is short
-                var find = (InteractionObjectFindButton)EpisodeScene.Get(modal, "_findButton");
+                var find = (InteractionObjectFindButton)Reflect.Get(modal, "_findButton");
                 Assert.True(find.gameObject.activeInHierarchy);
                 var energy = Game.Player.GetEnergyCount();
-                ((Button)EpisodeScene.Get(find, "_button")).onClick.Invoke();
+                ((Button)Reflect.Get(find, "_button")).onClick.Invoke();
                 Run(30);
                 Assert.True(Game.SceneManager.IsInArcanoid);
                 Assert.Equal(Map.GetLastOpenedHouseId(), Game.SceneManager.CurrentLevelId);
@@ -384,7 +384,7 @@ namespace Tests
                 modal.Init(market);
                 Shared.Scripts.Panels.PanelsManager.Instance.ShowPanel(modal);
                 Run(5);
-                EpisodeScene.Call(modal, "UpgradeButtonPressed");
+                Reflect.Call(modal, "UpgradeButtonPressed");
                 Assert.Equal(1, market.Level);
                 Assert.Contains(exchange.GetAllMarketPlacePositions(), p => p.Name == "wood_to_elixir_2");
             }
@@ -426,7 +426,7 @@ namespace Tests
                 Run(5);
                 var modal = EpisodeScene.Panel<BuyFireBuffModal>();
                 Assert.True(Shown(modal));
-                ((Button[])EpisodeScene.Get(modal, "_buyBallsWithCoins"))[0].onClick.Invoke();
+                ((Button[])Reflect.Get(modal, "_buyBallsWithCoins"))[0].onClick.Invoke();
                 Run(5);
                 Assert.Equal(fire + 1, Game.Player.GetBallCount(Welvalin.Balls.Enums.BallCategory.Fire));
                 Assert.Equal(0, Game.Player.Coin);
@@ -508,7 +508,7 @@ namespace Tests
             if (doubledByVideo)
             {
                 AppodealAds.Unity.Api.Appodeal.LoadedAdTypes = AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO;
-                ((Button)EpisodeScene.Get(EpisodeScene.Get(EpisodeScene.Get(take, "_advButton"), "_advButtonContent"), "_watchAndGetRewardButton")).onClick.Invoke();
+                ((Button)Reflect.Get(Reflect.Get(Reflect.Get(take, "_advButton"), "_advButtonContent"), "_watchAndGetRewardButton")).onClick.Invoke();
                 Run(10);
             }
             Tap(take, "_takeButton");
@@ -542,7 +542,7 @@ namespace Tests
                 Tap(EpisodeScene.Find<ChestIcon>(), "_button");
                 Run(10);
                 Assert.True(Shown(popup));
-                var video = (Button)EpisodeScene.Get(EpisodeScene.Get(EpisodeScene.Get(popup, "_advButton"), "_advButtonContent"), "_watchAndGetRewardButton");
+                var video = (Button)Reflect.Get(Reflect.Get(Reflect.Get(popup, "_advButton"), "_advButtonContent"), "_watchAndGetRewardButton");
                 Assert.False(video.interactable);
                 video.onClick.Invoke();
                 Run(10);

@@ -79,12 +79,12 @@ namespace Tests
             var go = new GameObject(name);
             go.SetActive(false);
             var component = go.AddComponent<T>();
-            foreach (var field in fields) LevelScene.Set(component, field.field, field.value);
+            foreach (var field in fields) Reflect.Set(component, field.field, field.value);
             go.SetActive(true);
             return component;
         }
 
-        static void Click(Component owner, string button) => ((Button)LevelScene.Get(owner, button)).onClick.Invoke();
+        static void Click(Component owner, string button) => ((Button)Reflect.Get(owner, button)).onClick.Invoke();
 
         // ---- rewarded ads and the interstitial gate ----
 
@@ -195,7 +195,7 @@ namespace Tests
                 var spell = shop.SpellsItems.GetSpellData(SpellCategory.Bombing)[0];
                 var notEnough = 0;
                 Action onNotEnough = () => notEnough++;
-                LevelScene.Call(spells, "OnSpellTap", onNotEnough, spell.Count, SpellCategory.Bombing, spell.Price, null);
+                Reflect.Call(spells, "OnSpellTap", onNotEnough, spell.Count, SpellCategory.Bombing, spell.Price, null);
                 Assert.Equal(1, notEnough);
 
                 var coins = shop.CoinsItems[0];
@@ -214,7 +214,7 @@ namespace Tests
                 Assert.True(EpisodeScene.Find<TakeShopItemPanel>().gameObject.activeInHierarchy);
 
                 var bombs = Game.Player.GetSpellCount(SpellCategory.Bombing);
-                LevelScene.Call(spells, "OnSpellTap", onNotEnough, spell.Count, SpellCategory.Bombing, spell.Price, null);
+                Reflect.Call(spells, "OnSpellTap", onNotEnough, spell.Count, SpellCategory.Bombing, spell.Price, null);
                 Assert.Equal(bombs + spell.Count, Game.Player.GetSpellCount(SpellCategory.Bombing));
                 Assert.Equal(before + 100 - spell.Price.Count, Game.Player.Coin);
             }
@@ -310,17 +310,17 @@ namespace Tests
             {
                 var manager = MonoSingleton<LocalNotificationsManager>.Instance;
                 Assert.False(PlayerPrefs.HasKey("First_Notification_Sent"));
-                LevelScene.Call(manager, "OnApplicationPause", false);
+                Reflect.Call(manager, "OnApplicationPause", false);
                 Assert.Empty(NotificationManager.Scheduled);
 
-                LevelScene.Call(manager, "OnApplicationPause", true);
+                Reflect.Call(manager, "OnApplicationPause", true);
                 var messages = NotificationManager.Scheduled.Select(n => n.Message).ToList();
                 Assert.DoesNotContain("LocalNotifications/hour_4_1", messages);
                 Assert.Contains("LocalNotifications/day_3", messages);
                 Assert.True(PlayerPrefs.HasKey("First_Notification_Sent"));
 
                 WinAndClean(1);
-                LevelScene.Call(manager, "OnApplicationPause", true);
+                Reflect.Call(manager, "OnApplicationPause", true);
                 var scheduled = NotificationManager.Scheduled;
                 Assert.Equal("LocalNotifications/hour_4_1", scheduled[0].Message);
                 var now = DateTime.Now;
@@ -341,15 +341,15 @@ namespace Tests
                 var manager = MonoSingleton<LocalNotificationsManager>.Instance;
                 NotificationItem Item(int interval, LocalNotificationCondition? condition = null)
                 {
-                    var item = LevelScene.Set(LevelScene.Set(new NotificationItem(), "_startInterval", interval), "_bodyLocalizationKey", "k" + interval);
+                    var item = Reflect.Set(Reflect.Set(new NotificationItem(), "_startInterval", interval), "_bodyLocalizationKey", "k" + interval);
                     var conditions = condition == null ? new ConditionItem[0]
-                        : new[] {LevelScene.Set(LevelScene.Set(new ConditionItem(), "_type", condition.Value), "_value", false)};
-                    return LevelScene.Set(item, "_conditionItems", conditions);
+                        : new[] {Reflect.Set(Reflect.Set(new ConditionItem(), "_type", condition.Value), "_value", false)};
+                    return Reflect.Set(item, "_conditionItems", conditions);
                 }
 
-                LevelScene.Set(manager, "_disableTimeFrom", 24);
-                LevelScene.Set(manager, "_disableTimeTo", 0);
-                LevelScene.Set(manager, "_notificationItems", new[] {Item(7200), Item(3600), Item(100000), Item(20000, LocalNotificationCondition.FirstNotificationSent)});
+                Reflect.Set(manager, "_disableTimeFrom", 24);
+                Reflect.Set(manager, "_disableTimeTo", 0);
+                Reflect.Set(manager, "_notificationItems", new[] {Item(7200), Item(3600), Item(100000), Item(20000, LocalNotificationCondition.FirstNotificationSent)});
                 manager.Schedule();
                 Assert.Equal(new[] {"k3600", "k7200", "k20000", "k100000"}, NotificationManager.Scheduled.Select(n => n.Message));
                 Assert.Equal(new[] {14400, 28800, 43200, 100000}, NotificationManager.Scheduled.Select(n => (int)Math.Round(n.Delay.TotalSeconds / 100) * 100));
@@ -577,16 +577,16 @@ namespace Tests
                 var audio = Make<AudioSettingsController>("Audio",
                     ("_musicToggleButton", Make<AudioButtonView>("Music")), ("_effectsToggleButton", Make<AudioButtonView>("Effects")));
                 Assert.True(MusicController.IsMusicOn());
-                Click((Component)LevelScene.Get(audio, "_musicToggleButton"), "_button");
+                Click((Component)Reflect.Get(audio, "_musicToggleButton"), "_button");
                 Assert.False(MusicController.IsMusicOn());
                 Assert.True(MusicController.IsEffectsOn());
-                Click((Component)LevelScene.Get(audio, "_effectsToggleButton"), "_button");
+                Click((Component)Reflect.Get(audio, "_effectsToggleButton"), "_button");
                 Assert.False(MusicController.IsEffectsOn());
 
                 I2.Loc.LocalizationManager.LanguageCodes.Add("de");
                 var languages = Make<LanguagesModal>("Languages", ("_contentRoot", new GameObject("Flags")));
                 var flag = Make<LanguageFlagButton>("de", ("_languageCode", "de"));
-                LevelScene.Call(languages, "OnLanguageButtonClick", flag);
+                Reflect.Call(languages, "OnLanguageButtonClick", flag);
                 Assert.Equal("de", I2.Loc.LocalizationManager.CurrentLanguageCode);
                 Assert.True(Engine.RunUntil(() => Game.SceneManager == null, 600));
                 Assert.True(Engine.RunUntil(() => Game.SceneManager != null && Game.SceneManager.IsGameStarted && EpisodeScene.Find<global::Shared.Scripts.Panels.PanelsManager>() != null, 3000));
@@ -597,8 +597,8 @@ namespace Tests
                 var exit = Make<ExitModal>("ExitModal", ("_modalPanelType", ModalPanelType.ExitModal));
                 exit.gameObject.AddComponent<Animator>();
                 exit.gameObject.SetActive(false);
-                var panels = (ModalPanel[])LevelScene.Get(manager, "_modalPanels");
-                LevelScene.Set(manager, "_modalPanels", panels.Concat(new ModalPanel[] {exit}).ToArray());
+                var panels = (ModalPanel[])Reflect.Get(manager, "_modalPanels");
+                Reflect.Set(manager, "_modalPanels", panels.Concat(new ModalPanel[] {exit}).ToArray());
                 Input.KeysDown.Add(KeyCode.Escape);
                 Engine.Run(1);
                 Input.KeysDown.Clear();

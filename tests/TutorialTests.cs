@@ -34,7 +34,7 @@ namespace Tests
             Engine.Run(5);
         }
 
-        private static object Field(object target, string name) => LevelScene.Get(target, name);
+        private static object Field(object target, string name) => Reflect.Get(target, name);
 
         private static DialogBehaviour OpenDialog => (DialogBehaviour)Field(DialogsController.Instance, "_tempInstance");
 
@@ -60,7 +60,7 @@ namespace Tests
                 }
 
                 if (OpenDialog == dialog)
-                    LevelScene.Call(dialog, "OnClick");
+                    Reflect.Call(dialog, "OnClick");
                 Engine.Run(2);
             }
         }
