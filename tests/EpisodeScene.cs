@@ -242,12 +242,12 @@ public static class EpisodeScene
         }
 
         var sprites = MonoSingleton<SpriteManager>.Instance;
-        Set(sprites, "_resourceTypeSprites", SpriteEntries(sprites, "_resourceTypeSprites", "ResourceType", Enum.GetValues(typeof(ResourceType))));
-        Set(sprites, "_chestSprites", SpriteEntries(sprites, "_chestSprites", "Type", Enum.GetValues(typeof(Welvalin.UI.Shop.Enums.ChestType))));
-        Set(sprites, "_consumableOutlinedSprites", SpriteEntries(sprites, "_consumableOutlinedSprites", "Consumable", Enum.GetValues(typeof(InteractionObjectConsumable))));
+        Entries(sprites, "_resourceTypeSprites", "ResourceType", Enum.GetValues(typeof(ResourceType)));
+        Entries(sprites, "_chestSprites", "Type", Enum.GetValues(typeof(Welvalin.UI.Shop.Enums.ChestType)));
+        Entries(sprites, "_consumableOutlinedSprites", "Consumable", Enum.GetValues(typeof(InteractionObjectConsumable)));
 
-        Set(sprites, "_questSprites", SpriteEntries(sprites, "_questSprites", "SpriteName", new[] {"Daily"}));
-        Set(sprites, "_namedSprites", SpriteEntries(sprites, "_namedSprites", "Name", new[] {"Coins", "Elixir", "Wood", "Crystal", "Coin"}));
+        Entries(sprites, "_questSprites", "SpriteName", new[] {"Daily"});
+        Entries(sprites, "_namedSprites", "Name", new[] {"Coins", "Elixir", "Wood", "Crystal", "Coin"});
         var quests = Add<QuestPopUpPanel>("QuestPopUpPanel", root);
         Set(quests, "_questItemsContainer", Add<VerticalLayoutGroup>("Items", quests.gameObject).transform);
         var questItem = Engine.NewPrefab("QuestItem");
@@ -257,7 +257,7 @@ public static class EpisodeScene
         Set(reward, "_firstImage", Add<RectTransform>("FirstImage", reward.gameObject).gameObject.AddComponent<Image>());
         Set(quests, "_questItemPrefab", questItem.AddComponent<QuestItem>());
         Wire(questItem, true, true);
-        ((AdvButtonContent)Get(questItem.GetComponentInChildren<AdvButtonSimple>(true), "_advButtonContent")).Setup(Add<Button>("Watch", questItem), Add<TMPro.TextMeshProUGUI>("Text", questItem));
+        AdvContent(questItem.GetComponentInChildren<AdvButtonSimple>(true));
 
         Add<PanelsManager>("PanelsManager", root);
         Add<EnergyRecoverySlotView>("EnergyRecoverySlotView", root);
@@ -265,8 +265,7 @@ public static class EpisodeScene
         FlyingResources(Add<FlyingResourcesManager>("FlyingResourcesManager", root));
         Add<Camera>("UICamera", root).tag = "UICamera";
         Wire(root, true);
-        foreach (var adv in root.GetComponentsInChildren<AdvButtonSimple>(true))
-            ((AdvButtonContent)Get(adv, "_advButtonContent")).Setup(Add<Button>("Watch", adv.gameObject), Add<TMPro.TextMeshProUGUI>("Text", adv.gameObject));
+        foreach (var adv in root.GetComponentsInChildren<AdvButtonSimple>(true)) AdvContent(adv);
         root.SetActive(true);
     }
 
@@ -311,22 +310,25 @@ public static class EpisodeScene
         Wire(flyingPrefab, true, true);
     }
 
-    /// <summary>The sprite table the scene gives SpriteManager: one blank sprite for each key.</summary>
-    static Array SpriteEntries(SpriteManager sprites, string field, string key, Array keys)
+    /// <summary>A serialized table the scene gives: one entry for each key, each of its sprites a blank one.</summary>
+    public static void Entries(object target, string field, string key, Array keys)
     {
-        var type = FindField(sprites.GetType(), field).FieldType.GetElementType();
+        var type = FindField(target.GetType(), field).FieldType.GetElementType();
         var entries = Array.CreateInstance(type, keys.Length);
         for (var i = 0; i < keys.Length; i++)
         {
             var entry = Activator.CreateInstance(type, true);
-            type.GetField(key).SetValue(entry, keys.GetValue(i));
+            FindField(type, key).SetValue(entry, keys.GetValue(i));
             foreach (var sprite in type.GetFields().Where(f => f.FieldType == typeof(Sprite)))
                 sprite.SetValue(entry, Resources.Load<Sprite>(keys.GetValue(i).ToString()));
             entries.SetValue(entry, i);
         }
-
-        return entries;
+        Set(target, field, entries);
     }
+
+    /// <summary>A video button's content as its prefab holds it: its own button and text.</summary>
+    public static void AdvContent(AdvButtonSimple adv) =>
+        ((AdvButtonContent)Get(adv, "_advButtonContent")).Setup(Add<Button>("Watch", adv.gameObject), Add<TMPro.TextMeshProUGUI>("Text", adv.gameObject));
 
     static Component Panel(GameObject root, Type type) => root.GetComponentsInChildren<Component>(true).First(type.IsInstanceOfType);
 

@@ -39,6 +39,7 @@ using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Panels;
 using Welvalin.Shared.Scripts.Save.Configs;
+using Welvalin.Shared.Utils;
 using Welvalin.UI;
 using Welvalin.UI.Arkanoid.Combo;
 using Welvalin.UI.Arkanoid.Pause;
@@ -114,9 +115,14 @@ public static class LevelScene
         else body.AddComponent<BrickCollisionController>();
         var view = typeof(TBrick) == typeof(KingBrick) ? Go("View", go.transform).AddComponent<KingBrickView>() : Go("View", go.transform).AddComponent<BrickView>();
         if (typeof(TBrick) != typeof(KingBrick)) Add<BrickHealthBar>("HealthBar", view.transform);
-        if (typeof(TBrick) == typeof(KingBrick)) Add<KingBrickAnimator>("Animator", go.transform);
-        else if (typeof(TBrick) == typeof(ShieldBrick)) Add<ShieldBrickAnimator>("Animator", go.transform);
-        else Add<BrickAnimator>("Animator", go.transform);
+        var animator = Go("Animator", go.transform).AddComponent(typeof(TBrick) == typeof(KingBrick) ? typeof(KingBrickAnimator)
+            : typeof(TBrick) == typeof(ShieldBrick) ? typeof(ShieldBrickAnimator) : tag == "SimpletonBrickUnit4" ? typeof(MovableBrickAnimator) : typeof(BrickAnimator));
+        var weight = Activator.CreateInstance(typeof(BrickAnimator).GetNestedType("Weight", All)); // the idle clip's weight
+        weight.GetType().GetField("TriggerName").SetValue(weight, "Idle1");
+        weight.GetType().GetField("Value").SetValue(weight, 1);
+        var weights = Array.CreateInstance(weight.GetType(), 1);
+        weights.SetValue(weight, 0);
+        Set(animator, "_weights", weights);
         Set(go.GetComponent<Brick>(), "_collider", collider);
         extra?.Invoke(go);
         return go;
@@ -310,9 +316,12 @@ public static class LevelScene
         var info = Add<InfoCardController>("InfoCards", ui.transform);
         foreach (var type in new[] { typeof(SpellInfoController), typeof(BrickInfoController), typeof(BonusInfoController), typeof(LevelObjectInfoController), typeof(ResourceInfoController), typeof(ComboInfoController) })
             Go(type.Name, info.transform).AddComponent(type).gameObject.SetActive(false);
-        Set(info.GetComponentInChildren<SpellInfoController>(true), "_spellsInfo", ((SpellCategory[])Enum.GetValues(typeof(SpellCategory))).Select(c => Set(new SpellInfo(), "_spellCategory", c)).ToArray());
-        Set(info.GetComponentInChildren<LevelObjectInfoController>(true), "_levelObjectsInfo",
-            new[] { "BombBrick", "CannonBrick", "WagonBrick" }.Select(tag => Set(new LevelObjectInfo(), "_levelObjectTag", tag)).ToArray());
+        EpisodeScene.Entries(info.GetComponentInChildren<SpellInfoController>(true), "_spellsInfo", "_spellCategory", Enum.GetValues(typeof(SpellCategory)));
+        EpisodeScene.Entries(info.GetComponentInChildren<LevelObjectInfoController>(true), "_levelObjectsInfo", "_levelObjectTag", new[] { "BombBrick", "CannonBrick", "WagonBrick" });
+        EpisodeScene.Entries(info.GetComponentInChildren<BrickInfoController>(true), "_bricksInfo", "_brickName", Enum.GetValues(typeof(Welvalin.Bricks.Enums.BrickName)));
+        var sprites = MonoSingleton<Welvalin.Shared.Scripts.Managers.SpriteManager>.Instance;
+        EpisodeScene.Entries(sprites, "_spellSprites", "SpellCategory", Enum.GetValues(typeof(SpellCategory)));
+        EpisodeScene.Entries(sprites, "_resourceTypeSprites", "ResourceType", Enum.GetValues(typeof(ResourceType)));
         Add<Camera>("UICamera", ui.transform, "UICamera");
         Add<CloseSpellController>("ClosedSpellPopup", ui.transform).gameObject.SetActive(false);
         var fog = Add<FogController>("Fog", s);
@@ -345,7 +354,19 @@ public static class LevelScene
         var spells = Go("Spells", s);
         var slow = Add<SlowTimeBuff>("SlowTime", spells.transform);
         Set(slow, "_ballSpeedDivider", 2f);
-        Add<BombingBuff>("Bombing", spells.transform);
+        foreach (var (border, z) in new[] { ("_bottomBorderTransform", -3), ("_topBorderTransform", 5) })
+        {
+            var transform = Go(border, slow.transform).transform;
+            transform.position = new Vector3(0, 0, z);
+            Set(slow, border, transform);
+        }
+        var comet = Prefab("Bombing"); // the bombing spell's comet: a bomb that falls from above
+        var bomb = Go("Bomb", comet.transform);
+        bomb.transform.localPosition = new Vector3(0, 5, 0);
+        var falling = bomb.AddComponent<Bomb>();
+        foreach (var (name, value) in new[] { ("_gravityFrom", 0.25f), ("_gravityTo", 0.25f), ("_damageMultiplier", 1f) })
+            Set(falling, name, value);
+        Set(Add<BombingBuff>("Bombing", spells.transform), "_bombingPrefab", comet);
         var earth = Add<EarthshakeSpell>("Earthshake", spells.transform);
         Set(earth, "_brickDamage", 1); Set(earth, "_duration", 0.5f);
         Set(Add<WallSpell>("Wall", spells.transform), "_lifes", 1);
@@ -378,12 +399,16 @@ public static class LevelScene
         Add<StarsProgressBar>("Progress", panels.transform);
         Add<Welvalin.EndLevelPanel.RewardTemplateController>("Rewards", panels.transform);
         foreach (var panel in panels.GetComponentsInChildren<ModalPanel>(true))
+        {
             if (panel is BuyTurnPanel || panel is Welvalin.BuySpellPanel.BuySpellPanel) Add<Welvalin.Map.CookingSlots.UI.AdvButton>("AdvButton", panel.transform);
+            if (panel is Welvalin.BuySpellPanel.BuySpellPanel) Add<Welvalin.BuySpellPanel.BuySpellButton>("BuySpellButton", panel.transform);
             else if (panel is Welvalin.EndLevelPanel.EndLevelPanel) Add<Welvalin.Map.CookingSlots.UI.AdvButtonSimple>("AdvButton", panel.transform);
+        }
 
         Add<LevelConfig>("LevelConfig", s);
 
         Wire(scene);
+        foreach (var adv in panels.GetComponentsInChildren<Welvalin.Map.CookingSlots.UI.AdvButtonSimple>(true)) EpisodeScene.AdvContent(adv);
         scene.SetActive(true);
     }
 

@@ -65,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L1_LevelIsBuiltFromItsDataAndTheIntroEndsOnTheBallChoice()
+        public void LevelIsBuiltFromItsDataAndTheIntroEndsOnTheBallChoice()
         {
             using (new TestGame())
             {
@@ -81,7 +81,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_TheSelectedBallIsLaunchedAndTakenFromStock()
+        public void TheSelectedBallIsLaunchedAndTakenFromStock()
         {
             using (new TestGame())
             {
@@ -104,7 +104,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_DestroyingEveryBrickWinsAndSendsTheScore()
+        public void DestroyingEveryBrickWinsAndSendsTheScore()
         {
             using (new TestGame())
             {
@@ -132,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_LastBallLost_ExtraTurnForCoinsOrTheLevelIsLost()
+        public void LastBallLost_ExtraTurnForCoinsOrTheLevelIsLost()
         {
             using (new TestGame())
             {
@@ -167,7 +167,7 @@ namespace Tests
     
 
         [Fact]
-        public void L9_TheBossLevelIsWonWhenTheKingDies_EachHealthChangeIsAnnounced()
+        public void TheBossLevelIsWonWhenTheKingDies_EachHealthChangeIsAnnounced()
         {
             using (new TestGame())
             {
@@ -197,7 +197,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L14_BricksInOneFlightRaiseTheComboThatMultipliesThePoints()
+        public void BricksInOneFlightRaiseTheComboThatMultipliesThePoints()
         {
             using (new TestGame())
             {

@@ -1,4 +1,4 @@
-// Quests (job Q1): through the game as the start joins it; the quest panel is the episode scene's.
+// Quests: through the game as the start joins it; the quest panel is the episode scene's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,7 +62,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Q1_QuestsFromSettings_LevelTarget_DoubledRewardInThePanel_SavedAndLoadedBack()
+        public void QuestsFromSettings_LevelTarget_DoubledRewardInThePanel_SavedAndLoadedBack()
         {
             using (var game = new TestGame())
             {

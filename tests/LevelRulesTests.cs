@@ -20,47 +20,19 @@ using Welvalin.Shared.Utils;
 using Welvalin.Level.Balls.Scripts;
 using Welvalin.Level.Scenes.Scripts;
 using Object = UnityEngine.Object;
+using static Tests.LevelTests;
 
 namespace Tests
 {
-    /// <summary>Jobs L5-L14 and the brick, bonus and spell rules, played from the start through the level scene.</summary>
-    public class LevelJobsTests
+    /// <summary>The brick, bonus, spell, level-object, combo, card and pause rules, played from the start through the level scene.</summary>
+    public class LevelRulesTests
     {
-        static Welvalin.Arkanoid.Level StartLevel(int houseId)
-        {
-            MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).IsComplete = true;
-            Engine.ThrowExceptions = true;
-            LevelScene.Install();
-            LevelJobsScene.Install();
-            Game.SceneManager.LoadLevel(houseId);
-            return LevelScene.PlayIntro();
-        }
-
-        static Ball Launch(Welvalin.Arkanoid.Level level)
-        {
-            One<BallController>().LaunchBallFromSlingshot(Vector3.forward, new Vector3(0, 1, 0));
-            Engine.Frame();
-            return level.Balls[0];
-        }
-
-        static void Hit(Ball ball, Brick brick)
-        {
-            var body = brick.GetComponentInChildren<BrickCollisionController>();
-            LevelScene.Collide(body, ball.Collider);
-            LevelScene.Collide(ball, body.GetComponent<Collider>());
-        }
-
-        static void Kill(Ball ball, Brick brick)
-        {
-            while (brick.Health > 0) Hit(ball, brick);
-        }
-
         static T One<T>() where T : Object => Object.FindObjectOfType<T>();
         static T Paddle<T>() where T : Component => One<FingerPaddleController>().GetComponentInChildren<T>(true);
         static Brick Brick<T>(Welvalin.Arkanoid.Level level) where T : Brick => level.GetBricks().First(b => b is T);
 
         [Fact]
-        public void L3_ArmorCapsDamage_PureDamagePierces_HealerHealsNeighbours()
+        public void ArmorCapsDamage_PureDamagePierces_HealerHealsNeighbours()
         {
             using (new TestGame())
             {
@@ -87,7 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_ShieldBrickTurnsOnEachHit_L10_LevelObjectsAreBuiltAndTheBombBlastsTheBricksAround()
+        public void ShieldBrickTurnsOnEachHit_LevelObjectsAreBuiltAndTheBombBlastsTheBricksAround()
         {
             using (new TestGame())
             {
@@ -111,7 +83,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L6_CaughtBonusChangesBalls_TheSameBonusTwiceIsRefused_WeightedChoice()
+        public void CaughtBonusChangesBalls_TheSameBonusTwiceIsRefused_WeightedChoice()
         {
             using (new TestGame())
             {
@@ -144,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L8_ASpellIsBoughtForCoinsInTheLevelAndActivated()
+        public void ASpellIsBoughtForCoinsInTheLevelAndActivated()
         {
             using (new TestGame())
             {
@@ -163,7 +135,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L8_EarthshakeDamagesEveryBrickBeforeLaunch()
+        public void EarthshakeDamagesEveryBrickBeforeLaunch()
         {
             using (new TestGame())
             {
@@ -177,7 +149,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L8_EarthshakeIsRefusedDuringPlay()
+        public void EarthshakeIsRefusedDuringPlay()
         {
             using (new TestGame())
             {
@@ -193,7 +165,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L8_WallIsSpentOnUse_RefundedWhenCancelledBeforeLaunch_FallsAfterItsLives()
+        public void WallIsSpentOnUse_RefundedWhenCancelledBeforeLaunch_FallsAfterItsLives()
         {
             using (new TestGame())
             {
@@ -227,7 +199,7 @@ namespace Tests
         static Collider Body(Brick brick) => brick.GetComponentInChildren<BrickCollisionController>().GetComponent<Collider>();
 
         [Fact]
-        public void L8_SlowTimeSlowsTheBallInItsZone_BombingDropsABombOnThreeBricks()
+        public void SlowTimeSlowsTheBallInItsZone_BombingDropsABombOnThreeBricks()
         {
             using (new TestGame())
             {
@@ -267,7 +239,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L10_TheWagonSlidesBackUntilItsFrontIsBlocked_TheCannonShootsACoreAtTheBricks()
+        public void TheWagonSlidesBackUntilItsFrontIsBlocked_TheCannonShootsACoreAtTheBricks()
         {
             using (new TestGame())
             {
@@ -306,7 +278,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L9_TheKingsSuperHitDisablesThePaddle_TheBossLevelIsWonWhenTheKingDies()
+        public void TheKingsSuperHitDisablesThePaddle_TheBossLevelIsWonWhenTheKingDies()
         {
             using (new TestGame())
             {
@@ -337,7 +309,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L14_ComboIsOffOnAFreshGameAndMultipliesByMaxLevelPlusOne()
+        public void ComboIsOffOnAFreshGameAndMultipliesByMaxLevelPlusOne()
         {
             using (new TestGame())
             {
@@ -353,7 +325,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L14_ComboLevelsRunTheirActionsAndMultiplyTheScore()
+        public void ComboLevelsRunTheirActionsAndMultiplyTheScore()
         {
             using (new TestGame())
             {
@@ -376,7 +348,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L11_BrickCardsAreShownOnceAndSaved()
+        public void BrickCardsAreShownOnceAndSaved()
         {
             using (new TestGame())
             {
@@ -392,7 +364,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L12_PauseStopsTheBall_ResumeRestartsIt_ExitGoesToTheMap()
+        public void PauseStopsTheBall_ResumeRestartsIt_ExitGoesToTheMap()
         {
             using (new TestGame())
             {
@@ -418,7 +390,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L5_PaddleHitsAreCounted_L7_CaughtResourcesAreCollected_L13_QueuedForTheMap()
+        public void PaddleHitsAreCounted_CaughtResourcesAreCollected_QueuedForTheMap()
         {
             using (new TestGame())
             {
