@@ -278,37 +278,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TheKingsSuperHitDisablesThePaddle_TheBossLevelIsWonWhenTheKingDies()
-        {
-            using (new TestGame())
-            {
-                var level = StartLevel(4);
-                var king = One<KingBrick>();
-                Assert.NotNull(king);
-                Launch(level);
-                Engine.Run(30);
-                var paddle = Paddle<FingerPaddleModel>();
-                var superHit = new GameObject("SuperHit") { tag = "SuperHit" }.AddComponent<BoxCollider>();
-                LevelScene.Trigger(paddle, superHit);
-                Assert.False(paddle.GetComponent<BoxCollider>().enabled);
-
-                Reflect.Set(king.KingJumpBehaviour, "_curve", new AnimationCurve()); // the jump's arc, art the scene loader leaves out
-                king.CauseDamage(5, true); // the second state: Jump, then MoveBack along the jump's path
-                king.KingMoveBehaviour.Stop(); // ends the first state's walk
-                Assert.True(Engine.RunUntil(() => king.KingBrickAnimator.IsJump, 60));
-                var start = king.transform.position;
-                king.KingBrickAnimator.OnJumpStart(); // the takeoff event of the jump clip
-                Assert.True(Engine.RunUntil(() => king.KingMoveBehaviour.IsMove, 300));
-                Assert.NotEqual(start, king.transform.position);
-                var route = ((System.Collections.Generic.Queue<Vector3>)Reflect.Get(king.KingMoveBehaviour, "_targetPositions"))
-                    .Prepend((Vector3)Reflect.Get(king.KingMoveBehaviour, "_targetToMove"));
-                Assert.Equal(king.KingJumpBehaviour.LastPath.First(), route.Last()); // the path's first point is where the jump began
-                king.CauseDamage(king.Health, true);
-                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 1200));
-            }
-        }
-
-        [Fact]
         public void ComboIsOffOnAFreshGameAndMultipliesByMaxLevelPlusOne()
         {
             using (new TestGame())
@@ -321,29 +290,6 @@ namespace Tests
                 Assert.False(combo.IsEnabled);
                 Assert.Equal(0, combo.MaxLevel);
                 Assert.Equal(7, combo.CalculatePoints(7));
-            }
-        }
-
-        [Fact]
-        public void ComboLevelsRunTheirActionsAndMultiplyTheScore()
-        {
-            using (new TestGame())
-            {
-                Game.MapManager.GetHouseById(1).Level = 1;
-                var level = StartLevel(1);
-                var ball = Launch(level);
-                var combo = One<Welvalin.UI.Arkanoid.Combo.ComboManager>();
-                Assert.True(combo.IsEnabled);
-                var bricks = level.GetBricks();
-                Kill(ball, bricks[0]);
-                Kill(ball, bricks[1]);
-                Assert.Equal(1, combo.MaxLevel);
-                Kill(ball, bricks[2]);
-                Kill(ball, bricks[3]);
-                Assert.Equal(2, combo.MaxLevel);
-                Assert.True(Engine.RunUntil(() => bricks[4].Health == 0, 600));
-                Assert.True(Engine.RunUntil(() => level.TotalPoints > 0, 1200));
-                Assert.Equal(level.Points * 3, level.TotalPoints);
             }
         }
 

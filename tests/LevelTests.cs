@@ -132,15 +132,22 @@ namespace Tests
         }
 
         [Fact]
-        public void LastBallLost_ExtraTurnForCoinsOrTheLevelIsLost()
+        public void ALostBallResetsTheCombo_LastBallLost_ExtraTurnForCoinsOrTheLevelIsLost()
         {
             using (new TestGame())
             {
+                Game.MapManager.GetHouseById(1).Level = 1; // the combo is on
                 var level = StartLevel(1);
                 Game.Player.AddResources(ResourceType.Coin, 1000);
+                var ball = Launch(level);
+                Kill(ball, level.GetBricks()[0]);
+                Kill(ball, level.GetBricks()[0]);
+                var combo = Object.FindObjectOfType<ComboManager>();
+                Assert.Equal(1, combo.CurrentLevel);
                 for (var i = 0; i < 3; i++)
                 {
-                    Lose(Launch(level));
+                    Lose(i == 0 ? ball : Launch(level));
+                    Assert.Equal(0, combo.CurrentLevel); // a lost ball resets the combo
                     Assert.True(Engine.RunUntil(() => level.LevelPhase == (i < 2 ? LevelPhase.SelectBall : LevelPhase.Loose), 600));
                 }
 
@@ -167,7 +174,7 @@ namespace Tests
     
 
         [Fact]
-        public void TheBossLevelIsWonWhenTheKingDies_EachHealthChangeIsAnnounced()
+        public void TheBossLevelIsWonWhenTheKingDies_HisSuperHitDisablesThePaddle_HeJumpsAtHalfHealth_EachHealthChangeIsAnnounced()
         {
             using (new TestGame())
             {
@@ -180,16 +187,29 @@ namespace Tests
                 var ball = Launch(level);
                 var from = king.transform.position;
                 Engine.Run(30);
-                Assert.True(king.transform.position.x < from.x);
-                Assert.Same(king.Config.KingStates[0], king.CurrentState);
+                Assert.True(king.transform.position.x < from.x); // the first state walks
+                Assert.False(king.KingBrickAnimator.IsJump);
+                var paddle = Object.FindObjectOfType<Welvalin.Arkanoid.FingerPaddle.FingerPaddleModel>();
+                LevelScene.Trigger(paddle, new GameObject("SuperHit") { tag = "SuperHit" }.AddComponent<BoxCollider>());
+                Assert.False(paddle.GetComponent<BoxCollider>().enabled);
                 Hit(ball, king);
                 Engine.Run(2);
                 Assert.Equal(new[] { 9 }, healths);
-                while (king.Health > 5) Hit(ball, king);
+
+                Reflect.Set(king.KingJumpBehaviour, "_curve", new AnimationCurve()); // the jump's arc, art the scene loader leaves out
+                while (king.Health > 5) Hit(ball, king); // the second state: Jump, then MoveBack along the jump's path
                 Engine.Run(2);
-                Assert.Same(king.Config.KingStates[1], king.CurrentState);
+                king.KingMoveBehaviour.Stop(); // ends the first state's walk
+                Assert.True(Engine.RunUntil(() => king.KingBrickAnimator.IsJump, 60));
+                var start = king.transform.position;
+                king.KingBrickAnimator.OnJumpStart(); // the takeoff event of the jump clip
+                Assert.True(Engine.RunUntil(() => king.KingMoveBehaviour.IsMove, 300));
+                Assert.NotEqual(start, king.transform.position);
+                var route = ((System.Collections.Generic.Queue<Vector3>)Reflect.Get(king.KingMoveBehaviour, "_targetPositions"))
+                    .Prepend((Vector3)Reflect.Get(king.KingMoveBehaviour, "_targetToMove"));
+                Assert.Equal(king.KingJumpBehaviour.LastPath.First(), route.Last()); // the path's first point is where the jump began
                 Kill(ball, king);
-                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 600));
+                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 1200));
                 Engine.Run(5);
                 Assert.Equal(0, healths.Last());
                 Assert.Equal(1, Game.MapManager.GetHouseById(4).TimesCompleted);
@@ -197,7 +217,7 @@ namespace Tests
         }
 
         [Fact]
-        public void BricksInOneFlightRaiseTheComboThatMultipliesThePoints()
+        public void BricksInOneFlightRaiseTheComboThatRunsItsActionsAndMultipliesThePoints()
         {
             using (new TestGame())
             {
@@ -209,15 +229,13 @@ namespace Tests
                 var bricks = level.GetBricks();
                 Kill(ball, bricks[0]);
                 Kill(ball, bricks[1]);
-                Assert.Equal(1, combo.CurrentLevel);
-                Lose(ball);
-                Assert.Equal(0, combo.CurrentLevel);
-                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.SelectBall, 600));
-                ball = Launch(level);
-                foreach (var brick in level.GetBricks()) Kill(ball, brick);
-                Assert.True(Engine.RunUntil(() => level.LevelPhase == LevelPhase.Win, 600));
                 Assert.Equal(1, combo.MaxLevel);
-                Assert.Equal(level.Points * 2, level.TotalPoints);
+                Kill(ball, bricks[2]);
+                Kill(ball, bricks[3]);
+                Assert.Equal(2, combo.MaxLevel);
+                Assert.True(Engine.RunUntil(() => bricks[4].Health == 0, 600)); // the second level's lightning
+                Assert.True(Engine.RunUntil(() => level.TotalPoints > 0, 1200));
+                Assert.Equal(level.Points * 3, level.TotalPoints);
             }
         }
     }

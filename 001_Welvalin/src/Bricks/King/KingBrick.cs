@@ -40,7 +40,6 @@ namespace Welvalin.Bricks.King
         public KingMoveBehaviour KingMoveBehaviour => _kingMoveBehaviour;
         public KingJumpBehaviour KingJumpBehaviour => _kingJumpBehaviour;
         public FogSkill FogSkill => _fogSkill;
-        public KingState CurrentState => _currentState;
 
         public Vector3 LeftPosition
         {
