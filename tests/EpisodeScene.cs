@@ -56,6 +56,8 @@ public static class EpisodeScene
         {typeof(WorldsModal), ModalPanelType.Worlds},
         {typeof(ChestPopup), ModalPanelType.Chest},
         {typeof(ShopPanel), ModalPanelType.Shop},
+        {typeof(UpgradeHouseModal), ModalPanelType.UpgradeHouseModal},
+        {typeof(TooDifficultPopup), ModalPanelType.TooDifficultModal},
     };
 
     /// <summary>The panels' open and close clips end: the animation events the engine would send.</summary>

@@ -174,36 +174,58 @@ namespace Tests
         }
 
         [Fact]
-        public void HouseRules_EnergyCostResourceRateStarsAndUpgrade()
+        public void WonHouseIsUpgradedFromItsStartModalForItsPrice_WithEnergyCostResourceRateAndStars()
         {
-            using (new TestGame())
+            using (OnMap(1, () => { WinAndClean(1); Win(1); Game.Player.AddShowedInfoCard(new Welvalin.Arkanoid.InfoCard.ResourceInfo()); }))
             {
                 var house = House(1);
-                Assert.Equal(1, house.GetEnergyCost());
                 Assert.Equal(new[] {0.5f, 0f, 0f}, house.StarFillAmountByPoints(50));
                 Assert.Equal(new[] {1f, 0.5f, 0f}, house.StarFillAmountByPoints(150));
-                Assert.False(house.CanBeUpgraded());
-
-                WinAndClean(1);
-                Assert.Equal(1f, house.GetLevelResourcesRate());
-                Win(1);
                 Assert.Equal(0.5f, house.GetLevelResourcesRate());
                 Assert.Equal(5, house.GetLevelResources().Elixir);
-                Assert.True(house.CanBeUpgraded() && house.HasAvailableUpgrade());
-                var upgraded = 0;
-                house.OnLevelUpgraded += level => upgraded = level;
-                house.Upgrade();
-                Assert.Equal(2, upgraded);
-                Assert.Equal(1f, house.GetLevelResourcesRate());
-                house.Upgrade();
-                Assert.False(house.HasAvailableUpgrade());
-                house.Upgrade();
-                Assert.Equal(3, house.Level);
+                NPBinding.GameServices.LocalUser.SignInAccepted = true;
+                Welvalin.App.Achievments.AchievmentsManager.Instance.ShowAchievmentsUi();
+                Game.Player.AddResources(ResourceType.Wood, 25 - Game.Player.Wood);
 
+                var upgrade = OpenUpgrade(house);
+                Assert.True(upgrade.UpgradeButton.interactable);
+                upgrade.UpgradeButton.onClick.Invoke();
+                Run(5);
+                Assert.Equal(2, house.Level);
+                Assert.Equal(15, Game.Player.Wood);
+                Assert.Equal(1f, house.GetLevelResourcesRate());
+                Assert.Equal(100, NPBinding.GameServices.Progress["ELVEVIO_R_UPGR_1_ACHIEVEMENT_ID"]);
+
+                upgrade = OpenUpgrade(house);
+                Assert.False(upgrade.UpgradeButton.interactable); // 20 wood for the next level
+                upgrade.CloseButton.onClick.Invoke();
+                Run(10);
+                Game.Player.AddResources(ResourceType.Wood, 5);
+                OpenUpgrade(house).UpgradeButton.onClick.Invoke();
+                Run(5);
+                Assert.Equal(3, house.Level);
+                EpisodeScene.Controller.SelectLevel(house);
+                Run(30);
+                Assert.False(EpisodeScene.Panel<StartLevelModal>().UpgradeButton.gameObject.activeSelf); // the last level
+                Assert.Equal(1, house.GetEnergyCost());
                 house.SetConsumable(InteractionObjectConsumable.MarketPlaceEpisode1);
                 Assert.Equal(3, house.GetEnergyCost());
                 Assert.Equal(2, House(5).GetEnergyCost());
             }
+        }
+
+        /// <summary>The house opened from the map, the upgrade button on its start modal tapped: the upgrade modal.</summary>
+        static UpgradeHouseModal OpenUpgrade(HouseModel house)
+        {
+            EpisodeScene.Controller.SelectLevel(house);
+            Run(30);
+            var start = EpisodeScene.Panel<StartLevelModal>();
+            Assert.True(start.UpgradeButton.gameObject.activeSelf);
+            start.UpgradeButton.onClick.Invoke();
+            Run(10);
+            var upgrade = EpisodeScene.Panel<UpgradeHouseModal>();
+            Assert.True(Shown(upgrade), _errors);
+            return upgrade;
         }
     
         // ---- what starts in the episode scene ----
@@ -252,6 +274,42 @@ namespace Tests
                 Assert.Equal(elixir - 20, Game.Player.Elixir);
                 Assert.Equal(HouseStatus.Opened, House(2).Status);
                 Assert.Equal(HouseStatus.Current, House(3).Status);
+                Assert.False(Welvalin.App.TouchInputSwitcher.IsDisabled(), _errors); // after the clean and the camera's move to house 3
+            }
+        }
+
+        [Fact]
+        public void HouseLostThreeTimesOffersItsSkip_AVideoCountsItWon_PlayOpensTheStartModal()
+        {
+            using (OnMap(1, () => { WinAndClean(1); for (var i = 0; i < 3; i++) House(2).OnLevelLost(); }))
+            {
+                EpisodeScene.Controller.SelectLevel(House(2));
+                Run(30);
+                var popup = EpisodeScene.Panel<TooDifficultPopup>();
+                Assert.True(Shown(popup), _errors);
+                Tap(popup, "_playButton");
+                Run(10);
+                Assert.True(Shown(EpisodeScene.Panel<StartLevelModal>()));
+                EpisodeScene.Panel<StartLevelModal>().CloseButton.onClick.Invoke();
+                Run(10);
+
+                EpisodeScene.Controller.SelectLevel(House(2));
+                Run(30);
+                AppodealAds.Unity.Api.Appodeal.LoadedAdTypes = AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO;
+                var map = EpisodeScene.Controller;
+                Tap(popup, "_skipButton");
+                Assert.True(Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Controller != map, 600)); // the map again, as after a win
+                Run(5);
+                Assert.Equal("LEVEL_SKIP_REWARD", AppodealAds.Unity.Api.Appodeal.Shown.Single().placement);
+                Assert.Equal((1, 1, 0), (House(2).Level, House(2).TimesCompleted, House(2).Points));
+                Assert.Equal(HouseStatus.Cleaning, House(2).Status);
+
+                EpisodeScene.Controller.LevelControllers[2].OpenCleaningLevelModal();
+                Run(10);
+                Tap(EpisodeScene.Panel<CleanLevelModal>(), "_cleanButton");
+                Run(200);
+                Assert.Equal(HouseStatus.Current, House(3).Status);
+                Assert.False(Welvalin.App.TouchInputSwitcher.IsDisabled(), _errors);
             }
         }
 

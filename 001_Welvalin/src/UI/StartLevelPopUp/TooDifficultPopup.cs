@@ -40,6 +40,7 @@ namespace Welvalin.UI.StartLevelPopUp
             Close();
             MessagingSystem.Instance.EnqueueMessage(new LevelCompleteMessage(_house.Settings.Id, 0));
             _onSkip?.Invoke();
+            Game.SceneManager.LoadEpisode(_house.Settings.EpisodeId);
         }
     }
 }
