@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Welvalin.EventSystem;
-using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Map.CookingSlots.Controllers;
 using Welvalin.Map.CookingSlots.UI.Modals;
@@ -149,7 +148,7 @@ namespace Tests
         }
 
         [Fact]
-        public void HouseStatusRules_BlockerBuildingHoldsTheNextEpisodeUntilItWorks()
+        public void HouseStatusRules_BlockerBuildingsHoldTheirHousesUntilTheyWork()
         {
             using (new TestGame())
             {
@@ -162,14 +161,21 @@ namespace Tests
                 Assert.False(Map.IsPlayableEpisode(2));
 
                 var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
-                Assert.False(blocker.IsWorking());
-                MonoSingleton<MessagingSystem>.Instance.EnqueueMessage(new InteractiveObjectEnabledMessage(InteractionObjectAlias.EpisodeBlockerEpisode1));
-                Engine.Run(3);
-                Assert.True(blocker.IsDamaged());
+                Assert.True(blocker.IsDamaged()); // its quest waited for house 4
                 blocker.SetWorking();
                 Engine.Run(3);
                 Assert.Equal(HouseStatus.Current, House(5).Status);
                 Assert.True(Map.IsPlayableEpisode(2));
+
+                var wall = Building<LevelBlockerObject>(InteractionObjectAlias.LevelBlocker1Episode2);
+                Assert.True(wall.IsDamaged()); // its quest started on house 4 and put the consumable on house 5
+                Assert.Equal(InteractionObjectConsumable.LevelBlockerEpisode2, House(5).Consumable);
+                WinAndClean(5, 6);
+                Assert.Equal(1, Game.Player.GetRepairConsumableCount(InteractionObjectConsumable.LevelBlockerEpisode2));
+                Assert.Equal(HouseStatus.BlockedByInteractionObject, House(7).Status);
+                wall.SetWorking();
+                Engine.Run(3);
+                Assert.Equal(HouseStatus.Current, House(7).Status);
             }
         }
 
@@ -317,7 +323,6 @@ namespace Tests
             using (OnMap(1, () => { WinAndClean(1, 2, 3, 4); TutorialTests.PlayDialog(); }))
             {
                 var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
-                blocker.SetDamaged();
                 var modal = EpisodeScene.Panel<RepairInteractionObjectModal>();
                 Game.Player.TakeResources(new Welvalin.Shared.Scripts.Settings.PriceItem {Resource = ResourceType.Elixir, Count = Game.Player.Elixir});
                 RepairInteractionObjectModal.Show(blocker);
@@ -325,9 +330,6 @@ namespace Tests
                 Assert.True(((Component)Reflect.Get(modal, "_findButton")).gameObject.activeSelf);
                 modal.Close(false);
                 Run(5);
-
-                var decoration = Building<DecorationObject>(InteractionObjectAlias.DecorationBuildingEpisode2);
-                decoration.SetDamaged();
 
                 Game.Player.AddResources(ResourceType.Elixir, 50);
                 Game.Player.AddResources(ResourceType.Wood, 50);
@@ -340,6 +342,9 @@ namespace Tests
                 Assert.Equal(wood - 50, Game.Player.Wood);
                 Assert.Equal(HouseStatus.Current, House(5).Status);
 
+                WinAndClean(5, 6);
+                var decoration = Building<DecorationObject>(InteractionObjectAlias.DecorationBuildingEpisode2);
+                Assert.True(decoration.IsDamaged()); // its quest started on house 6; its consumable waits on house 7, behind the level blocker
                 Run(700);
                 RepairInteractionObjectModal.Show(decoration);
                 Run(5);
@@ -359,11 +364,16 @@ namespace Tests
         [Fact]
         public void MarketExchangeTakesFrom_PaysToAfterItsTime_OneAtATime_AndUpgrades()
         {
-            using (OnMap())
+            using (OnMap(1, () => WinAndClean(1, 2, 3)))
             {
                 var market = Building<MarketPlaceObject>(InteractionObjectAlias.MarketPlaceEpisode1);
-                market.SetDamaged();
-                market.SetWorking();
+                Assert.True(market.IsDamaged()); // its quest stands in the panel once house 3 is won
+                Game.Player.AddResources(ResourceType.Elixir, 30);
+                Game.Player.AddResources(ResourceType.Wood, 30);
+                RepairInteractionObjectModal.Show(market);
+                Run(5);
+                EpisodeScene.Panel<RepairInteractionObjectModal>().BuildButton.onClick.Invoke();
+                Run(10);
                 var exchange = Map.MarketExchangePositionManager;
                 var wood = Game.Player.Wood;
                 var elixir = Game.Player.Elixir;
@@ -418,8 +428,20 @@ namespace Tests
         [Fact]
         public void ObeliskSellsFireBallsForCoins()
         {
-            using (OnMap())
+            using (OnMap(2, () => WinAndClean(1, 2, 3, 4, 5)))
             {
+                TutorialTests.PlayDialog();
+                var obelisk = Building<ObeliskObject>(InteractionObjectAlias.ObeliskEpisode2);
+                Assert.True(obelisk.IsDamaged()); // its quest started on house 5 and put the consumable on house 6
+                Assert.Equal(InteractionObjectConsumable.FireObeliskEpisode2, House(6).Consumable);
+                Win(6);
+                Game.Player.AddResources(ResourceType.Elixir, 60);
+                RepairInteractionObjectModal.Show(obelisk);
+                Run(5);
+                EpisodeScene.Panel<RepairInteractionObjectModal>().BuildButton.onClick.Invoke();
+                Run(10);
+                Assert.True(obelisk.IsWorking());
+
                 Game.Player.AddResources(ResourceType.Coin, 10);
                 var fire = Game.Player.GetBallCount(Welvalin.Balls.Enums.BallCategory.Fire);
                 BuyFireBuffModal.Show();

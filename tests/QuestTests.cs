@@ -140,7 +140,7 @@ namespace Tests
         {
             using (new TestGame())
             {
-                var upgrade = Quests.QuestManager.MiddleTimeQuests.OfType<UpgradeBuildingQuest>().Single();
+                var upgrade = Quests.QuestManager.MiddleTimeQuests.OfType<UpgradeBuildingQuest>().First();
                 Assert.Equal(QuestState.Pending, upgrade.QuestState);
 
                 Send(new LevelCompleteMessage(1, 150));
