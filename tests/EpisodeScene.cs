@@ -56,6 +56,7 @@ public static class EpisodeScene
         {typeof(WorldsModal), ModalPanelType.Worlds},
         {typeof(ChestPopup), ModalPanelType.Chest},
         {typeof(ShopPanel), ModalPanelType.Shop},
+        {typeof(Welvalin.UI.Facebook.FacebookConnectModal), ModalPanelType.FacebookConnectModal},
     };
 
     /// <summary>The panels' open and close clips end: the animation events the engine would send.</summary>

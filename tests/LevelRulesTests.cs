@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Welvalin.Arkanoid;
 using Welvalin.Arkanoid.FingerPaddle;
+using Welvalin.Arkanoid.FingerPaddle.Bonuses.ShootingPaddle;
 using Welvalin.Arkanoid.UI;
 using Welvalin.Bricks;
 using Welvalin.Bricks.Behaviours;
@@ -80,18 +81,19 @@ namespace Tests
         }
 
         [Fact]
-        public void CaughtBonusChangesBalls_TheSameBonusTwiceIsRefused_WeightedChoice()
+        public void CaughtBonusChangesBallsOrPaddle_TheSameBonusTwiceIsRefused_WeightedChoice()
         {
             using (new TestGame())
             {
-                var level = StartLevel(1);
+                var level = StartLevel(9);
                 var ball = Launch(level);
                 Engine.Run(30);
                 var radius = ball.Radius;
-                void Catch(BonusMode mode)
+                void Catch(BonusMode mode, Brick dropper = null)
                 {
                     var before = Object.FindObjectsOfType<Bonus>();
-                    One<PrefabFactory>().InstantiateBonus(mode, level.GetBricks()[0]);
+                    if (dropper == null) One<PrefabFactory>().InstantiateBonus(mode, level.GetBricks()[0]);
+                    else Kill(ball, dropper); // a bonus brick of the layout drops its own
                     Engine.Run(2);
                     foreach (var bonus in Object.FindObjectsOfType<Bonus>().Except(before))
                         LevelScene.Trigger(Paddle<BonusCatcher>(), bonus.GetComponent<Collider>());
@@ -104,11 +106,20 @@ namespace Tests
                 Catch(BonusMode.SmallBall);
                 Assert.Equal(radius, ball.Radius, 3);
 
-                var dropper = level.GetBricks().Single(b => b.BrickConfig.CanDropBonus);
-                Assert.Equal(2, Enumerable.Range(0, 40).Select(_ => dropper.BrickConfig.SelectRandomBonusMode(dropper)).Distinct().Count());
+                foreach (var dropper in level.GetBricks().Where(b => b.BrickConfig.CanDropBonus).ToArray())
+                    Catch(BonusMode.None, dropper);
+                Assert.Equal(3, level.Balls.Count); // ExtraBalls
+                Assert.All(level.Balls, b => Assert.NotEqual(Vector3.zero, b.GetComponent<Rigidbody>().velocity));
+                Paddle<ShootingPaddleShootAnimationHandler>().Shoot(); // ShootingPaddle: the barrel clip's event fires a bullet
+                var target = level.GetBricks()[0];
+                LevelScene.Collide(One<ShootingPaddleBullet>(), Body(target));
+                Assert.Equal(0, target.Health);
+
                 var config = level.GetBricks()[1].BrickConfig;
-                config.BonusModes = new[] { new BrickBonusMode { BonusMode = BonusMode.BigBall, Weight = 0 }, new BrickBonusMode { BonusMode = BonusMode.QuickBall, Weight = 3 } };
-                Assert.All(Enumerable.Range(0, 20), _ => Assert.Equal(BonusMode.QuickBall, config.SelectRandomBonusMode(level.GetBricks()[1])));
+                config.BonusModes = new[] { new BrickBonusMode { BonusMode = BonusMode.BigBall, Weight = 0 }, new BrickBonusMode { BonusMode = BonusMode.QuickBall, Weight = 3 },
+                    new BrickBonusMode { BonusMode = BonusMode.SlowBall, Weight = 1 } };
+                Assert.Equal(new[] { BonusMode.SlowBall, BonusMode.QuickBall },
+                    Enumerable.Range(0, 60).Select(_ => config.SelectRandomBonusMode(level.GetBricks()[1])).Distinct().OrderBy(m => m));
             }
         }
 
@@ -221,16 +232,8 @@ namespace Tests
                 var count = Game.Player.GetSpellCount(SpellCategory.Bombing);
                 One<BombingBuff>().Activate();
                 Assert.Equal(count - 1, Game.Player.GetSpellCount(SpellCategory.Bombing));
-                var bombs = Object.FindObjectsOfType<Bomb>();
-                var targets = bombs.Select(b => b.GetComponentInParent<Brick>()).Distinct().ToArray();
+                var targets = LevelScene.LandBombs();
                 Assert.Equal(3, targets.Length);
-                var fallen = new System.Collections.Generic.HashSet<Bomb>();
-                Assert.True(Engine.RunUntil(() =>
-                {
-                    foreach (var bomb in bombs)
-                        if (bomb.transform.position.y <= 0.5f && fallen.Add(bomb)) LevelScene.Collide(bomb, Body(bomb.GetComponentInParent<Brick>()));
-                    return fallen.Count == bombs.Length;
-                }, 300));
                 Assert.All(targets, t => Assert.Equal(0, t.Health));
             }
         }

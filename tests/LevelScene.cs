@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Welvalin.Arkanoid;
 using Welvalin.Arkanoid.FingerPaddle;
+using Welvalin.Arkanoid.FingerPaddle.Bonuses.ShootingPaddle;
 using Welvalin.Arkanoid.FingerPaddle.Views;
 using Welvalin.Arkanoid.InfoCard;
 using Welvalin.ArkanoidLevel.InfoCard;
@@ -82,6 +83,22 @@ public static class LevelScene
         Call(receiver, "OnCollisionEnter", new Collision(other, new ContactPoint(other.transform.position, Vector3.back)));
 
     public static void Trigger(Component receiver, Collider other) => Call(receiver, "OnTriggerEnter", other);
+
+    /// <summary>Runs frames, delivering each falling bomb's collision with its brick as it comes down; the bombed bricks.</summary>
+    public static Brick[] LandBombs()
+    {
+        var bombs = UnityEngine.Object.FindObjectsOfType<Bomb>();
+        var targets = bombs.Select(b => b.GetComponentInParent<Brick>()).Distinct().ToArray();
+        var landed = new HashSet<Bomb>();
+        Engine.RunUntil(() =>
+        {
+            foreach (var bomb in bombs)
+                if (bomb.transform.position.y <= 0.5f && landed.Add(bomb))
+                    Collide(bomb, bomb.GetComponentInParent<Brick>().GetComponentInChildren<BrickCollisionController>().GetComponent<Collider>());
+            return landed.Count == bombs.Length;
+        }, 300);
+        return targets;
+    }
 
     static GameObject Go(string name, Transform parent, string tag = null, bool ui = false)
     {
@@ -265,6 +282,9 @@ public static class LevelScene
         Set(factory, "_ballPrefabs", BallPrefabs());
         Set(factory, "_bonuses", BonusPrefabs());
         Set(factory, "_levelObjects", LevelObjectPrefabs());
+        var wallPrefab = Prefab("ProtectiveWall"); // the wall prefab house 11's layout names
+        Set(wallPrefab.AddComponent<ProtectiveWall>(), "_wallConfig", wallPrefab.AddComponent<WallConfig>());
+        Resources.Register("Level/Bricks/Prefabs/Walls/ProtectiveWall", wallPrefab);
         var floating = Prefab("FloatingText").AddComponent<FloatingText>();
         Set(factory, "_resourceFloatingTextPrefab", floating);
         Set(factory, "_clashSimpleBall", Prefab("ClashSimple").AddComponent<ClashBall>());
@@ -346,7 +366,13 @@ public static class LevelScene
         model.gameObject.AddComponent<ResourceCatcher>();
         Add<FingerPaddleModelView>("View", model.transform);
         Add<PaddleBonusesManager>("Bonuses", paddle.transform);
-        Add<Welvalin.Arkanoid.FingerPaddle.Bonuses.ShootingPaddle.ShootingPaddleBehaviour>("Shooting", paddle.transform);
+        var shooting = Add<ShootingPaddleBehaviour>("Shooting", paddle.transform);
+        Set(shooting, "_bonusDuration", 5f);
+        foreach (var barrel in new[] { "_leftShootingBarrel", "_rightShootingBarrel" })
+            Set(shooting, barrel, Add<ShootingPaddleShootAnimationHandler>(barrel, shooting.transform));
+        var bullet = Prefab("Bullet").AddComponent<ShootingPaddleBullet>();
+        bullet.gameObject.AddComponent<BoxCollider>();
+        Set(shooting, "_bulletPrefab", bullet);
         Add<Welvalin.Arkanoid.FingerPaddle.Bonuses.SlickPaddle.SlickPaddleBehaviour>("Slick", paddle.transform);
         Add<BossHitBehaviour>("BossHit", paddle.transform);
         Add<DamagedModelView>("DamagedView", model.transform);

@@ -108,11 +108,6 @@ namespace Tests
         {
             using (new TestGame())
             {
-                var prefab = new GameObject("ProtectiveWall"); // the wall prefab house 11's layout names
-                prefab.SetActive(false);
-                Object.DontDestroyOnLoad(prefab);
-                Reflect.Set(prefab.AddComponent<ProtectiveWall>(), "_wallConfig", prefab.AddComponent<WallConfig>());
-                Resources.Register("Level/Bricks/Prefabs/Walls/ProtectiveWall", prefab);
                 var level = StartLevel(11);
                 var wall = Object.FindObjectOfType<ProtectiveWall>();
                 Assert.Equal(ProtectiveWallCategory.Blue, wall.GetComponent<WallConfig>().ProtectiveWallCategory);

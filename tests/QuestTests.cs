@@ -11,6 +11,7 @@ using Welvalin.EventSystem.Messages;
 using Welvalin.EventSystem.Messages.InteractiveObjects;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Map.InteractionObjects.Enums;
+using Welvalin.Map.InteractionObjects.UI;
 using Welvalin.Quests;
 using Welvalin.Quests.Behaviour;
 using Welvalin.Quests.Enums;
@@ -22,6 +23,9 @@ using Welvalin.Shared.Scripts;
 using Welvalin.Shared.Scripts.Enums;
 using Welvalin.Shared.Scripts.Managers;
 using Welvalin.Shared.Utils;
+using Welvalin.Tutorial;
+using Welvalin.UI.CleanLevelModal;
+using Welvalin.UI.Facebook;
 using Xunit;
 
 namespace Tests
@@ -190,15 +194,52 @@ namespace Tests
         }
 
         [Fact]
-        public void FacebookQuest_FinishesOnFacebookConnected()
+        public void FacebookTutorialOpensTheConnectWindowOnACancelledRepair_FacebookQuestFinishesOnConnect()
         {
             using (new TestGame())
             {
+                var tutorials = MonoSingleton<TutorialController>.Instance; // the other tutorials are played in TutorialTests
+                foreach (TutorialType type in Enum.GetValues(typeof(TutorialType)))
+                    if (type != TutorialType.FacebookTutorial && tutorials.FindTutorialByType(type) is TutorialInfo other) other.IsComplete = true;
+                foreach (var id in new[] {1, 2, 3})
+                {
+                    Send(new LevelCompleteMessage(id, 150));
+                    if (id < 3) Game.MapManager.GetHouseById(id).Clean();
+                }
+
+                EpisodeScene.Install();
+                Game.SceneManager.LoadEpisode(1);
+                Assert.True(Engine.RunUntil(() => EpisodeScene.Controller != null, 600));
+                Run(5);
+                EpisodeScene.Controller.LevelControllers[3].OpenCleaningLevelModal();
+                Run(10);
+                ((Button)Reflect.Get(EpisodeScene.Panel<CleanLevelModal>(), "_cleanButton")).onClick.Invoke();
+                Run(200);
+
+                var farm = Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1);
+                Assert.Equal(InteractionObjectStatus.Damaged, farm.Status);
+                RepairInteractionObjectModal.Show(farm); // what a tap on the damaged farm opens
+                Run(5);
+                EpisodeScene.Panel<RepairInteractionObjectModal>().CloseButton.onClick.Invoke();
+                Run(10);
+                var connect = EpisodeScene.Panel<FacebookConnectModal>();
+                Assert.True(connect.IsOpened);
                 var facebook = Active<ConnectFacebookQuest>();
                 Send(new SocialNetworkConnectedMessage(SocialNetworkType.GooglePlay));
                 Assert.Equal(QuestState.Started, facebook.QuestState);
-                Send(new SocialNetworkConnectedMessage(SocialNetworkType.Facebook));
+                Facebook.Unity.FB.SignInToken = new Facebook.Unity.AccessToken("token-1", "fb-7");
+                ((Button)Reflect.Get(connect, "_connectButton")).onClick.Invoke();
+                Run(5);
                 Assert.Equal(QuestState.Finished, facebook.QuestState);
+            }
+        }
+
+        static void Run(int frames)
+        {
+            for (var i = 0; i < frames; i++)
+            {
+                Engine.Frame();
+                EpisodeScene.Animate();
             }
         }
     }

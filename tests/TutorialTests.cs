@@ -253,7 +253,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TutorialsActivateOncePerTypeWhenTheirTriggersChainFiresAndTheTwoWithoutBehaviourThrow()
+        public void TutorialsActivateOncePerTypeWhenTheirTriggersChainFires_TheTwoWithoutBehaviourThrow_BombingTutorialPlaysThrough()
         {
             using (new TestGame())
             {
@@ -278,8 +278,26 @@ namespace Tests
                 Send(new LevelCompleteMessage(6, 0));
                 Assert.True(paddle.IsComplete);
 
-                LevelTests.StartLevel(10);
+                Game.MapManager.GetHouseById(10).CompleteLevel(100); // house 10 won opens the bombing spell
+                var level = LevelTests.StartLevel(11);
+                var bombing = Tutorials.FindTutorialByType(TutorialType.BombingSpellTutorial);
                 Assert.NotNull(Tutorials.GetBehaviour(TutorialType.BombingSpellTutorial));
+                var ball = LevelTests.Launch(level);
+                LevelTests.Kill(ball, level.GetBricks()[0]);
+                LevelTests.Kill(ball, level.GetBricks()[0]);
+                Assert.True(Engine.RunUntil(() => OpenDialog != null, 60));
+                PlayDialog(); // dialog 8, then the finger points at the bombing button
+                Assert.True(ball.Paused);
+                UnityEngine.Object.FindObjectOfType<Welvalin.UI.Arkanoid.Spells.BombingSpellController>().Button.onClick.Invoke();
+                Engine.Run(5);
+                LevelScene.CloseInfoCards();
+                Engine.Run(2);
+                Assert.False(ball.Paused);
+                Assert.Equal(3, LevelScene.LandBombs().Length);
+                Assert.True(Engine.RunUntil(() => OpenDialog != null, 600));
+                Assert.False(bombing.IsComplete);
+                PlayDialog(); // dialog 9
+                Assert.True(bombing.IsComplete);
             }
         }
     }
