@@ -58,6 +58,7 @@ public static class EpisodeScene
         {typeof(ShopPanel), ModalPanelType.Shop},
         {typeof(UpgradeHouseModal), ModalPanelType.UpgradeHouseModal},
         {typeof(TooDifficultPopup), ModalPanelType.TooDifficultModal},
+        {typeof(Welvalin.UI.Facebook.FacebookConnectModal), ModalPanelType.FacebookConnectModal},
     };
 
     /// <summary>The panels' open and close clips end: the animation events the engine would send.</summary>
