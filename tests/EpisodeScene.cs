@@ -104,7 +104,7 @@ public static class EpisodeScene
         Set(config.MarketPlaceExchangeTimeIcon, "_idle", idle);
 
         ResourceItems(Add<ResourceController>("ResourceController", root));
-        Add<ScrollableCamera>("Camera", root);
+        Add<ScrollableCamera>("MainCamera", root).gameObject.AddComponent<Camera>().tag = "MainCamera";
         Add<Lean.Touch.LeanTouch>("LeanTouch", root);
         Add<EnergyRecoveryController>("EnergyRecovery", root);
         Add<RewardsController>("RewardsController", root);
@@ -115,10 +115,15 @@ public static class EpisodeScene
         var canvas = Add<Canvas>("WorldSpaceCanvas", root);
         canvas.gameObject.tag = "EpisodeWorldSpaceCanvas";
         Set(episode, "_worldSpaceCanvas", canvas);
-        foreach (var house in Game.MapManager.GetHouseModelsByEpisode(episodeId))
+        var buildings = Game.MapManager.InteractionObjects.Where(o => o.Settings.EpisodeId == episodeId);
+        // the episode's houses, and those seen beyond its buildings that block them (house 5 beyond episode 1's bridge)
+        foreach (var house in Game.MapManager.Houses.Values.Where(h => h.Settings.EpisodeId == episodeId || buildings.Any(b => b.Settings.Alias == h.Settings.BlockerAlias)))
         {
             var go = new GameObject("Level" + house.Settings.Id);
             go.transform.SetParent(root.transform, false);
+            go.transform.position = new Vector3(2 * house.Settings.Id, 0, 10);
+            go.AddComponent<BoxCollider>();
+            go.layer = LayerMask.NameToLayer("MapLevel");
             Set(go.AddComponent<LevelView>(), "_houseConsumableIconPrefab", consumableIcon);
             Set(go.GetComponent<LevelController>() ?? go.AddComponent<LevelController>(), "_id", house.Settings.Id);
             var animation = new GameObject("Animation");
@@ -127,7 +132,6 @@ public static class EpisodeScene
             animation.AddComponent<LevelAnimationController>();
         }
 
-        var buildings = Game.MapManager.InteractionObjects.Where(o => o.Settings.EpisodeId == episodeId);
         foreach (var building in buildings)
         {
             var type = building.Settings.BuildingType == InteractionObjectType.Farm ? typeof(FarmController)
@@ -172,7 +176,7 @@ public static class EpisodeScene
         }
 
         Shop(Panel(root, typeof(ShopPanel)));
-        foreach (var episodeId in new[] {1, 2})
+        foreach (var episodeId in new[] {1, 2, 3, 4})
             Set(Add<WorldsModalItem>("World" + episodeId, Panel(root, typeof(WorldsModal)).gameObject), "_episodeId", episodeId);
 
         foreach (var popup in new[] {(typeof(DummyPopUpPanel), PopUpPanelType.DummyPopUpPanel), (typeof(EnergyPopupPanel), PopUpPanelType.EnergyInfo)})
@@ -255,6 +259,7 @@ public static class EpisodeScene
         questItem.AddComponent<LayoutElement>();
         var reward = Add<QuestReward>("Reward", questItem);
         Set(reward, "_firstImage", Add<RectTransform>("FirstImage", reward.gameObject).gameObject.AddComponent<Image>());
+        Set(reward, "_secondReward", Add<RectTransform>("SecondReward", reward.gameObject).gameObject);
         Set(quests, "_questItemPrefab", questItem.AddComponent<QuestItem>());
         Wire(questItem, true, true);
         AdvContent(questItem.GetComponentInChildren<AdvButtonSimple>(true));

@@ -213,6 +213,11 @@ namespace Tests
         {
             using (OnMap())
             {
+                Lean.Touch.LeanTouch.Tap(Camera.main.WorldToScreenPoint(EpisodeScene.Controller.LevelControllers[2].transform.position));
+                Run(30);
+                var popup = EpisodeScene.Find<Welvalin.UI.DummyPopUpPanel>();
+                Assert.True(Shown(popup), _errors);
+                Assert.Contains(popup.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), text => text.text == "Main/popup_closed_house");
                 var energy = Game.Player.GetEnergyCount();
                 EpisodeScene.Controller.SelectLevel(House(1));
                 Run(30);
@@ -455,12 +460,19 @@ namespace Tests
 
                 var worlds = Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModal.Show();
                 Run(5);
-                var second = worlds.GetComponentsInChildren<Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModalItem>(true)[1];
-                Tap(second, "_button");
+                var items = worlds.GetComponentsInChildren<Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModalItem>(true);
+                Assert.False(((Button)Reflect.Get(items[2], "_button")).interactable);
+                Tap(items[1], "_button");
                 Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Controller.EpisodeId == 2, 600);
                 Assert.Equal("Episode2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
                 Assert.Single(UnityEngine.Object.FindObjectsOfType<EpisodeSceneController>());
                 Assert.Equal(2, Game.SceneManager.CurrentEpisodeId);
+
+                // episode 3 opens once episode 2's houses, its boss last, are won and cleaned
+                WinAndClean(5, 6, 7, 8);
+                Tap(Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModal.Show().GetComponentsInChildren<Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModalItem>(true)[2], "_button");
+                Assert.True(Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Controller.EpisodeId == 3, 600), _errors);
+                Assert.Equal(3, Game.SceneManager.CurrentEpisodeId);
             }
         }
 

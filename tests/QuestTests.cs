@@ -158,6 +158,17 @@ namespace Tests
                 Assert.Equal(QuestState.Started, upgrade.QuestState);
                 Send(new InteractiveObjectBuildedMessage(upgrade.ObjectAlias));
                 Assert.Equal(QuestState.Finished, upgrade.QuestState);
+
+                // its two rewards taken through the quest panel
+                Appodeal.LoadedAdTypes = Appodeal.REWARDED_VIDEO;
+                EpisodeScene.Install();
+                Game.SceneManager.LoadEpisode(1);
+                QuestPopUpPanel panel = null;
+                Assert.True(Engine.RunUntil(() => (panel = EpisodeScene.Find<QuestPopUpPanel>()) != null && panel.QuestItems.Count > 0, 600));
+                var expected = Expected(upgrade, 2);
+                panel.QuestItems.Single(i => i.Quest == upgrade).GetComponentsInChildren<Button>(true).Single(b => b.name == "Watch").onClick.Invoke();
+                Engine.Run(10);
+                AssertWallet(expected);
             }
         }
 

@@ -236,13 +236,32 @@ namespace Tests
         [Fact]
         public void UseFarmTutorialWaitsForTheCleaningModalAfterLevelFourAndIsSkippedOnceLevelFiveWasPlayed()
         {
+            using (new TestGame())
+            {
+                Tutorials.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).ForceFinish();
+                EpisodeScene.Install();
+                Game.SceneManager.LoadEpisode(1);
+                Assert.True(Engine.RunUntil(() => EpisodeScene.Controller != null, 600));
+                Send(new LevelCompleteMessage(4, 0));
+                Assert.NotNull(Tutorials.GetBehaviour(TutorialType.UseFarm));
+                Assert.False(Tutorials.FindTutorialByType(TutorialType.UseFarm).IsComplete);
+                PlayDialog(); // the boss's
+
+                // the player taps the house to clean: the farm dialog, the farm behind its mask, then the house beyond the bridge
+                Lean.Touch.LeanTouch.Tap(Camera.main.WorldToScreenPoint(EpisodeScene.Controller.LevelControllers[4].transform.position));
+                Assert.True(Engine.RunUntil(() => OpenDialog != null, 300));
+                PlayDialog();
+                Assert.True(Engine.RunUntil(() => ((Component)Field(Welvalin.UI.MaskPanel.Instance, "_root")).gameObject.activeSelf, 600));
+                ((UnityEngine.UI.Button)Field(Welvalin.UI.MaskPanel.Instance, "_targetButton")).onClick.Invoke();
+                Assert.True(Engine.RunUntil(() => OpenDialog != null, 600));
+                PlayDialog();
+                Assert.True(DialogsController.Instance.FindDialogById(22).IsComplete);
+            }
+
             using (var game = new TestGame())
             {
                 Tutorials.FindTutorialByType(TutorialType.LaunchBallAndUsePaddleTutorial).ForceFinish();
                 Send(new LevelCompleteMessage(4, 0));
-                Assert.NotNull(Tutorials.GetBehaviour(TutorialType.UseFarm));
-                Assert.False(Tutorials.FindTutorialByType(TutorialType.UseFarm).IsComplete);
-
                 Game.MapManager.GetHouseById(5).CompleteLevel(100);
                 Game.SaveManager.SaveAll();
                 game.Restart();

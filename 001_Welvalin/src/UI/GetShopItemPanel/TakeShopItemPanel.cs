@@ -81,7 +81,8 @@ namespace Welvalin.UI.GetShopItemPanel
                 var item = _itemData.Items[i];
                 var prevValue = item.Count;
                 item.Count *= 2;
-                if (item is ResourceContentItem resourceItem) Player.AddResources(resourceItem.ResourceType, prevValue);
+                if (item is ResourceContentItem resourceItem)
+                    Player.AddResources(resourceItem.ResourceType, prevValue);
                 AnimateResource(_currentShopItemContents[i], item, prevValue);
             }
 

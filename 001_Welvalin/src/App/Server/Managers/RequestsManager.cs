@@ -25,7 +25,6 @@ namespace Welvalin.App.Server.Managers
             _localDataManager = null;
         }
 
-
         public void CheckInternetAccessAndDo(Action internetEnabledAction, Action internetDisabledAction)
         {
             CheckInternetAccess(internetEnabledAction, internetDisabledAction);

@@ -97,7 +97,7 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
             LastRefreshDate = data["LastRefreshDate"].i;
             IsRatedApp = data.GetIsAppRated();
             IsPaying = data.GetIsPayingUser();
-            TotalScore = data.HasField("TotalScore") ? (int) data["TotalScore"].i : 0;
+            TotalScore = data.HasField(PlayerSerialization.TotalScoreKey) ? (int) data[PlayerSerialization.TotalScoreKey].i : 0;
             Energy = data.GetEnergySave();
             
             if (!data["Quests"].IsNull)
@@ -136,6 +136,7 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
 
         private const string IsAppRatedKey = "AppRate";
         private const string IsPayingUserKey = "IsPaying";
+        internal const string TotalScoreKey = "TotalScore";
 
         public static JSONObject ToJson(this PlayerData data)
         {
@@ -222,7 +223,7 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
 
             payload.AddField(IsAppRatedKey, data.IsRatedApp);
             payload.AddField(IsPayingUserKey, data.IsPaying);
-            payload.AddField("TotalScore", data.TotalScore);
+            payload.AddField(TotalScoreKey, data.TotalScore);
 
             return payload;
         }
