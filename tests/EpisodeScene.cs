@@ -202,6 +202,7 @@ public static class EpisodeScene
                      ("_exchangeTabPositionTemplate", typeof(MarketPlacePositionItem)), ("_advButtonTemplate", typeof(AdvButton))})
         {
             var prefab = Engine.NewPrefab(template.Item1);
+            prefab.AddComponent<RectTransform>();
             prefab.AddComponent(template.Item2);
             Wire(prefab, true, true);
             Set(Panel(root, template.Item1 == "_priceItemPrefab" ? typeof(RepairInteractionObjectModal) : typeof(MarketPlaceObjectModal)), template.Item1, prefab);

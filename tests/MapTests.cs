@@ -426,16 +426,24 @@ namespace Tests
             {
                 var market = Building<MarketPlaceObject>(InteractionObjectAlias.MarketPlaceEpisode1);
                 Assert.True(market.IsDamaged()); // its quest stands in the panel once house 3 is won
+                MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.EnoughConsumableToBuildMarketTutorial).IsComplete = false; // OnMap closed it
                 Game.Player.AddResources(ResourceType.Elixir, 30);
                 Game.Player.AddResources(ResourceType.Wood, 30);
-                RepairInteractionObjectModal.Show(market);
-                Run(5);
+                Win(4); // the quest's house brings the market's consumable: the tutorial leads to the repair modal's build button
+                TutorialTests.PlayDialog();
+                Run(100);
+                Tap(Welvalin.UI.MaskPanel.Instance, "_targetButton");
                 EpisodeScene.Panel<RepairInteractionObjectModal>().BuildButton.onClick.Invoke();
-                Run(10);
+                Run(100);
+                Assert.True(market.IsWorking());
+                Assert.Equal(0, Game.Player.GetRepairConsumableCount(InteractionObjectConsumable.MarketPlaceEpisode1));
+                TutorialTests.PlayDialog();
                 var exchange = Map.MarketExchangePositionManager;
                 var wood = Game.Player.Wood;
                 var elixir = Game.Player.Elixir;
-                exchange.StartExchange("wood_to_elixir");
+                Object.FindObjectsOfType<Welvalin.Tutorial.Interactable.InterpretableObjectBase>().Single(o => o.Id == 10) // the finger on the first position
+                    .GetComponentInChildren<MarketPlacePositionItem>(true).ConfirmButton.onClick.Invoke();
+                TutorialTests.PlayDialog();
                 exchange.StartExchange("elixir_to_wood");
                 Assert.Equal(wood - 10, Game.Player.Wood);
                 Assert.Equal(elixir, Game.Player.Elixir);
@@ -486,8 +494,19 @@ namespace Tests
         [Fact]
         public void ObeliskSellsFireBallsForCoins()
         {
-            using (OnMap(2, () => WinAndClean(1, 2, 3, 4, 5)))
+            using (OnMap(1, () => { WinAndClean(1, 2, 3, 4); TutorialTests.PlayDialog(); }))
             {
+                Game.Player.AddResources(ResourceType.Elixir, 50);
+                Game.Player.AddResources(ResourceType.Wood, 50);
+                RepairInteractionObjectModal.Show(Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1)); // the bridge to house 5
+                Run(5);
+                EpisodeScene.Panel<RepairInteractionObjectModal>().BuildButton.onClick.Invoke();
+                Run(10);
+                Assert.Equal(HouseStatus.Current, House(5).Status);
+                WinAndClean(5);
+                Game.SceneManager.LoadEpisode(2);
+                Assert.True(Engine.RunUntil(() => EpisodeScene.Controller?.EpisodeId == 2, 600));
+                Run(5);
                 TutorialTests.PlayDialog();
                 var obelisk = Building<ObeliskObject>(InteractionObjectAlias.ObeliskEpisode2);
                 Assert.True(obelisk.IsDamaged()); // its quest started on house 5 and put the consumable on house 6
