@@ -546,7 +546,6 @@ namespace Tests
                 Assert.Equal(1, portal.State);
                 Assert.False(portal.IsWorking());
                 var blocker = Building<EpisodeBlockerObject>(InteractionObjectAlias.EpisodeBlockerEpisode1);
-                blocker.SetDamaged();
                 Game.Player.AddResources(ResourceType.Elixir, 50);
                 Game.Player.AddResources(ResourceType.Wood, 50);
                 RepairInteractionObjectModal.Show(blocker);
