@@ -112,7 +112,7 @@ namespace Tests
                 Assert.All(level.Balls, b => Assert.NotEqual(Vector3.zero, b.GetComponent<Rigidbody>().velocity));
                 Paddle<ShootingPaddleShootAnimationHandler>().Shoot(); // ShootingPaddle: the barrel clip's event fires a bullet
                 var target = level.GetBricks()[0];
-                LevelScene.Collide(One<ShootingPaddleBullet>(), Body(target));
+                LevelScene.Collide(One<ShootingPaddleBullet>(), LevelScene.Body(target));
                 Assert.Equal(0, target.Health);
 
                 var config = level.GetBricks()[1].BrickConfig;
@@ -204,8 +204,6 @@ namespace Tests
             }
         }
 
-        static Collider Body(Brick brick) => brick.GetComponentInChildren<BrickCollisionController>().GetComponent<Collider>();
-
         [Fact]
         public void SlowTimeSlowsTheBallInItsZone_BombingDropsABombOnThreeBricks()
         {
@@ -253,13 +251,13 @@ namespace Tests
                 z = wagon.transform.position.z;
                 LevelScene.Collide(wagon, ball.Collider);
                 Engine.Run(5);
-                LevelScene.Collide(wagon.GetComponentInChildren<Welvalin.Bricks.LevelObjects.WagonFront>(), Body(Brick<ShieldBrick>(level)));
+                LevelScene.Collide(wagon.GetComponentInChildren<Welvalin.Bricks.LevelObjects.WagonFront>(), LevelScene.Body(Brick<ShieldBrick>(level)));
                 var stopped = wagon.transform.position.z;
                 LevelScene.Collide(wagon, ball.Collider);
                 Engine.Run(40);
                 Assert.InRange(wagon.transform.position.z, z - wagon.LevelObjectConfig.WagonDistance + 0.1f, z - 0.1f);
                 Assert.Equal(stopped, wagon.transform.position.z);
-                var shield = Body(Brick<ShieldBrick>(level));
+                var shield = LevelScene.Body(Brick<ShieldBrick>(level));
                 Reflect.Call(wagon.GetComponentInChildren<Welvalin.Bricks.LevelObjects.WagonFront>(), "OnCollisionExit", new Collision(shield, new ContactPoint(shield.transform.position, Vector3.back)));
                 for (var i = 0; i < 4; i++, Engine.Run(40)) LevelScene.Collide(wagon, ball.Collider);
                 Assert.InRange(wagon.transform.position.z - wagon.GetComponent<BoxCollider>().size.z / 2, level.BottomWallBounds.max.z, z);
@@ -270,7 +268,7 @@ namespace Tests
                 Engine.Run(5);
                 Assert.NotEqual(start, core.transform.position);
                 var brick = level.GetBricks().First(b => b.CompareTag("SimpletonBrickUnit1"));
-                LevelScene.Collide(core, Body(brick));
+                LevelScene.Collide(core, LevelScene.Body(brick));
                 Assert.Equal(0, brick.Health);
                 Engine.Frame();
                 Assert.True(core == null);

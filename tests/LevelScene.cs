@@ -84,6 +84,9 @@ public static class LevelScene
 
     public static void Trigger(Component receiver, Collider other) => Call(receiver, "OnTriggerEnter", other);
 
+    /// <summary>The collider a brick is hit on.</summary>
+    public static Collider Body(Brick brick) => brick.GetComponentInChildren<BrickCollisionController>().GetComponent<Collider>();
+
     /// <summary>Runs frames, delivering each falling bomb's collision with its brick as it comes down; the bombed bricks.</summary>
     public static Brick[] LandBombs()
     {
@@ -94,7 +97,7 @@ public static class LevelScene
         {
             foreach (var bomb in bombs)
                 if (bomb.transform.position.y <= 0.5f && landed.Add(bomb))
-                    Collide(bomb, bomb.GetComponentInParent<Brick>().GetComponentInChildren<BrickCollisionController>().GetComponent<Collider>());
+                    Collide(bomb, Body(bomb.GetComponentInParent<Brick>()));
             return landed.Count == bombs.Length;
         }, 300);
         return targets;

@@ -47,7 +47,7 @@ namespace Tests
         static string _errors = "";
 
         /// <summary>The game started as the start program does, past the first tutorial block, on episode N.</summary>
-        static TestGame OnMap(int episode = 1, System.Action beforeLoad = null)
+        internal static TestGame OnMap(int episode = 1, System.Action beforeLoad = null)
         {
             ((System.Collections.IDictionary)typeof(Welvalin.App.TouchInputSwitcher)
                 .GetField("DisabledTags", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
@@ -68,14 +68,14 @@ namespace Tests
             return game;
         }
 
-        static void Tap(Component panel, string button)
+        internal static void Tap(Component panel, string button)
         {
             ((Button)Reflect.Get(panel, button)).onClick.Invoke();
             Run(3);
         }
 
         /// <summary>Frames, with the panels' clips ending as they would.</summary>
-        static void Run(int frames)
+        internal static void Run(int frames)
         {
             for (var i = 0; i < frames; i++)
             {

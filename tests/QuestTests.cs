@@ -207,50 +207,35 @@ namespace Tests
         [Fact]
         public void FacebookTutorialOpensTheConnectWindowOnACancelledRepair_FacebookQuestFinishesOnConnect()
         {
-            using (new TestGame())
+            using (MapTests.OnMap(1, () =>
             {
-                var tutorials = MonoSingleton<TutorialController>.Instance; // the other tutorials are played in TutorialTests
-                foreach (TutorialType type in Enum.GetValues(typeof(TutorialType)))
-                    if (type != TutorialType.FacebookTutorial && tutorials.FindTutorialByType(type) is TutorialInfo other) other.IsComplete = true;
+                MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.FacebookTutorial).IsComplete = false; // the others are played in TutorialTests
                 foreach (var id in new[] {1, 2, 3})
                 {
                     Send(new LevelCompleteMessage(id, 150));
                     if (id < 3) Game.MapManager.GetHouseById(id).Clean();
                 }
-
-                EpisodeScene.Install();
-                Game.SceneManager.LoadEpisode(1);
-                Assert.True(Engine.RunUntil(() => EpisodeScene.Controller != null, 600));
-                Run(5);
+            }))
+            {
                 EpisodeScene.Controller.LevelControllers[3].OpenCleaningLevelModal();
-                Run(10);
-                ((Button)Reflect.Get(EpisodeScene.Panel<CleanLevelModal>(), "_cleanButton")).onClick.Invoke();
-                Run(200);
+                MapTests.Run(10);
+                MapTests.Tap(EpisodeScene.Panel<CleanLevelModal>(), "_cleanButton");
+                MapTests.Run(200);
 
                 var farm = Game.MapManager.GetInteractionObjectByAlias(InteractionObjectAlias.ElixirFarmEpisode1);
                 Assert.Equal(InteractionObjectStatus.Damaged, farm.Status);
                 RepairInteractionObjectModal.Show(farm); // what a tap on the damaged farm opens
-                Run(5);
+                MapTests.Run(5);
                 EpisodeScene.Panel<RepairInteractionObjectModal>().CloseButton.onClick.Invoke();
-                Run(10);
+                MapTests.Run(10);
                 var connect = EpisodeScene.Panel<FacebookConnectModal>();
                 Assert.True(connect.IsOpened);
                 var facebook = Active<ConnectFacebookQuest>();
                 Send(new SocialNetworkConnectedMessage(SocialNetworkType.GooglePlay));
                 Assert.Equal(QuestState.Started, facebook.QuestState);
                 Facebook.Unity.FB.SignInToken = new Facebook.Unity.AccessToken("token-1", "fb-7");
-                ((Button)Reflect.Get(connect, "_connectButton")).onClick.Invoke();
-                Run(5);
+                MapTests.Tap(connect, "_connectButton");
                 Assert.Equal(QuestState.Finished, facebook.QuestState);
-            }
-        }
-
-        static void Run(int frames)
-        {
-            for (var i = 0; i < frames; i++)
-            {
-                Engine.Frame();
-                EpisodeScene.Animate();
             }
         }
     }
