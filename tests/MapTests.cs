@@ -180,7 +180,7 @@ namespace Tests
         }
 
         [Fact]
-        public void WonHouseIsUpgradedFromItsStartModalForItsPrice_WithEnergyCostResourceRateAndStars()
+        public void WonHouseIsUpgradedFromItsStartModal_FreeInTheResourceLimitTutorial_ThenForItsPrice_WithEnergyCostResourceRateAndStars()
         {
             using (OnMap(1, () => { WinAndClean(1); Win(1); Game.Player.AddShowedInfoCard(new Welvalin.Arkanoid.InfoCard.ResourceInfo()); }))
             {
@@ -191,14 +191,26 @@ namespace Tests
                 Assert.Equal(5, house.GetLevelResources().Elixir);
                 NPBinding.GameServices.LocalUser.SignInAccepted = true;
                 Welvalin.App.Achievments.AchievmentsManager.Instance.ShowAchievmentsUi();
-                Game.Player.AddResources(ResourceType.Wood, 25 - Game.Player.Wood);
+                Run(70); // the sign-in's answer
+                var tutorial = MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.ResourceLimit);
+                tutorial.IsComplete = false; // OnMap closed it
+                Game.Player.AddResources(ResourceType.Wood, 5 - Game.Player.Wood);
 
-                var upgrade = OpenUpgrade(house);
+                EpisodeScene.Controller.SelectLevel(house); // the start modal's slider starts the tutorial: dialog 25
+                Run(30);
+                TutorialTests.PlayDialog();
+                var start = EpisodeScene.Panel<StartLevelModal>();
+                Assert.False(start.PlayButton.interactable);
+                start.UpgradeButton.onClick.Invoke(); // where the finger points
+                Run(10);
+                var upgrade = EpisodeScene.Panel<UpgradeHouseModal>();
                 Assert.True(upgrade.UpgradeButton.interactable);
                 upgrade.UpgradeButton.onClick.Invoke();
-                Run(5);
+                TutorialTests.PlayDialog(); // dialog 28
+                Run(10);
+                Assert.True(tutorial.IsComplete);
                 Assert.Equal(2, house.Level);
-                Assert.Equal(15, Game.Player.Wood);
+                Assert.Equal(5, Game.Player.Wood);
                 Assert.Equal(1f, house.GetLevelResourcesRate());
                 Assert.Equal(100, NPBinding.GameServices.Progress["ELVEVIO_R_UPGR_1_ACHIEVEMENT_ID"]);
 
@@ -206,10 +218,11 @@ namespace Tests
                 Assert.False(upgrade.UpgradeButton.interactable); // 20 wood for the next level
                 upgrade.CloseButton.onClick.Invoke();
                 Run(10);
-                Game.Player.AddResources(ResourceType.Wood, 5);
+                Game.Player.AddResources(ResourceType.Wood, 15);
                 OpenUpgrade(house).UpgradeButton.onClick.Invoke();
                 Run(5);
                 Assert.Equal(3, house.Level);
+                Assert.Equal(0, Game.Player.Wood);
                 EpisodeScene.Controller.SelectLevel(house);
                 Run(30);
                 Assert.False(EpisodeScene.Panel<StartLevelModal>().UpgradeButton.gameObject.activeSelf); // the last level
@@ -484,15 +497,15 @@ namespace Tests
                 farm.LastFarmTime -= 10 * 60;
                 Assert.Equal(10, farm.GetGeneratedResourcesCount());
                 farm.LastFarmTime -= 24 * 60 * 60;
-                Assert.Equal(30, farm.GetGeneratedResourcesCount());
+                Assert.Equal(50, farm.GetGeneratedResourcesCount());
                 Assert.True(farm.IsFull());
 
                 var elixir = Game.Player.Elixir;
                 var controller = (FarmController)Map.FindInteractionObjectBaseControllerByAlias(InteractionObjectAlias.ElixirFarmEpisode1);
                 controller.OnWorkingTap();
-                Assert.Equal(elixir + 30, Game.Player.Elixir);
+                Assert.Equal(elixir + 50, Game.Player.Elixir);
                 Assert.Equal(0, farm.GetGeneratedResourcesCount());
-                Assert.Equal(30, farm.FarmedCount);
+                Assert.Equal(50, farm.FarmedCount);
             }
         }
     

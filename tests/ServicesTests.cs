@@ -399,19 +399,20 @@ namespace Tests
         // ---- achievements, leaderboard, sharing ----
 
         [Fact]
-        public void SignedInPlayerGetsAchievementsFromMessagesAndPostsTotalScore()
+        public void SignedInPlayerGetsAchievementsFromMessagesAndPostsTotalScore_AlsoAfterASignedInRestart()
         {
-            using (new TestGame())
+            using (var game = new TestGame())
             {
                 var services = NPBinding.GameServices;
                 AchievmentsManager.Instance.ShowAchievmentsUi();
+                Engine.Run(90);
                 Assert.False(RequestsManager.Instance.IsAuthenticatedToSocialPlatform);
                 Assert.Empty(services.AchievementMetadata);
 
                 services.LocalUser.SignInAccepted = true;
                 services.LocalUser.Identifier = "player-1";
                 AchievmentsManager.Instance.ShowAchievmentsUi();
-                Assert.True(RequestsManager.Instance.IsAuthenticatedToSocialPlatform);
+                Assert.True(Engine.RunUntil(() => RequestsManager.Instance.IsAuthenticatedToSocialPlatform, 90));
                 Assert.Equal(38, services.AchievementMetadata.Length);
                 Assert.Equal("player-1", RequestsManager.Instance.LocalDataManager.GetGooglePlayId());
                 AchievmentsManager.Instance.ShowAchievmentsUi();
@@ -419,8 +420,24 @@ namespace Tests
 
                 WinAndClean(1, 2, 3, 4, 5);
                 Assert.False(services.Progress.ContainsKey("ELVEVIO_R_PROGRESS_1_ACHIEVEMENT_ID"));
+                Game.SaveManager.SaveAll();
+
+                // the next start, with the account still signed in on the device: the answer comes after the loading
+                var errors = "";
+                Action<string, string, LogType> log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors += text + "\n"; };
+                Debug.LogWritten += log;
+                game.Restart(beforeStart: () =>
+                {
+                    NPBinding.GameServices.LocalUser.SignInAccepted = true;
+                    NPBinding.GameServices.LocalUser.Identifier = "player-1";
+                });
+                services = NPBinding.GameServices;
+                Assert.True(Engine.RunUntil(() => RequestsManager.Instance.IsAuthenticatedToSocialPlatform, 120));
+                Assert.Equal("player-1", RequestsManager.Instance.LocalDataManager.GetGooglePlayId());
                 Bus.EnqueueMessage(new LevelCompleteMessage(6, 100));
                 Engine.Run(3);
+                Debug.LogWritten -= log;
+                Assert.Equal("", errors);
                 Assert.Equal(100, services.Progress["ELVEVIO_R_PROGRESS_1_ACHIEVEMENT_ID"]);
                 Assert.True(Game.Player.TotalScore >= 100);
                 Assert.Equal(Game.Player.TotalScore, services.Scores[Game.Config.LeaderBoardId]);

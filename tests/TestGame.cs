@@ -26,16 +26,18 @@ namespace Tests
             Begin(giveConsent);
         }
 
-        /// <summary>The running game quits (the engine writes PlayerPrefs then) and starts again on the same folder.</summary>
-        public void Restart(bool giveConsent = true)
+        /// <summary>The running game quits (the engine writes PlayerPrefs then) and starts again on the same folder;
+        /// beforeStart runs on the fresh engine state before the first frame.</summary>
+        public void Restart(bool giveConsent = true, Action beforeStart = null)
         {
             PlayerPrefs.Save();
-            Begin(giveConsent);
+            Begin(giveConsent, beforeStart);
         }
 
-        private void Begin(bool giveConsent)
+        private void Begin(bool giveConsent, Action beforeStart = null)
         {
             StartScenePlayer.Begin(DataFolder);
+            beforeStart?.Invoke();
             Engine.RunUntil(() => StartScenePlayer.IsFirstSceneLoaded || IsConsentModalShown, MaxFrames);
             ConsentAsked = IsConsentModalShown;
             if (giveConsent)

@@ -252,7 +252,9 @@ namespace Tests
                 Assert.True(Engine.RunUntil(() => OpenDialog != null, 300));
                 PlayDialog();
                 Assert.True(Engine.RunUntil(() => ((Component)Field(Welvalin.UI.MaskPanel.Instance, "_root")).gameObject.activeSelf, 600));
+                var elixir = Game.Player.Elixir;
                 ((UnityEngine.UI.Button)Field(Welvalin.UI.MaskPanel.Instance, "_targetButton")).onClick.Invoke();
+                Assert.Equal(elixir + 50, Game.Player.Elixir); // the tutorial's 50 minutes of the farm
                 Assert.True(Engine.RunUntil(() => OpenDialog != null, 600));
                 PlayDialog();
                 Assert.True(DialogsController.Instance.FindDialogById(22).IsComplete);

@@ -1,6 +1,9 @@
-// Stand-in for Voxel Busters Native Plugins' game services (Game Center / Google Play Games): sign-in answers not signed in
-// unless a test accepts it; keeps the metadata, progress and scores it was given.
+// Stand-in for Voxel Busters Native Plugins' game services (Game Center / Google Play Games): sign-in answers after a
+// short wait of engine time, as a platform's round trip does, not signed in unless a test accepts it; keeps the
+// metadata, progress and scores it was given.
+using System;
 using System.Collections.Generic;
+using UnityEngine;
 using VoxelBusters.NativePlugins.GameServices;
 
 namespace VoxelBusters.NativePlugins.GameServices
@@ -59,15 +62,36 @@ namespace VoxelBusters.NativePlugins
     public class LocalUser
     {
         public const string NotSignedIn = "The local user is not signed in.";
+        /// <summary>Seconds of engine time before a sign-in is answered.</summary>
+        public const float SignInDelay = 1f;
+
+        static readonly List<(float time, Action answer)> Pending = new List<(float, Action)>();
 
         public bool SignInAccepted { get; set; }
         public bool IsAuthenticated { get; private set; }
         public string Identifier { get; set; } = "";
 
+        static LocalUser()
+        {
+            Engine.Updating += () =>
+            {
+                foreach (var pending in Pending.ToArray())
+                {
+                    if (pending.time > Time.unscaledTime) continue;
+                    Pending.Remove(pending);
+                    Engine.Guard(pending.answer);
+                }
+            };
+            Engine.Resetting += Pending.Clear;
+        }
+
         public void Authenticate(AuthenticationCompletion onCompletion)
         {
-            IsAuthenticated = SignInAccepted;
-            onCompletion?.Invoke(IsAuthenticated, IsAuthenticated ? null : NotSignedIn);
+            Pending.Add((Time.unscaledTime + SignInDelay, () =>
+            {
+                IsAuthenticated = SignInAccepted;
+                onCompletion?.Invoke(IsAuthenticated, IsAuthenticated ? null : NotSignedIn);
+            }));
         }
     }
 

@@ -107,6 +107,7 @@ namespace Welvalin.UI.StartLevelPopUp
         public void Init(HouseModel level)
         {
             _isStart = false;
+            ReplaceUpgradePriceByTutorial = false;
 
             _selectedHouse = level;
             _progressBar.SetCurrentValue(_selectedHouse.StarFillAmount());
