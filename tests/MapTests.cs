@@ -44,16 +44,12 @@ namespace Tests
             }
         }
 
-        static string _errors = "";
-
         /// <summary>The game started as the start program does, past the first tutorial block, on episode N.</summary>
         internal static TestGame OnMap(int episode = 1, System.Action beforeLoad = null)
         {
             ((System.Collections.IDictionary)typeof(Welvalin.App.TouchInputSwitcher)
                 .GetField("DisabledTags", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             var game = new TestGame();
-            _errors = "";
-            Debug.LogWritten += (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) _errors += text + "\n"; };
             foreach (TutorialType type in System.Enum.GetValues(typeof(TutorialType)))
             {
                 var tutorial = MonoSingleton<TutorialController>.Instance.FindTutorialByType(type);
@@ -191,7 +187,7 @@ namespace Tests
                 Assert.Equal(5, house.GetLevelResources().Elixir);
                 NPBinding.GameServices.LocalUser.SignInAccepted = true;
                 Welvalin.App.Achievments.AchievmentsManager.Instance.ShowAchievmentsUi();
-                Run(70); // the sign-in's answer
+                Assert.True(Engine.RunUntil(() => Welvalin.App.Server.Managers.RequestsManager.Instance.IsAuthenticatedToSocialPlatform, 90));
                 var tutorial = MonoSingleton<TutorialController>.Instance.FindTutorialByType(TutorialType.ResourceLimit);
                 tutorial.IsComplete = false; // OnMap closed it
                 Game.Player.AddResources(ResourceType.Wood, 5 - Game.Player.Wood);
@@ -243,7 +239,7 @@ namespace Tests
             start.UpgradeButton.onClick.Invoke();
             Run(10);
             var upgrade = EpisodeScene.Panel<UpgradeHouseModal>();
-            Assert.True(Shown(upgrade), _errors);
+            Assert.True(Shown(upgrade), TestGame.Errors);
             return upgrade;
         }
     
@@ -257,7 +253,7 @@ namespace Tests
                 Lean.Touch.LeanTouch.Tap(Camera.main.WorldToScreenPoint(EpisodeScene.Controller.LevelControllers[2].transform.position));
                 Run(30);
                 var popup = EpisodeScene.Find<Welvalin.UI.DummyPopUpPanel>();
-                Assert.True(Shown(popup), _errors);
+                Assert.True(Shown(popup), TestGame.Errors);
                 Assert.Contains(popup.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), text => text.text == "Main/popup_closed_house");
                 var energy = Game.Player.GetEnergyCount();
                 EpisodeScene.Controller.SelectLevel(House(1));
@@ -292,13 +288,13 @@ namespace Tests
                 level.OpenCleaningLevelModal();
                 Run(10);
                 var modal = EpisodeScene.Panel<CleanLevelModal>();
-                Assert.True(Shown(modal), _errors);
+                Assert.True(Shown(modal), TestGame.Errors);
                 Tap(modal, "_cleanButton");
                 Run(200);
                 Assert.Equal(elixir - 20, Game.Player.Elixir);
                 Assert.Equal(HouseStatus.Opened, House(2).Status);
                 Assert.Equal(HouseStatus.Current, House(3).Status);
-                Assert.False(Welvalin.App.TouchInputSwitcher.IsDisabled(), _errors); // after the clean and the camera's move to house 3
+                Assert.False(Welvalin.App.TouchInputSwitcher.IsDisabled(), TestGame.Errors); // after the clean and the camera's move to house 3
             }
         }
 
@@ -310,7 +306,7 @@ namespace Tests
                 EpisodeScene.Controller.SelectLevel(House(2));
                 Run(30);
                 var popup = EpisodeScene.Panel<TooDifficultPopup>();
-                Assert.True(Shown(popup), _errors);
+                Assert.True(Shown(popup), TestGame.Errors);
                 Tap(popup, "_playButton");
                 Run(10);
                 Assert.True(Shown(EpisodeScene.Panel<StartLevelModal>()));
@@ -333,7 +329,7 @@ namespace Tests
                 Tap(EpisodeScene.Panel<CleanLevelModal>(), "_cleanButton");
                 Run(200);
                 Assert.Equal(HouseStatus.Current, House(3).Status);
-                Assert.False(Welvalin.App.TouchInputSwitcher.IsDisabled(), _errors);
+                Assert.False(Welvalin.App.TouchInputSwitcher.IsDisabled(), TestGame.Errors);
             }
         }
 
@@ -582,7 +578,7 @@ namespace Tests
                 // episode 3 opens once episode 2's houses, its boss last, are won and cleaned
                 WinAndClean(5, 6, 7, 8);
                 Tap(Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModal.Show().GetComponentsInChildren<Welvalin.Map.InteractionObjects.UI.Worlds.WorldsModalItem>(true)[2], "_button");
-                Assert.True(Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Controller.EpisodeId == 3, 600), _errors);
+                Assert.True(Engine.RunUntil(() => EpisodeScene.Controller != null && EpisodeScene.Controller.EpisodeId == 3, 600), TestGame.Errors);
                 Assert.Equal(3, Game.SceneManager.CurrentEpisodeId);
             }
         }
@@ -679,7 +675,7 @@ namespace Tests
                 Assert.Equal(elixir + 20, Game.Player.Elixir);
                 Assert.InRange(Map.AdvChest.SecondsToChestReady(), 240 * 60 - 1, 240 * 60);
                 Assert.False(Shown(popup));
-                Assert.Equal("", _errors);
+                Assert.Equal("", TestGame.Errors);
             }
         }
 

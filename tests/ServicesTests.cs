@@ -423,9 +423,6 @@ namespace Tests
                 Game.SaveManager.SaveAll();
 
                 // the next start, with the account still signed in on the device: the answer comes after the loading
-                var errors = "";
-                Action<string, string, LogType> log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors += text + "\n"; };
-                Debug.LogWritten += log;
                 game.Restart(beforeStart: () =>
                 {
                     NPBinding.GameServices.LocalUser.SignInAccepted = true;
@@ -436,8 +433,7 @@ namespace Tests
                 Assert.Equal("player-1", RequestsManager.Instance.LocalDataManager.GetGooglePlayId());
                 Bus.EnqueueMessage(new LevelCompleteMessage(6, 100));
                 Engine.Run(3);
-                Debug.LogWritten -= log;
-                Assert.Equal("", errors);
+                Assert.Equal("", TestGame.Errors);
                 Assert.Equal(100, services.Progress["ELVEVIO_R_PROGRESS_1_ACHIEVEMENT_ID"]);
                 Assert.True(Game.Player.TotalScore >= 100);
                 Assert.Equal(Game.Player.TotalScore, services.Scores[Game.Config.LeaderBoardId]);

@@ -16,6 +16,14 @@ namespace Tests
 
         public string DataFolder { get; }
 
+        /// <summary>The errors and exceptions logged since the last start.</summary>
+        public static string Errors { get; private set; } = "";
+
+        static TestGame()
+        {
+            Debug.LogWritten += (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) Errors += text + "\n"; };
+        }
+
         /// <summary>Whether the last start showed the consent modal.</summary>
         public bool ConsentAsked { get; private set; }
 
@@ -36,6 +44,7 @@ namespace Tests
 
         private void Begin(bool giveConsent, Action beforeStart = null)
         {
+            Errors = "";
             StartScenePlayer.Begin(DataFolder);
             beforeStart?.Invoke();
             Engine.RunUntil(() => StartScenePlayer.IsFirstSceneLoaded || IsConsentModalShown, MaxFrames);
