@@ -22,6 +22,7 @@ namespace Welvalin.App.Achievments
         public AchievmentId AchievmentId { get; private set; }
 
         private bool IsDone { get; set; }
+        private bool IsCompleteMessageSent { get; set; }
 
         public virtual void Initialize(bool alreadyComplete = false)
         {
@@ -71,7 +72,11 @@ namespace Welvalin.App.Achievments
             }
 
             UnityEngine.Debug.Log($"{AchievmentLogKey}Try to unlock: {Id}");
-            MessagingSystem.Instance.EnqueueMessage(new AchievmentCompleteMessage(this));
+            if (!IsCompleteMessageSent)
+            {
+                IsCompleteMessageSent = true;
+                MessagingSystem.Instance.EnqueueMessage(new AchievmentCompleteMessage(this));
+            }
 
             NPBinding.GameServices.ReportProgressWithGlobalID(Id, 100, (success, error) =>
             {
