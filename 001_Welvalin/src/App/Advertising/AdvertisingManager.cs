@@ -23,7 +23,7 @@ namespace Welvalin.App.Advertising
         private readonly Dictionary<InterstitialType, InterstitialAdvPlacementState> _interstitialAdvSettings = new Dictionary<InterstitialType, InterstitialAdvPlacementState>();
         private bool _isAdvShowing;
 
-        private float _lastTimeStampInterstitialShowed;
+        private double _lastTimeStampInterstitialShowed;
 
         public AdvertisingManager(MarketingSettings marketingSettings)
         {
@@ -75,6 +75,7 @@ namespace Welvalin.App.Advertising
             if (!AdvPlayform.IsReady())
             {
                 AdvPlayform.ReloadAdv();
+                advCallbacks.OnFailed?.Invoke();
                 return;
             }
 
