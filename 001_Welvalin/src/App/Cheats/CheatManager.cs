@@ -154,12 +154,10 @@ namespace Welvalin.App.Cheats
         {
             AdvChestObject advChestModel = MapManager.AdvChest;
 
-            if (!advChestModel.IsAvalilable())
+            if (advChestModel.IsAvalilable())
             {
-                return;
+                advChestModel.MakeReadyToOpen();
             }
-
-            advChestModel.MakeReadyToOpen();
 
             DailyChestObject dailyChest = MapManager.DailyChest;
 
