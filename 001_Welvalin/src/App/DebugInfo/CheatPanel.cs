@@ -29,12 +29,14 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Add spells", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.SetSpells();
+                GUILayout.EndHorizontal();
                 return;
             }
 
             if (GUILayout.Button("Reset spells", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.ResetSpells();
+                GUILayout.EndHorizontal();
                 return;
             }
 
@@ -47,6 +49,7 @@ namespace Welvalin.App.DebugInfo
             {
                 MonoSingleton<CheatManager>.Instance.ResetSave();
                 _needReload = true;
+                GUILayout.EndHorizontal();
                 return;
             }
 
@@ -58,12 +61,14 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Debug Ad", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 AdvertisingManager.AdvPlayform.ShowDebugAd();
+                GUILayout.EndHorizontal();
                 return;
             }
 
             if (GUILayout.Button("Debug Interstitial", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 AdvertisingManager.AdvPlayform.ShowDebugInterstitial();
+                GUILayout.EndHorizontal();
                 return;
             }
 
@@ -78,6 +83,7 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Destroy all bricks", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.DestroyAllBricks();
+                GUILayout.EndHorizontal();
                 return;
             }
 
@@ -94,6 +100,7 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button($"Finish current level: {currentHouseId}", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.FinishLevel(currentHouseId);
+                GUILayout.EndHorizontal();
                 return;
             }
 
@@ -102,6 +109,7 @@ namespace Welvalin.App.DebugInfo
                 if (GUILayout.Button($"Finish episode: {episode}", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth * 0.75f)))
                 {
                     MonoSingleton<CheatManager>.Instance.FinishAllLevelOnEpisode(episode);
+                    GUILayout.EndHorizontal();
                     return;
                 }
             }
@@ -114,24 +122,28 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Add resources", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.SetMaximumResources();
+                GUILayout.EndHorizontal();
                 return;
             }
 
             if (GUILayout.Button("Reset resources", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.ResetResources();
+                GUILayout.EndHorizontal();
                 return;
             }
 
             if (GUILayout.Button("Max energy", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.SetMaximumEnergy();
+                GUILayout.EndHorizontal();
                 return;
             }
 
             if (GUILayout.Button("Reset energy", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.ResetEnergy();
+                GUILayout.EndHorizontal();
                 return;
             }
 
@@ -143,18 +155,21 @@ namespace Welvalin.App.DebugInfo
             if (GUILayout.Button("Reset chest timer", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.ResetChestTimer();
+                GUILayout.EndHorizontal();
                 return;
             }
 
             if (GUILayout.Button("Reset adv timers", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.ResetAdvertisingViewHistory();
+                GUILayout.EndHorizontal();
                 return;
             }
 
             if (GUILayout.Button("Set all adv watched", buttonStyle, GUILayout.Height(buttonHeight), GUILayout.Width(buttonWidth)))
             {
                 MonoSingleton<CheatManager>.Instance.SetAdvertisingViewHistory();
+                GUILayout.EndHorizontal();
                 return;
             }
 
@@ -208,8 +223,8 @@ namespace Welvalin.App.DebugInfo
 
             DrawCommonCheats(labelsStyle, buttonsStyle, buttonWidth, buttonHeight);
 
-            GUILayout.EndScrollView();
             GUILayout.EndVertical();
+            GUILayout.EndScrollView();
             GUILayout.EndArea();
         }
     }
