@@ -62,7 +62,7 @@ namespace Welvalin.App
 
             // The target Time.timeScale / factor is read when the sequence is built: from 1 with
             // factor 2 it eases to 0.5 over pauseTime, then back to 1 over unpauseTime.
-            var sequence = DOTween.Sequence();
+            var sequence = DOTween.Sequence().SetUpdate(true);
             sequence.Append(DOTween
                 .To(() => Time.timeScale, x => Time.timeScale = x, Time.timeScale / factor, pauseTime).SetEase(Ease.InExpo)
                 .SetUpdate(true));
@@ -73,7 +73,7 @@ namespace Welvalin.App
             var initFixedDeltaTime = Time.fixedDeltaTime;
             // Mirrors the timeScale sequence step for step, with the same durations and ease, so
             // the physics step stays proportional to game time throughout.
-            var fixedDeltaTimeSequence = DOTween.Sequence();
+            var fixedDeltaTimeSequence = DOTween.Sequence().SetUpdate(true);
             fixedDeltaTimeSequence.Append(DOTween
                 .To(() => Time.fixedDeltaTime, x => Time.fixedDeltaTime = x, Time.fixedDeltaTime / factor, pauseTime)
                 .SetEase(Ease.InExpo)
