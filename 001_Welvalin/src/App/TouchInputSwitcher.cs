@@ -127,7 +127,7 @@ namespace Welvalin.App
 
         public static void DisableInputForDebug()
         {
-            if (_disabledForDebug)
+            if (_disabledForDebug && DisabledTags.ContainsKey(DebugInputTag))
                 return;
 
             _disabledForDebug = true;
