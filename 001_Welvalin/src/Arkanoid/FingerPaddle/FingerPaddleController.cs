@@ -101,7 +101,10 @@ namespace Welvalin.Arkanoid.FingerPaddle
 
         private void OnFingerSet(LeanFinger finger)
         {
-            if (finger != _finger || !IsCanMove())
+            if (finger != _finger)
+                return;
+
+            if (!IsCanMove())
             {
                 _finger = null;
                 return;
@@ -112,7 +115,8 @@ namespace Welvalin.Arkanoid.FingerPaddle
 
         private void OnFingerUp(LeanFinger finger)
         {
-            _finger = null;
+            if (finger == _finger)
+                _finger = null;
         }
 
         private void OnFingerTap(LeanFinger finger)
