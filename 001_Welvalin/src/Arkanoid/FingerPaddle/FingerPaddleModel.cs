@@ -71,6 +71,10 @@ namespace Welvalin.Arkanoid.FingerPaddle
 
             // A slick move waits 0.2 s, then takes 1 s with an OutBack overshoot; a normal move
             // starts at once and takes 0.2 s with OutQuad.
+            if (!isSlick)
+            {
+                transform.DOKill();
+            }
             transform
                 .DOMoveX(Mathf.Clamp(x, _leftBound, _rightBound), isSlick ? 1 : 0.2f)
                 .SetDelay(isSlick ? 0.2f : 0)
