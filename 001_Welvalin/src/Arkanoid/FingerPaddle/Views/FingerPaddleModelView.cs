@@ -30,9 +30,9 @@ namespace Welvalin.Arkanoid.FingerPaddle.Views
 
         public void AnimateMovingTo(MoveSide side)
         {
-            // A call made while the model is already tilted restarts the countdown, so a steady
+            // A call toward a side restarts the countdown, so a steady
             // run of moves keeps it tilted.
-            if (_currentMoveSide != MoveSide.None)
+            if (side != MoveSide.None)
             {
                 _currentTimer = _animateDuration;
             }
