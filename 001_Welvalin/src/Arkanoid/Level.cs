@@ -990,7 +990,7 @@ namespace Welvalin.Arkanoid
                 Physics.IgnoreCollision(ball.Collider, levelBall.Collider);
             }
 
-            var direction = Vector3.one * Mathf.Sin(Mathf.Deg2Rad * angle);
+            var direction = new Vector3(Mathf.Sin(Mathf.Deg2Rad * angle), 0, Mathf.Cos(Mathf.Deg2Rad * angle));
             direction.y = 0;
             
             ball.IsAdditionalBall = true;
