@@ -119,7 +119,7 @@ namespace Welvalin.Arkanoid
 		{
 			yield return new WaitForSeconds(delay);
 			_level.LevelMessagesManager.Show(LevelMessageType.ComixEffect,
-				onComplete => { _level.ComixEffectManager.ShowVictory(onCompleteCallback, 0f); });
+				onComplete => { _level.ComixEffectManager.ShowVictory(() => { onComplete?.Invoke(); onCompleteCallback(); }, 0f); });
 		}
 
 		private void CameraFlyFromCave()
