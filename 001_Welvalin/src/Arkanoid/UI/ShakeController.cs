@@ -39,7 +39,7 @@ namespace Welvalin.Arkanoid.UI
 
         public void StartPlayShake()
         {
-            if (_shakeTween != null)
+            if (_shakeTween != null && _shakeTween.IsActive())
             {
                 _shakeTween.Restart(true);
                 return;
