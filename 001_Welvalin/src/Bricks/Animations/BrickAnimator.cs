@@ -168,6 +168,19 @@ namespace Welvalin.Bricks.Animations
             Brick.Level.OnBallDied += BallDied;
         }
 
+        private void OnDisable()
+        {
+            _coroutine = null;
+        }
+
+        private void OnDestroy()
+        {
+            if (Brick != null && Brick.Level != null)
+            {
+                Brick.Level.OnBallDied -= BallDied;
+            }
+        }
+
         protected virtual void Update()
         {
             if (Brick.Paused || Brick.Health <= 0)
