@@ -54,6 +54,7 @@ namespace Welvalin.Bricks.BrickSkills
         public void Break()
         {
             this.StopAllCoroutines();
+            this.IsPlaying = false;
         }
 
         private void OnRecoverySkillAnimationHandler()
@@ -76,7 +77,7 @@ namespace Welvalin.Bricks.BrickSkills
 
                 this.IsPlaying = true;
                 this.StartCoroutine(this.RecoveryBricks(bricks.ToArray(), amount));
-                this.IsPlaying = false;
+                return;
             }
 
             this.OnEndEvent();
@@ -111,15 +112,18 @@ namespace Welvalin.Bricks.BrickSkills
         {
             for (int i = 0; i < len; i++)
             {
-                if (this._brick.Health < 0)
+                if (this._brick.Health <= 0)
                 {
-                    yield break;
+                    break;
                 }
 
                 bricks[i].Recovery();
 
                 yield return new WaitForSeconds(this._delay);
             }
+
+            this.IsPlaying = false;
+            this.OnEndEvent();
         }
     }
 }
