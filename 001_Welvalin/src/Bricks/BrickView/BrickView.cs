@@ -101,7 +101,7 @@ namespace Welvalin.Bricks.BrickView
         {
             var protectiveWallCategory = this.Brick.BrickConfig.ProtectiveWallCategory;
 
-            if (protectiveWallCategory == ProtectiveWallCategory.None)
+            if (protectiveWallCategory == ProtectiveWallCategory.None || this.Marker == null)
             {
                 return;
             }
