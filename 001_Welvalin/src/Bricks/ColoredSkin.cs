@@ -15,6 +15,8 @@ namespace Welvalin.Bricks
         [SerializeField]
         private Renderer _renderer;
 
+        private Material _material;
+
         private Renderer Renderer
         {
             get
@@ -31,9 +33,20 @@ namespace Welvalin.Bricks
             }
             else
             {
-                var material = new Material(this._coloredMaterial);
-                material.SetColor("_Color", this._brickColorSettings.GetNormalColorByName(brickColorName));
-                this.Renderer.material = material;
+                if (this._material == null)
+                {
+                    this._material = new Material(this._coloredMaterial);
+                }
+                this._material.SetColor("_Color", this._brickColorSettings.GetNormalColorByName(brickColorName));
+                this.Renderer.material = this._material;
+            }
+        }
+
+        private void OnDestroy()
+        {
+            if (this._material != null)
+            {
+                Destroy(this._material);
             }
         }
     }
