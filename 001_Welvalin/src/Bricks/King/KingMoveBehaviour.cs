@@ -151,7 +151,7 @@ namespace Welvalin.Bricks.King
 
         public void MoveToCenter()
         {
-            var newCenterPosition = new Vector3(_rightPosition.x + _leftPosition.x, _leftPosition.y, _leftPosition.z);
+            var newCenterPosition = new Vector3((_rightPosition.x + _leftPosition.x) / 2f, _leftPosition.y, _leftPosition.z);
             Move(new[] {newCenterPosition});
         }
 
@@ -172,7 +172,10 @@ namespace Welvalin.Bricks.King
                 _targetPositions.Enqueue(points[i]);
             }
 
-            _targetToMove = Position;
+            if (!_isMove)
+            {
+                _targetToMove = Position;
+            }
             _isMove = true;
             _speed = Random.Range(SpeedMin, SpeedMax);
             _animationSpeed = _speed / _minDefaultSpeed;
