@@ -48,7 +48,7 @@ namespace Welvalin.Bricks.LevelObjects
             base.OnEnable();
 
             // Picks a new random RotateDir value each time the cannon is enabled.
-            Animator.SetInteger(RotateDirectionAnimationName, Random.Range(0, RotateDirectionsCount - 1));
+            Animator.SetInteger(RotateDirectionAnimationName, Random.Range(0, RotateDirectionsCount));
         }
 
         #region Shoot
