@@ -143,6 +143,8 @@ namespace Welvalin.Bricks
 
 		private void StartTween()
 		{
+			if (!Movable) return;
+
 			var moveTime = Brick.BrickConfig.MoveTime;
 
 			if (Brick.BrickConfig.MoveSpeed > 0)
