@@ -60,7 +60,7 @@ namespace Welvalin.BuffsDebuffs.Spells
 
         private void Update()
         {
-            if (Level.Paused && Level.LevelPhase != LevelPhase.Game)
+            if (Level.Paused)
             {
                 return;
             }
