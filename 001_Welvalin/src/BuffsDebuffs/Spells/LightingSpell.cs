@@ -108,6 +108,7 @@ namespace Welvalin.BuffsDebuffs.Spells
 
         private void OnDestroy()
         {
+            _lightningSoundEffect.release();
             _lightningSoundEffect.clearHandle();
 
             if (_lightningCoroutine != null)
