@@ -71,6 +71,7 @@ namespace Welvalin.Dialogs
 			{
 				if (_kingCharacter.IsOpen)
 				{
+					_isCanClick = false;
 					_kingCharacter.Close(() =>
 					{
 						_ballCharacter.ShowText(text, _currentDialogItem.DownPosition);
@@ -88,6 +89,7 @@ namespace Welvalin.Dialogs
 			{
 				if (_ballCharacter.IsOpen)
 				{
+					_isCanClick = false;
 					_ballCharacter.Close(() =>
 					{
 						_kingCharacter.ShowText(text, _currentDialogItem.DownPosition);
