@@ -338,6 +338,7 @@ namespace Welvalin.EndLevelPanel
                 {
                     _musicEv.stop(STOP_MODE.ALLOWFADEOUT);
                 }
+                _musicEv.release();
             }
         }
 
