@@ -19,6 +19,7 @@ namespace Welvalin.EndLevelPanel
 
         private bool _isPlay;
         private int _value;
+        private float _currentValue;
         private int _targetValue;
         private ResourceType _resourceType;
 
@@ -26,6 +27,7 @@ namespace Welvalin.EndLevelPanel
         {
             _resourceType = resType;
             _value = 0;
+            _currentValue = 0f;
             _targetValue = value;
 
             _text.text = "0";
@@ -43,7 +45,8 @@ namespace Welvalin.EndLevelPanel
             if(!_isPlay)
                 return;
 
-            _value = (int)Mathf.MoveTowards(_value, _targetValue, _speed * Time.deltaTime);
+            _currentValue = Mathf.MoveTowards(_currentValue, _targetValue, _speed * Time.deltaTime);
+            _value = (int)_currentValue;
             _text.text = _value.ToString();
             
             if (_value == _targetValue)
