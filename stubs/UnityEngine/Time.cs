@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Time: a fixed step of 1/60 s per frame, advanced by UnityEngine.Engine.
+// Stand-in for UnityEngine.Time: a fixed step of 1/60 s per frame, advanced by UnityEngine.Engine;
+// realtimeSinceStartup is the wall clock.
 namespace UnityEngine
 {
     public static class Time
@@ -12,6 +13,8 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
+        static readonly System.Diagnostics.Stopwatch _clock = System.Diagnostics.Stopwatch.StartNew();
+        public static float realtimeSinceStartup => (float)_clock.Elapsed.TotalSeconds;
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
 

@@ -142,6 +142,7 @@ namespace Welvalin.EventSystem
 				return;
 
 			var elapsedTime = 0.0f;
+			var startTime = Time.realtimeSinceStartup;
 
 			while(_messageQueue.Count > 0)
 			{
@@ -156,7 +157,7 @@ namespace Welvalin.EventSystem
 				if(!TriggerMessage(message))
 					Debug.LogWarningFormat("Error when processing message: {0}", message.Type);
 				if(_maxQueueProcessingTime > 0.0f)
-					elapsedTime += Time.deltaTime;
+					elapsedTime = Time.realtimeSinceStartup - startTime;
 			}
 		}
 
