@@ -211,7 +211,7 @@ namespace Welvalin.FlyingResources
                 _time += Time.deltaTime;
                 // With _targetTime 0.6 and _smooth 0.05, the first leg hands over once _time
                 // reaches 0.55. At that point the icon is slightly short of the first target.
-                if (_isFirstMove && Mathf.Abs(_time - _targetTime) <= _smooth)
+                if (_isFirstMove && _time >= _targetTime - _smooth)
                 {
                     _isFirstMove = false;
                     if (_delayTime <= 0f)
