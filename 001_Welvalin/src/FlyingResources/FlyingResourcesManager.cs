@@ -101,9 +101,6 @@ namespace Welvalin.FlyingResources
                 ? settings.ResourceContainer.First(r => r.MinValue <= value && value <= r.MaxValue)
                 : settings.ResourceContainer.First();
 
-            _minSize = container.MinSize;
-            _maxSize = container.MaxSize;
-
             var count = 0;
             var index = 0;
 
@@ -115,7 +112,7 @@ namespace Welvalin.FlyingResources
 
                 if (count > parameters.Count && container.Groups.Length - 1 > index)
                 {
-                    count = 0;
+                    count = 1;
                     index++;
                     parameters = container.Groups[index];
 
@@ -135,6 +132,8 @@ namespace Welvalin.FlyingResources
                 {
                     finalValue += value - finalValue * container.ElementsCount;
                 }
+                _minSize = container.MinSize;
+                _maxSize = container.MaxSize;
                 InitResource(start, randomPoint, ResourceController.GetTargetPosition(resourceType), resourceType, finalValue, parameters, settings.ResourceEndSound);
             }
 
@@ -144,9 +143,6 @@ namespace Welvalin.FlyingResources
         {
             var settings = _flyingResourcesParams.First(f => f.ResourceType == resourceType);
             var container = settings.ResourceContainer.Any(r => r.MinValue <= value && value <= r.MaxValue) ? settings.ResourceContainer.First(r => r.MinValue <= value && value <= r.MaxValue) : settings.ResourceContainer.First();
-
-            _minSize = container.MinSize;
-            _maxSize = container.MaxSize;
 
             var count = 0;
             var index = 0;
@@ -158,7 +154,7 @@ namespace Welvalin.FlyingResources
 
                 if (count > parameters.Count && container.Groups.Length - 1 > index)
                 {
-                    count = 0;
+                    count = 1;
                     index++;
                     parameters = container.Groups[index];
                     if (parameters.DelayForGroup > 0f)
@@ -174,6 +170,8 @@ namespace Welvalin.FlyingResources
                     finalValue += value - finalValue * container.ElementsCount;
                 }
                 
+                _minSize = container.MinSize;
+                _maxSize = container.MaxSize;
                 InitResource(start, target, resourceType, parameters, settings.ResourceEndSound, () =>
                 {
                     callback.Invoke(finalValue);
@@ -186,9 +184,6 @@ namespace Welvalin.FlyingResources
             var settings = _flyingResourcesParams.First(f => f.ResourceType == ResourceType.None);
             var container = settings.ResourceContainer.Any(r => r.MinValue <= value && value <= r.MaxValue) ? settings.ResourceContainer.First(r => r.MinValue <= value && value <= r.MaxValue) : settings.ResourceContainer.First();
 
-            _minSize = container.MinSize;
-            _maxSize = container.MaxSize;
-
             var count = 0;
             var index = 0;
 
@@ -199,7 +194,7 @@ namespace Welvalin.FlyingResources
 
                 if (count > parameters.Count && container.Groups.Length - 1 > index)
                 {
-                    count = 0;
+                    count = 1;
                     index++;
                     parameters = container.Groups[index];
                     if (parameters.DelayForGroup > 0f)
@@ -215,6 +210,8 @@ namespace Welvalin.FlyingResources
                     finalValue += value - finalValue * container.ElementsCount;
                 }
                 
+                _minSize = container.MinSize;
+                _maxSize = container.MaxSize;
                 InitResource(start, target, spellCategory, parameters, settings.ResourceEndSound, () =>
                 {
                     callback.Invoke(finalValue);
