@@ -344,10 +344,11 @@ namespace Welvalin.Level.Balls.Scripts
 
         public override void Pause()
         {
+            if (!Paused)
+                _beforePauseSleeping = Sleeping;
             base.Pause();
             if (!Sleeping)
             {
-                _beforePauseSleeping = Sleeping;
                 _beforePauseVelocity = Velocity;
             }
             Sleeping = true;
@@ -355,9 +356,11 @@ namespace Welvalin.Level.Balls.Scripts
         public override void Unpause()
         {
             base.Unpause();
-            Velocity = _beforePauseVelocity;
             if (!_beforePauseSleeping)
+            {
+                Velocity = _beforePauseVelocity;
                 Sleeping = false;
+            }
         }
 
         #endregion
@@ -635,7 +638,13 @@ namespace Welvalin.Level.Balls.Scripts
                 // если угол хитов слишком маленький
                 if (Mathf.Abs(180 - hitCurrentAngle) < AngleToStartCorrection || Mathf.Abs(hitCurrentAngle) < AngleToStartCorrection)
                 {
-                    if (_currentHitsCount < HitsCountToStartCorrection) return;
+                    if (_currentHitsCount < HitsCountToStartCorrection)
+                    {
+                        _collisionHappened = false;
+                        _prevHitVelocity = Direction;
+                        _prevHitPosition = Transform.position;
+                        return;
+                    }
                     var distance = Vector3.Distance(_prevHitPosition, Transform.position);
 
                     // расстояние между хитами и из него вычисляется множитель ослабления поправки (коректировки угла)
