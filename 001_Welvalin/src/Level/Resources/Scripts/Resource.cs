@@ -112,11 +112,11 @@ namespace Welvalin.Level.Resources.Scripts
             _collider.enabled = true;
             
             var isNegativeX = Random.Range(0, 2) == 0;
-            _speed = Random.Range(_speed * 0.75f, _speed * 1.25f);
+            var baseSpeed = Random.Range(_speed * 0.75f, _speed * 1.25f);
             var duration = Random.Range(0.8f, 1.1f);
-            var speed = Random.Range(_speed, _speed * 1.2f);
+            var speed = Random.Range(baseSpeed, baseSpeed * 1.2f);
             _velocity = new Vector3( isNegativeX ? -1 : 1, 0, 2) * speed;
-            DOTween.To(() => _velocity, x => _velocity = x, Vector3.back * _speed, duration)
+            DOTween.To(() => _velocity, x => _velocity = x, Vector3.back * baseSpeed, duration)
                 .SetEase(Ease.OutQuad)
                 .SetUpdate(true);
 
