@@ -91,6 +91,7 @@ namespace Welvalin.Map.InteractionObjects.Controllers
         protected override void ModelStatusChanged(InteractionObjectStatus status)
         {
             base.ModelStatusChanged(status);
+            EnableVisibleObjects();
             switch (status)
             {
                 case InteractionObjectStatus.Damaged:
