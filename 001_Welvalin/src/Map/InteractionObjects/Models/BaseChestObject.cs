@@ -34,12 +34,13 @@ namespace Welvalin.Map.InteractionObjects.Models
                 Game.Player.AddResources(reward.Resource, reward.Count);
             }
             
+            var isFirstOpening = IsNeverOpened();
             TimeLastOpened = Game.CurrentUnixTimestamp();
             
             OnCollected();
             
             MonoSingleton<EventSystem.MessagingSystem>.Instance.EnqueueMessage(
-                new ChestOpenedMessage(ChestType, IsNeverOpened()), 2f);
+                new ChestOpenedMessage(ChestType, isFirstOpening), 2f);
         }
 
         public void OpenInterfaceForReward(bool needintermadiateWindow = true)
