@@ -78,7 +78,7 @@ namespace Welvalin.Map.InteractionObjects.Models
 
         public bool IsMinimumGenerated()
         {
-            return GetGeneratedResourcesCount() > MinAmountOfGeneratedResourcesToShowIcon;
+            return GetGeneratedResourcesCount() >= MinAmountOfGeneratedResourcesToShowIcon;
         }
 
         public bool IsFull()
@@ -95,7 +95,7 @@ namespace Welvalin.Map.InteractionObjects.Models
                 return 0;
             
             var timePassed = currentTime - LastFarmTime;
-            var count = Mathf.CeilToInt(Mathf.Clamp(timePassed * settings.ResourcesPerMinute / 60f, 0f, settings.Capacity));
+            var count = Mathf.FloorToInt(Mathf.Clamp(timePassed * settings.ResourcesPerMinute / 60f, 0f, settings.Capacity));
             
             if (count + FarmedCount > settings.MaxResourcesCount)
                 count = settings.MaxResourcesCount - FarmedCount;
