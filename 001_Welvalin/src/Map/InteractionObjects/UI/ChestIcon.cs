@@ -56,6 +56,12 @@ namespace Welvalin.Map.InteractionObjects.UI
 			}
 		}
 
+		private void OnEnable()
+		{
+			if (_chest != null)
+				_chest.OnCollected += OnChestCollected;
+		}
+
 		private void OnDisable()
 		{
 			if (_chest != null)
