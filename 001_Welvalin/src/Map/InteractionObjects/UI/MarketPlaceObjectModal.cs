@@ -215,6 +215,10 @@ namespace Welvalin.Map.InteractionObjects.UI
                 return;
             }
 
+            _upgradeTabDescriptionText.gameObject.SetActive(true);
+            _confirmUpdateButton.gameObject.SetActive(true);
+            _upgradeTabNotAvailableText.gameObject.SetActive(false);
+
             var upgradePriceItems = _marketPlaceObject.GetSettings()
                 .Levels[_marketPlaceObject.Level + 1]
                 .UpgradePrice;
