@@ -272,7 +272,7 @@ namespace Welvalin.Map.InteractionObjects.UI
                 Build();
             }, _choosenPack.ChestType, () =>
             {
-                Show(_interactionObject);
+                Show(_interactionObject, _afterBuildCallback);
             }, null, true);
         }
     }
