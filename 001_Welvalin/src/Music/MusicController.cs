@@ -58,10 +58,12 @@ namespace Welvalin.Music {
 			base.OnReset();
 			if (_musicEv.isValid()) {
 				_musicEv.stop(STOP_MODE.IMMEDIATE);
+				_musicEv.release();
 			}
 			
 			if (_arkanoidEv.isValid()) {
 				_arkanoidEv.stop(STOP_MODE.IMMEDIATE);
+				_arkanoidEv.release();
 			}
 
 			_initialized = false;
@@ -92,7 +94,7 @@ namespace Welvalin.Music {
 			_arkanoidEv.setParameterValue(OnStart, 0);
 			_arkanoidEv.setParameterValue(OnBallLoose, 0);
 			_arkanoidEv.setParameterValue(OnWin, 0);
-			_arkanoidEv.setParameterValue(OnBallLoose, 0);
+			_arkanoidEv.setParameterValue(OnLose, 0);
 			
 			UpdateSnapshot();
 
@@ -106,6 +108,7 @@ namespace Welvalin.Music {
 			
 			if (_snapshot.isValid()) {
 				_snapshot.stop(STOP_MODE.ALLOWFADEOUT);
+				_snapshot.release();
 			}
 
 			if (!IsMusicOn() && !IsEffectsOn()) {
@@ -138,7 +141,7 @@ namespace Welvalin.Music {
 			    _arkanoidEv.setParameterValue(OnStart, 0);
 			    _arkanoidEv.setParameterValue(OnBallLoose, 0);
 			    _arkanoidEv.setParameterValue(OnWin, 0);
-			    _arkanoidEv.setParameterValue(OnBallLoose, 0);
+			    _arkanoidEv.setParameterValue(OnLose, 0);
 		    }
 		    
 		    PLAYBACK_STATE playbackState;
@@ -154,7 +157,7 @@ namespace Welvalin.Music {
 		    _arkanoidEv.setParameterValue(OnStart, 0);
 		    _arkanoidEv.setParameterValue(OnBallLoose, 0);
 		    _arkanoidEv.setParameterValue(OnWin, 0);
-		    _arkanoidEv.setParameterValue(OnBallLoose, 0);
+		    _arkanoidEv.setParameterValue(OnLose, 0);
 	    }
 
 	    public void ExitFromArkanoid() {
