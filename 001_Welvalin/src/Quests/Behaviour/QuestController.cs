@@ -58,7 +58,7 @@ namespace Welvalin.Quests.Behaviour
 	        }
 
 	        QuestManager = new QuestManager(smallTimeQuests, middleTimeQuests, longTimeQuests);
-	        QuestManager.OnChanged += () => { OnChanged.Invoke(); };
+	        QuestManager.OnChanged += HandleQuestManagerChanged;
 	        
 			MessagingSystem.Instance.AddListener(MessageType.TriggerActiveted, HandleTriggerActivetedMessage, ListenerPriority.MiddleLevel);
 	        MessagingSystem.Instance.AddListener(MessageType.QuestComplete, HandleTriggerActivetedMessage, ListenerPriority.MiddleLevel);
@@ -72,7 +72,7 @@ namespace Welvalin.Quests.Behaviour
 			
 			if (QuestManager != null)
 			{
-				QuestManager.OnChanged -= () => { OnChanged.Invoke(); };
+				QuestManager.OnChanged -= HandleQuestManagerChanged;
 			}
 			
 			QuestsSerializer = null;
@@ -201,6 +201,11 @@ namespace Welvalin.Quests.Behaviour
 		{
 			QuestManager.UpdateActiveQuests(MaxQuestCount);
 			return false;
+		}
+
+		private void HandleQuestManagerChanged()
+		{
+			OnChanged.Invoke();
 		}
 		
 		private void LoadQuests()
