@@ -75,7 +75,7 @@ namespace Welvalin.Quests.Behaviour
             _notificationText.text = string.Empty;
             _questsButtonAnimator.SetBool(IsActiveTrigger, false);
 
-            // Removed again in OnDisable; every change event rebuilds the whole list from the
+            // Removed again in OnDestroy; every change event rebuilds the whole list from the
             // controller.
             MonoSingleton<QuestManager>.Instance.OnChanged += this.QuestManagerOnChanged;
             var questItemRectTransform = _questItemPrefab.GetComponent<RectTransform>();
@@ -89,10 +89,13 @@ namespace Welvalin.Quests.Behaviour
 
         private void OnDisable()
         {
+            this.StopAllCoroutines();
+        }
+
+        private void OnDestroy()
+        {
             if (MonoSingleton<QuestManager>.Instance != null)
                 MonoSingleton<QuestManager>.Instance.OnChanged -= this.QuestManagerOnChanged;
-
-            this.StopAllCoroutines();
         }
 
         private void QuestManagerOnChanged() => Init(MonoSingleton<QuestManager>.Instance.GetActiveQuests());
@@ -111,11 +114,12 @@ namespace Welvalin.Quests.Behaviour
             }
 
             _questItemsContainer.gameObject.SetActive(_isOpened);
-            RuntimeManager.PlayOneShot(_pandelOpen);
+            RuntimeManager.PlayOneShot(_isOpened ? _pandelOpen : _panelClose);
             PanelAnimator.SetTrigger(!_isOpened ? CloseTrigger : OpenTrigger);
             UpdateIndicator();
 
             _scrollViewHeight = _scrollRect.GetComponent<RectTransform>().sizeDelta.y;
+            _scrollRect.onValueChanged.RemoveListener(OnScrollValueChanged);
             _scrollRect.onValueChanged.AddListener(OnScrollValueChanged);
         }
 
