@@ -26,7 +26,7 @@ namespace Welvalin.Quests.Behaviour
         [SerializeField] private TextMeshProUGUI _secondValue;
 
         public RectTransform FistRewardRectTransform => _firstImage.GetComponent<RectTransform>();
-        public RectTransform SecondRewardRectTransform => _secondReward.GetComponent<RectTransform>();
+        public RectTransform SecondRewardRectTransform => _secondImage.GetComponent<RectTransform>();
 
         public void SetRewards(List<QuestRewardBase> rewards)
         {
