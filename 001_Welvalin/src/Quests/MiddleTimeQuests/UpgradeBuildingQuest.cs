@@ -61,7 +61,7 @@ namespace Welvalin.Quests.MiddleTimeQuests
         {
             // Pairs levels by position: completion is copied only where the ids at the same index
             // match, and a level with a different id at that index keeps its own flag.
-            for (int i = 0; i < LevelsList.Count; i++)
+            for (int i = 0; i < LevelsList.Count && i < quest.LevelsList.Count; i++)
             {
                 if (LevelsList[i].LevelId == quest.LevelsList[i].LevelId)
                 {
@@ -193,11 +193,13 @@ namespace Welvalin.Quests.MiddleTimeQuests
             QuestLevel level = levels[_lastSelectIndex];
             _lastSelectIndex++;
 
-            Map.Houses.Models.HouseModel house = episode.LevelControllers[level.LevelId].HouseModel;
+            Map.Houses.Models.HouseModel house = episode.LevelControllers.ContainsKey(level.LevelId)
+                ? episode.LevelControllers[level.LevelId].HouseModel
+                : null;
 
             // Camera and arrow move only when the house belongs to the episode shown; otherwise
             // the index still advances and the selection is still cleared.
-            if (house.Settings.EpisodeId == episode.EpisodeId)
+            if (house != null && house.Settings.EpisodeId == episode.EpisodeId)
             {
                 ScrollableCamera cam = GameObject.FindObjectOfType<ScrollableCamera>();
                 cam.MoveCameraToTarget(episode.LevelControllers[level.LevelId].transform, () =>
