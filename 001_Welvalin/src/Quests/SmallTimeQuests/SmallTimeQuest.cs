@@ -226,12 +226,14 @@ namespace Welvalin.Quests.SmallTimeQuests
         {
             base.CopyParams(oldQuest);
             SmallTimeQuest quest = (SmallTimeQuest) oldQuest;
-            // Replaces the level list with the old quest's and takes its weight and level index;
-            // the reward indices are not copied here.
+            // Replaces the level list with the old quest's and takes its weight, level index and
+            // reward indices.
             LevelsList.Clear();
             LevelsList.AddRange(quest.LevelsList);
             Weight = quest.Weight;
             _currentQuestIndex = quest._currentQuestIndex;
+            _currentRewardIndex1 = quest._currentRewardIndex1;
+            _currentRewardIndex2 = quest._currentRewardIndex2;
         }
 
         public override bool IsEqual(Quest quest)
