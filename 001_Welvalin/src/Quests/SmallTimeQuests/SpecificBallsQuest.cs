@@ -104,8 +104,9 @@ namespace Welvalin.Quests.SmallTimeQuests
                 }
 
                 // Reverses the ball order: with Balls A, B this returns balls None, B, A together
-                // with lockedSlots false, false, true.
+                // with lockedSlots true, false, false.
                 balls = balls.Reverse().ToArray();
+                lockedSlots = lockedSlots.Reverse().ToArray();
 
                 return true;
             }
