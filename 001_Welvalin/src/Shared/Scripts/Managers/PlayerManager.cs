@@ -247,7 +247,7 @@ namespace Welvalin.Shared.Scripts.Managers
             return priceItem.Count <= GetResources(priceItem.Resource);
         }
 
-        public bool EnoughResource(PriceItem[] price) => price.All(priceItem => priceItem.Count <= GetResources(priceItem.Resource));
+        public bool EnoughResource(PriceItem[] price) => price.All(priceItem => EnoughResource(priceItem));
         
         public bool EnoughResource(RepairPrice repairPrice)
         {
@@ -272,6 +272,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
             foreach (var priceItem in price)
             {
+                if (priceItem.Resource == ResourceType.VideoAdv) continue;
                 ChangeResourceCount(priceItem.Resource, _resources[priceItem.Resource] - priceItem.Count);
             }
             return true;
@@ -290,6 +291,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
             foreach (var item in repairPrice.Resources)
             {
+                if (item.Resource == ResourceType.VideoAdv) continue;
                 ChangeResourceCount(item.Resource, _resources[item.Resource] - item.Count);
             }
             
@@ -309,7 +311,7 @@ namespace Welvalin.Shared.Scripts.Managers
         
         public int GetBallCount(BallCategory category)
         {
-            var buff = _prizeBuffs[category] ? 1 : 0;
+            var buff = _prizeBuffs.TryGetValue(category, out var prize) && prize ? 1 : 0;
             switch (category)
             {
                 case BallCategory.None:
