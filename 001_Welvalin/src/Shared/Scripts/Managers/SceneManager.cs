@@ -46,7 +46,7 @@ namespace Welvalin.Shared.Scripts.Managers
 
 		public void LoadEpisode(int episodeId)
 		{
-			PlayerPrefs.SetInt(LastEpisodeKey, episodeId);
+			PlayerPrefs.SetInt(LastEpisodeKey, _episodesSceneNames.ContainsKey(episodeId) ? episodeId : _episodesSceneNames.First().Key);
 
 			PlayerPrefs.DeleteKey(LastEventEpisodeTypeKey);
 
@@ -59,14 +59,14 @@ namespace Welvalin.Shared.Scripts.Managers
 		{
 			IsInArcanoid = false;
 
-			CurrentEpisodeId = episodeId;
-
 			if (!_episodesSceneNames.ContainsKey(episodeId))
 			{
 				Debug.LogError("Wrong episode id: " + episodeId);
 
 				episodeId = _episodesSceneNames.First().Key;
 			}
+
+			CurrentEpisodeId = episodeId;
 
 			LoadScene(_episodesSceneNames[episodeId], "EpisodeGui");
         }
