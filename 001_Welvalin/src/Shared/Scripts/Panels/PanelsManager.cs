@@ -33,6 +33,7 @@ namespace Shared.Scripts.Panels
 		private readonly SortedList<PopUpPanelType, PopUpPanel> _activePopUpPanels = new SortedList<PopUpPanelType, PopUpPanel>();
 		private ModalPanel _curentModalPanel;
 		private MonoBehaviour _overscreen;
+		private int _touchBlockerVersion;
 
 		protected override void Awake()
 		{
@@ -178,11 +179,12 @@ namespace Shared.Scripts.Panels
 
         public void SetTouchBlockerEnabled(bool isEnabled, float maxBlockTime = MaxDisableTimeByDefault, bool transparent = true)
         {
+            var version = ++_touchBlockerVersion;
             _touchBlocker.Show(isEnabled, transparent ? 0.64f : 1f);
 
             if (isEnabled)
             {
-                CoroutineManager.RunWithDelay(() => { if (_touchBlocker != null) _touchBlocker.Show(false, 0.64f); }, maxBlockTime);
+                CoroutineManager.RunWithDelay(() => { if (_touchBlocker != null && version == _touchBlockerVersion) _touchBlocker.Show(false, 0.64f); }, maxBlockTime);
             }
         }
 
