@@ -179,11 +179,11 @@ namespace UnityEngine
         internal static void Register(GameObject go) => _objects.Add(go);
         internal static IEnumerable<GameObject> SceneObjects() => _objects.Where(g => !g.destroyed && !g.isAsset).ToArray();
 
-        internal static IEnumerable<Object> FindObjects(Type type)
+        internal static IEnumerable<Object> FindObjects(Type type, bool all = false)
         {
-            foreach (var go in SceneObjects())
+            foreach (var go in all ? _objects.Where(g => !g.destroyed).ToArray() : SceneObjects())
             {
-                if (!go.activeInHierarchy) continue;
+                if (!all && !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.components.ToArray())
                     if (type.IsInstanceOfType(c)) yield return c;

@@ -152,7 +152,7 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public SceneManagement.Scene scene => new SceneManagement.Scene { name = dontDestroyOnLoad ? "DontDestroyOnLoad" : sceneName, isLoaded = true, buildIndex = -1 };
+        public SceneManagement.Scene scene => isAsset ? default : new SceneManagement.Scene { name = dontDestroyOnLoad ? "DontDestroyOnLoad" : sceneName, isLoaded = true, buildIndex = -1 };
         public void SetActive(bool value)
         {
             if (_activeSelf == value) return;
@@ -318,5 +318,6 @@ namespace UnityEngine.SceneManagement
         public string name { get => _name ?? ""; internal set => _name = value; }
         public int buildIndex { get; internal set; }
         public bool isLoaded { get; internal set; }
+        public bool IsValid() => _name != null;
     }
 }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -37,6 +38,9 @@ namespace UnityEngine
         public static void Register(string path, Object asset) => _loaded[Key(path, asset.GetType())] = asset;
 
         internal static void Reset() => _loaded.Clear();
+
+        /// <summary>Every object of the type, inactive ones and assets included.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.FindObjects(typeof(T), true).Cast<T>().ToArray();
 
         static string Key(string path, Type type) => type.FullName + ":" + path.Replace('\\', '/');
 

@@ -140,7 +140,8 @@ namespace Welvalin.Shared.Scripts.Save.Configs
 
                 foreach (SectionData section in wallData.Sections)
                 {
-                    var newSection = Instantiate(Resources.Load("Level/Bricks/Prefabs/Walls/" + section.Tag) as GameObject);
+                    var sectionPrefab = Resources.Load("Level/Bricks/Prefabs/Walls/" + section.Tag) as GameObject;
+                    var newSection = sectionPrefab != null ? Instantiate(sectionPrefab) : null;
                     if (newSection == null)
                     {
                         Debug.Log("!!!! newSection not instantiated: " + section.Tag);
@@ -216,7 +217,8 @@ namespace Welvalin.Shared.Scripts.Save.Configs
 
         public void ShowGuidelines()
         {
-            var guidelines = FindObjectsOfType<GameObject>()
+            var guidelines = Resources.FindObjectsOfTypeAll<GameObject>()
+                .Where(obj => obj.scene.IsValid())
                 .Where(obj => obj.name == "HorizontalGuideline" || obj.name == "VerticalGuideline");
             foreach (var guideline in guidelines)
             {
