@@ -202,7 +202,6 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
             payload.AddField(RepairConsumablesField, repairConsumablesJson);
 
             data.Energy = Game.Player.EnergySave;
-            payload.AddField("Energy", data.Energy.ToJson());
 
             var germMaxCount = Game.MapManager.SettingsController.EnergyRecoverySettings.MaxAmount;
             if (data.Energy.StartedAt == 0 && data.Energy.Count < germMaxCount)
@@ -213,6 +212,8 @@ namespace Welvalin.Shared.Scripts.Save.JsonStructures.Player
                 Debug.LogErrorFormat("Logic error. Will produce nothing while offline, current = {0}, max = {1}", data.Energy.Count, germMaxCount);
                 data.Energy.StartedAt = Game.CurrentUnixTimestamp();
             }
+
+            payload.AddField("Energy", data.Energy.ToJson());
 
             payload.AddField("LastRefreshDate", data.LastRefreshDate);
 
