@@ -31,6 +31,7 @@ namespace Welvalin.Shared.Scripts.Save
         public SaveData SaveData { get; private set; }
 
         private const string SaveFileName = "Save.dat";
+        private static bool isLastFileSaveSucceeded;
         /// <summary>
         /// Built from the persistent data folder on every access, and it is the one path used to
         /// read, write, check and delete the save file.
@@ -80,8 +81,11 @@ namespace Welvalin.Shared.Scripts.Save
                     CloudService.SaveToCloud(textContent);
                 }
                 // Runs only after the file write and the cloud step, so the legacy files are
-                // removed once the combined save has been attempted.
-                this.RemoveOldSaveFiles();
+                // removed once the combined save has been written.
+                if (isLastFileSaveSucceeded)
+                {
+                    this.RemoveOldSaveFiles();
+                }
             }
             catch (Exception ex)
             {
@@ -98,9 +102,11 @@ namespace Welvalin.Shared.Scripts.Save
             {
                 content = StringUtils.SerializeToString(content);
                 System.IO.File.WriteAllText(SerializedSavePath, content);
+                isLastFileSaveSucceeded = true;
             }
             catch (Exception ex)
             {
+                isLastFileSaveSucceeded = false;
                 Debug.LogError("Error while saving data to file: " + ex.Message);
             }
         }
