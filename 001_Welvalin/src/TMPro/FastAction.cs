@@ -42,13 +42,14 @@ namespace TMPro
 
         public void Call()
         {
-            // Next is read after each call, so a callback added during Call is appended to the
-            // list and still runs in the same pass.
+            // Next is read after each call (or before it, if the callback removes itself), so a
+            // callback added during Call is appended to the list and still runs in the same pass.
             LinkedListNode<Action> RunnedNode = delegates.First;
             while (RunnedNode != null)
             {
+                LinkedListNode<Action> NextNode = RunnedNode.Next;
                 RunnedNode.Value();
-                RunnedNode = RunnedNode.Next;
+                RunnedNode = RunnedNode.List != null ? RunnedNode.Next : NextNode;
             }
         }
     }
@@ -87,8 +88,9 @@ namespace TMPro
             LinkedListNode<Action<A>> RunnedNode = delegates.First;
             while (RunnedNode != null)
             {
+                LinkedListNode<Action<A>> NextNode = RunnedNode.Next;
                 RunnedNode.Value(a);
-                RunnedNode = RunnedNode.Next;
+                RunnedNode = RunnedNode.List != null ? RunnedNode.Next : NextNode;
             }
         }
     }
