@@ -40,6 +40,9 @@ namespace Welvalin.Triggers
         
         public override void BindListener()
         {   
+            if (IsTriggered)
+                return;
+
             MonoSingleton<MessagingSystem>.Instance.AddListener(
                 MessageType.AllInteractionObjectsConsumedForQuests, 
                 HandleLevelCompleteMessage, 
