@@ -43,6 +43,8 @@ namespace Welvalin.Triggers
         public override bool GetRealIsTiggered(bool triggerStateFromSave)
         {
             var save = PlayerSaveController.Load();
+            if (InteractionObject == null)
+                return triggerStateFromSave;
             InteractionObjectConsumable neededConsumableType = InteractionObject.Settings.RepairPrice.Consumable.Consumable;
             int neededCount = InteractionObject.Settings.RepairPrice.Consumable.Count;
 
@@ -71,7 +73,7 @@ namespace Welvalin.Triggers
 
             var message = (ConsumableCountChangedMessage)msg;
 
-            if (message.Consumable != InteractionObject.Settings.RepairPrice.Consumable.Consumable)
+            if (InteractionObject == null || message.Consumable != InteractionObject.Settings.RepairPrice.Consumable.Consumable)
                 return false;
             
             if (message.Count >= InteractionObject.Settings.RepairPrice.Consumable.Count)
