@@ -42,7 +42,7 @@ namespace Welvalin.Triggers
         {
             HouseModel houseModel = Game.MapManager.GetHouseById(LevelId);
             if (houseModel == null) 
-                return false;
+                return triggerStateFromSave;
             
             bool levelCompleted = houseModel.IsOpened();
             return (levelCompleted && !triggerStateFromSave) || triggerStateFromSave;
