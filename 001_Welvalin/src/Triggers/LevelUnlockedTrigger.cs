@@ -41,7 +41,7 @@ namespace Welvalin.Triggers
         public override bool GetRealIsTiggered(bool triggerStateFromSave)
         {
             var houseModel = Game.MapManager.GetHouseById(LevelId);
-            return ((houseModel.IsAllowedToPlay() || houseModel.IsCleaning()) && !triggerStateFromSave) || triggerStateFromSave;
+            return (houseModel != null && (houseModel.IsAllowedToPlay() || houseModel.IsCleaning()) && !triggerStateFromSave) || triggerStateFromSave;
         }
 
         private bool HandleLevelUnlockMessage(IMessage msg)
