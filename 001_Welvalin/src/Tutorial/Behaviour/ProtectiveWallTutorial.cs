@@ -107,7 +107,6 @@ namespace Welvalin.Tutorial.Behaviour
                                 onComplete();
                             });
                             
-                            onComplete();
                         });
 
                     spellObject.SetButton(_wallSpellController.Button, _wallSpellController.transform, null);
