@@ -39,8 +39,8 @@ namespace Welvalin.Tutorial.Interactable
             var _transform = _marketplaceItem.GetComponent<RectTransform>();
             _transform.SetParent(_scrollViewContent);
             _transform.localScale = Vector3.one;
-            var rect = _transform.rect;
-            rect.Set(_sourceTransform.rect.x, _sourceTransform.rect.y, _sourceTransform.rect.width, _sourceTransform.rect.height);
+            _transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, _sourceTransform.rect.width);
+            _transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, _sourceTransform.rect.height);
             _transform.anchoredPosition = _sourceTransform.anchoredPosition;
             
             _fingerTransform.SetParent(_marketplaceItem.transform);
@@ -52,7 +52,8 @@ namespace Welvalin.Tutorial.Interactable
             fingerRect.anchoredPosition = new Vector2(60, 50);
             _fingerTransform.gameObject.SetActive(true);
             
-            _marketplaceItem.ConfirmButton.onClick = originItem.ConfirmButton.onClick;
+            _marketplaceItem.ConfirmButton.onClick = new Button.ButtonClickedEvent();
+            _marketplaceItem.ConfirmButton.onClick.AddListener(originItem.ConfirmButton.onClick.Invoke);
             _marketplaceItem.ConfirmButton.onClick.AddListener(Kill);
         }
     }
