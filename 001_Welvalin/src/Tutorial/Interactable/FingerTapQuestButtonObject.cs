@@ -43,8 +43,8 @@ namespace Welvalin.Tutorial.Interactable
             var _transform = btn.GetComponent<RectTransform>();
             _transform.SetParent(this._transform);
             _transform.localScale = Vector3.one;
-            var rect = _transform.rect;
-            rect.Set(sourceTransform.rect.x, sourceTransform.rect.y, sourceTransform.rect.width, sourceTransform.rect.height);
+            _transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, sourceTransform.rect.width);
+            _transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, sourceTransform.rect.height);
             _transform.anchoredPosition = sourceTransform.anchoredPosition;
 
             btn.onClick.AddListener(() =>
