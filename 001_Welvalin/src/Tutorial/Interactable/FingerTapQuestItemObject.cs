@@ -33,8 +33,8 @@ namespace Welvalin.Tutorial.Interactable
             var _transform = _questItem.GetComponent<RectTransform>();
             _transform.SetParent(_scrollViewContent);
             _transform.localScale = Vector3.one;
-            var rect = _transform.rect;
-            rect.Set(_sourceTransform.rect.x, _sourceTransform.rect.y, _sourceTransform.rect.width, _sourceTransform.rect.height);
+            _transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, _sourceTransform.rect.width);
+            _transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, _sourceTransform.rect.height);
             _transform.anchoredPosition = _sourceTransform.anchoredPosition;
             
             _fingerTransform.SetParent(_questItem.transform);
