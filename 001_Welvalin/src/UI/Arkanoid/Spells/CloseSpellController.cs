@@ -109,6 +109,7 @@ namespace Welvalin.UI.Arkanoid.Spells
 
         private void CloseImmediate()
         {
+            LeanTouch.OnFingerDown -= OnFingerDown;
             _state = State.Closed;
             gameObject.SetActive(false);
         }
