@@ -97,6 +97,7 @@ namespace Welvalin.UI.Arkanoid.Spells
                         else
                         {
                             _checkHitTimer = _checkHitPeriod;
+                            _hintCount = 0;
                         }
                     }
 
