@@ -55,6 +55,8 @@ namespace Welvalin.UI.GetShopItemPanel
             _itemData = itemData;
             _currentShopItemContents = _resourcesRewardTemplates.Init(_itemData.Items.Length);
             _caption.gameObject.SetActive(caption != null);
+            if (caption != null)
+                _caption.text = caption;
         }
 
         private void InitAdvButton()
@@ -192,6 +194,11 @@ namespace Welvalin.UI.GetShopItemPanel
                 else
                 {
                     _chests[i].Show(true);
+                    if (_musicEv.isValid())
+                    {
+                        _musicEv.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+                        _musicEv.release();
+                    }
                     _musicEv = RuntimeManager.CreateInstance(_chests[i].SoundEvent);
                     _musicEv.start();
                 }
