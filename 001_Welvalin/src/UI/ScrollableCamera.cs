@@ -123,7 +123,10 @@ namespace Welvalin.UI
         {
             LoadCameraPosition();
             _targetPosition = transform.position;
+        }
 
+        private void OnEnable()
+        {
             LeanTouch.OnFingerDown += FingerDown;
             LeanTouch.OnFingerUp += FingerUp;
         }
@@ -144,9 +147,6 @@ namespace Welvalin.UI
 
         private void FingerUp(LeanFinger finger)
         {
-            if (finger.IsOverGui || IsScrolling || TouchInputSwitcher.IsDisabled())
-                return;
-
             if (finger == _draggingFinger)
                 _draggingFinger = null;
         }
