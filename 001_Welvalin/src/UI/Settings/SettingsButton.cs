@@ -13,13 +13,20 @@ namespace Welvalin.UI.Settings
         
         private void OnEnable()
         {
-            _button.onClick.AddListener(()=>
-            {
-                FMODUnity.RuntimeManager.PlayOneShot("event:/UI/button_press");
-                var panel = (SettingsModal)global::Shared.Scripts.Panels.PanelsManager.Instance.GetPanel(ModalPanelType.SettingsModal);
-                panel.Init();
-                global::Shared.Scripts.Panels.PanelsManager.Instance.ShowPanel(panel);
-            });
+            _button.onClick.AddListener(OnButtonClick);
+        }
+
+        private void OnDisable()
+        {
+            _button.onClick.RemoveListener(OnButtonClick);
+        }
+
+        private void OnButtonClick()
+        {
+            FMODUnity.RuntimeManager.PlayOneShot("event:/UI/button_press");
+            var panel = (SettingsModal)global::Shared.Scripts.Panels.PanelsManager.Instance.GetPanel(ModalPanelType.SettingsModal);
+            panel.Init();
+            global::Shared.Scripts.Panels.PanelsManager.Instance.ShowPanel(panel);
         }
     }
 }
