@@ -159,7 +159,7 @@ namespace Welvalin.UI.Shop
             if (_shopItems != null && _shopItems.Length > 0)
             {
                 _scrollRect.DOVerticalNormalizedPos(
-                    1f - _chestIndexToExpandWhenOpen / (float)(_shopItems.Length - 1), .5f).SetEase(Ease.OutExpo);
+                    1f - _chestIndexToExpandWhenOpen / (float)Mathf.Max(1, _shopItems.Length - 1), .5f).SetEase(Ease.OutExpo);
             }
         }
 
@@ -169,8 +169,15 @@ namespace Welvalin.UI.Shop
 
             if (shopItem == _shopItems[0])
             {
-                _scrollRect.verticalNormalizedPosition =
-                    Mathf.MoveTowards(_scrollRect.verticalNormalizedPosition, 1, _speed * Time.deltaTime);
+                var time = 0f;
+
+                while (_scrollRect.verticalNormalizedPosition < 1f && time < _maxTime)
+                {
+                    time += Time.deltaTime;
+                    _scrollRect.verticalNormalizedPosition =
+                        Mathf.MoveTowards(_scrollRect.verticalNormalizedPosition, 1, _speed * Time.deltaTime);
+                    yield return 0;
+                }
             }
             else
             {
