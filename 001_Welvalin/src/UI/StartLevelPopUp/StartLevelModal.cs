@@ -155,6 +155,9 @@ namespace Welvalin.UI.StartLevelPopUp
 
         private void StartLevel()
         {
+            if (_isStart)
+                return;
+
             if (!Player.IsEnoughEnergyToStartLevel(_selectedHouse.GetEnergyCost()))
             {
                 if (EnergyRecoveryController != null)
@@ -175,9 +178,6 @@ namespace Welvalin.UI.StartLevelPopUp
                 Close();
                 return;
             }
-
-            if (_isStart)
-                return;
 
             Player.DecreaseEnergyCount(_selectedHouse.GetEnergyCost());
             _isStart = true;
