@@ -60,6 +60,9 @@ namespace Welvalin.Triggers
 
         public override void BindListener()
         {   
+            if (IsTriggered)
+                return;
+
             MonoSingleton<MessagingSystem>.Instance.AddListener(
                 MessageType.ConsumableCountChanged, 
                 HandleConsumableCountChangedMessage,

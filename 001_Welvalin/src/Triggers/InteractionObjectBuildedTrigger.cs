@@ -33,6 +33,9 @@ namespace Welvalin.Triggers
        
         public override void BindListener()
         {   
+            if (IsTriggered)
+                return;
+
             MonoSingleton<MessagingSystem>.Instance.AddListener(
                 MessageType.InteractiveObjectBuilded, 
                 HandleInteractiveObjectBuilded,

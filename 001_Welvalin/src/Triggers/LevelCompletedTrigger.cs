@@ -32,6 +32,9 @@ namespace Welvalin.Triggers
         
         public override void BindListener()
         {   
+            if (IsTriggered)
+                return;
+
             MonoSingleton<MessagingSystem>.Instance.AddListener(
                 MessageType.LevelComplete, 
                 HandleLevelCompleteMessage, 

@@ -30,6 +30,9 @@ namespace Welvalin.Triggers
         
         public override void BindListener()
         {   
+            if (IsTriggered)
+                return;
+
             MonoSingleton<MessagingSystem>.Instance.AddListener(
                 MessageType.EnterToEpisode, 
                 HandleOpenEpisodeMessage, 

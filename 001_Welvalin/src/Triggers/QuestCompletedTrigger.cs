@@ -35,6 +35,9 @@ namespace Welvalin.Triggers
         
         public override void BindListener()
         {   
+            if (IsTriggered)
+                return;
+
             MonoSingleton<MessagingSystem>.Instance.AddListener(
                 MessageType.QuestComplete, 
                 HandleQuestCompleteMessage, 

@@ -36,6 +36,9 @@ namespace Welvalin.Triggers
         
         public override void BindListener()
         {   
+            if (IsTriggered)
+                return;
+
             MonoSingleton<MessagingSystem>.Instance.AddListener(MessageType.QuestStarted, HandleQuestStartedMessage, ListenerPriority.HighLevel);
         }
         

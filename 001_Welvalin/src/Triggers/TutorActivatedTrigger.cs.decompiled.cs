@@ -20,6 +20,9 @@ namespace Welvalin.Triggers
 
 		public override void BindListener()
 		{
+			if (IsTriggered)
+				return;
+
 			MonoSingleton<MessagingSystem>.Instance.AddListener(MessageType.TutorialActivated, HandleTutorActivatedMessage, ListenerPriority.HighLevel);
 		}
 
