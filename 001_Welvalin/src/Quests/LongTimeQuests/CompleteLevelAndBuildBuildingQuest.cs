@@ -176,10 +176,12 @@ namespace Welvalin.Quests.LongTimeQuests
 
             var level = targetLevels[_lastSelectIndex];
             _lastSelectIndex++;
-            var targetHouse = episode.LevelControllers[level.LevelId].HouseModel;
+            var targetHouse = episode.LevelControllers.ContainsKey(level.LevelId)
+                ? episode.LevelControllers[level.LevelId].HouseModel
+                : null;
             // The index advances even when the house is in another episode; in that case the
             // camera and arrow are skipped.
-            if (targetHouse.Settings.EpisodeId == episode.EpisodeId)
+            if (targetHouse != null && targetHouse.Settings.EpisodeId == episode.EpisodeId)
             {
                 var camera = Object.FindObjectOfType<ScrollableCamera>();
                 camera.MoveCameraToTarget(episode.LevelControllers[level.LevelId].transform, () =>
