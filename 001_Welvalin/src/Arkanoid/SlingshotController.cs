@@ -188,6 +188,11 @@ namespace Welvalin.Arkanoid
             Level.OnLevelPhaseChanged -= LevelOnOnLevelPhaseChanged;
         }
 
+        private void OnDestroy()
+        {
+            _musicEv.release();
+        }
+
         private void PlayHolderAnimation(BallCategory ballCategory)
         {
             _holderAnimator.SetInteger(HolderAnimatorBallTypeParam, (int)ballCategory);

@@ -768,6 +768,11 @@ namespace Welvalin.Level.Balls.Scripts
             _musicEv.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
 
+        private void OnDestroy()
+        {
+            _musicEv.release();
+        }
+
         private void RecalculateVelocity()
         {
              
