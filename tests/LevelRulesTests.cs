@@ -230,6 +230,12 @@ namespace Tests
                 var count = Game.Player.GetSpellCount(SpellCategory.Bombing);
                 One<BombingBuff>().Activate();
                 Assert.Equal(count - 1, Game.Player.GetSpellCount(SpellCategory.Bombing));
+                level.Pause(); // the bombs hold still while the game is paused
+                var bomb = One<Bomb>().transform;
+                var height = bomb.position.y;
+                Engine.Run(30);
+                Assert.Equal(height, bomb.position.y);
+                level.Unpause();
                 var targets = LevelScene.LandBombs();
                 Assert.Equal(3, targets.Length);
                 Assert.All(targets, t => Assert.Equal(0, t.Health));
