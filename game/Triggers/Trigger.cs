@@ -38,35 +38,35 @@ namespace Welvalin.Triggers
 			}
 		}
 
-		public void SetTriggerStateFromSave(bool b)
+		public void SetTriggerStateFromSave(bool isTriggeredInSave)
 		{
-			_isTriggered = b || GetRealIsTiggered(false);
+			_isTriggered = isTriggeredInSave || GetRealIsTiggered(false);
 		}
 
 		public abstract void BindListener();
 
 		public virtual JSONObject ToJson()
 		{
-			JSONObject jSONObject = new JSONObject();
-			jSONObject.AddField("Category", (int)Type);
-			jSONObject.AddField("IsTriggered", !IsResetableTrigger && _isTriggered);
-			jSONObject.AddField("IsResetableTrigger", IsResetableTrigger);
-			return jSONObject;
+			JSONObject json = new JSONObject();
+			json.AddField(CategoryKey, (int)Type);
+			json.AddField(IsTriggeredKey, !IsResetableTrigger && _isTriggered);
+			json.AddField(IsResetableTriggerKey, IsResetableTrigger);
+			return json;
 		}
 
 		protected virtual void FromJson(JSONObject @object)
 		{
-			Type = (TriggerType)(int)@object["Category"].i;
-			_isTriggered = @object["IsTriggered"].b;
-			if (@object.HasField("IsResetableTrigger"))
+			Type = (TriggerType)(int)@object[CategoryKey].i;
+			_isTriggered = @object[IsTriggeredKey].b;
+			if (@object.HasField(IsResetableTriggerKey))
 			{
-				IsResetableTrigger = @object["IsResetableTrigger"].b;
+				IsResetableTrigger = @object[IsResetableTriggerKey].b;
 			}
 		}
 
 		public static Trigger TriggerFromJson(JSONObject @object)
 		{
-			TriggerType triggerType = (TriggerType)(int)@object["Category"].i;
+			TriggerType triggerType = (TriggerType)(int)@object[CategoryKey].i;
 			Trigger trigger;
 			switch (triggerType)
 			{

@@ -28,15 +28,15 @@ namespace Welvalin.Triggers
 
 		public override JSONObject ToJson()
 		{
-			JSONObject jSONObject = base.ToJson();
-			jSONObject.AddField("TutorialStep", (int)TutorialType);
-			return jSONObject;
+			JSONObject json = base.ToJson();
+			json.AddField(TutorialStepKey, (int)TutorialType);
+			return json;
 		}
 
 		protected override void FromJson(JSONObject @object)
 		{
 			base.FromJson(@object);
-			TutorialType = (TutorialType)(int)@object["TutorialStep"].i;
+			TutorialType = (TutorialType)(int)@object[TutorialStepKey].i;
 		}
 
 		public override bool GetRealIsTiggered(bool triggerStateFromSave)

@@ -20,15 +20,15 @@ namespace Welvalin.Triggers
 
 		public override JSONObject ToJson()
 		{
-			JSONObject jSONObject = base.ToJson();
-			jSONObject.AddField("TutorialType", (int)TutorialType);
-			return jSONObject;
+			JSONObject json = base.ToJson();
+			json.AddField(TutorialTypeKey, (int)TutorialType);
+			return json;
 		}
 
 		protected override void FromJson(JSONObject @object)
 		{
 			base.FromJson(@object);
-			TutorialType = (TutorialType)(int)@object["TutorialType"].i;
+			TutorialType = (TutorialType)(int)@object[TutorialTypeKey].i;
 		}
 
 		public override void BindListener()
