@@ -104,7 +104,7 @@ namespace Welvalin.Tutorial.Behaviour
 				Level.LevelMessagesManager.Show(LevelMessageType.Dialog, delegate(Action onComplete)
 				{
 					Level.Pause();
-					MonoSingleton<DialogsController>.Instance.ShowDialog(9, delegate
+					MonoSingleton<DialogsController>.Instance.ShowDialog(LastDialogId, delegate
 					{
 						Complete();
 						Level.Unpause();
@@ -132,7 +132,7 @@ namespace Welvalin.Tutorial.Behaviour
 				Level.LevelMessagesManager.Show(LevelMessageType.Dialog, delegate(Action onComplete)
 				{
 					Level.Pause();
-					MonoSingleton<DialogsController>.Instance.ShowDialog(8, delegate(int dialogId)
+					MonoSingleton<DialogsController>.Instance.ShowDialog(FirstDialogId, delegate(int dialogId)
 					{
 						TutorialInfo.DialogValue dialogValue = _tutorialInfo.Dialogs.FirstOrDefault((TutorialInfo.DialogValue d) => d.DialogId == dialogId);
 						if (dialogValue == null || _bombingSpell == null)

@@ -32,7 +32,7 @@ namespace Welvalin.Tutorial.Behaviour
 		{
 			get
 			{
-				if ((bool)_level)
+				if (_level)
 				{
 					return _level;
 				}
@@ -102,7 +102,7 @@ namespace Welvalin.Tutorial.Behaviour
 				b.Pause();
 			});
 			FingerPaddleController.HidePaddle();
-			MonoSingleton<DialogsController>.Instance.ShowDialog(29, delegate
+			MonoSingleton<DialogsController>.Instance.ShowDialog(DialogId, delegate
 			{
 				ShowAnimation();
 			});
@@ -114,7 +114,7 @@ namespace Welvalin.Tutorial.Behaviour
 		{
 			Level.LevelMessagesManager.Show(LevelMessageType.Dialog, delegate(Action onComplete)
 			{
-				MonoSingleton<TutorialController>.Instance.ShowTutorialAnimation(11, delegate
+				MonoSingleton<TutorialController>.Instance.ShowTutorialAnimation(TutorialAnimationId, delegate
 				{
 					MonoSingleton<DevToDevController>.Instance.SendNpe_TutorialLog("TutorDialog4", false);
 					Level.Balls.ForEach(delegate(Ball b)

@@ -105,8 +105,7 @@ namespace Welvalin.Tutorial.Behaviour
 			scrollableCamera.SkipMoveCameraToNextLevel = true;
 			scrollableCamera.MoveCameraToTarget(interactionObjectBaseController.IconAnchor, delegate
 			{
-				QuestPopUpPanel questPopUpPanel = UnityEngine.Object.FindObjectOfType<QuestPopUpPanel>();
-				questPopUpPanel.PanelCloseHandler();
+				UnityEngine.Object.FindObjectOfType<QuestPopUpPanel>().PanelCloseHandler();
 			}, true, delegate
 			{
 				SelectMarketplace(interactionObjectBaseController);
@@ -124,7 +123,7 @@ namespace Welvalin.Tutorial.Behaviour
 				{
 					RepairInteractionObjectModal modalWindow = RepairInteractionObjectModal.Show(building.Model);
 					SelectButton(modalWindow, building);
-				}, -20f, 400);
+				}, MarketplaceMaskOffset, MarketplaceMaskSize);
 			}
 		}
 
@@ -145,25 +144,25 @@ namespace Welvalin.Tutorial.Behaviour
 		{
 			MarketPlaceObjectModal window = MarketPlaceObjectModal.Show(building.Model, false, true);
 			window.CloseOnBackgroundClick = false;
-			float value = 0.1f;
-			TouchInputSwitcher.DisableInput(Type.ToString(), value);
+			float windowOpenDelay = 0.1f;
+			TouchInputSwitcher.DisableInput(Type.ToString(), windowOpenDelay);
 			CoroutineManager.RunWithDelay(delegate
 			{
-				MonoSingleton<DialogsController>.Instance.ShowDialog(12, delegate
+				MonoSingleton<DialogsController>.Instance.ShowDialog(OpenedMarketplaceDialogId, delegate
 				{
 					FingerTapMarketplaceItem fingerTapMarketplaceItem = (FingerTapMarketplaceItem)MonoSingleton<TutorialController>.Instance.GetInterpretableObjectBase(10, delegate
 					{
-						MonoSingleton<DialogsController>.Instance.ShowDialog(27);
+						MonoSingleton<DialogsController>.Instance.ShowDialog(FinalDialogId);
 					});
-					MarketPlacePositionItem component = window.GetFirstChildWithComponent<MarketPlacePositionItem>().GetComponent<MarketPlacePositionItem>();
-					if (component != null)
+					MarketPlacePositionItem positionItem = window.GetFirstChildWithComponent<MarketPlacePositionItem>().GetComponent<MarketPlacePositionItem>();
+					if (positionItem != null)
 					{
-						fingerTapMarketplaceItem.SetMarketplaceItem(component);
+						fingerTapMarketplaceItem.SetMarketplaceItem(positionItem);
 						window.CloseOnBackgroundClick = true;
 						Complete();
 					}
 				});
-			}, value);
+			}, windowOpenDelay);
 		}
 
 		public void Update()
