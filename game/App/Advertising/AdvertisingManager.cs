@@ -83,7 +83,7 @@ namespace Welvalin.App.Advertising
             advCallbacks.BeforeShowAdv = () =>
             {
                 _isAdvShowing = true;
-                PanelsManager.Instance.SetTouchBlockerEnabled(true, 40f, false);
+                PanelsManager.Instance.SetTouchBlockerEnabled(true, MaxTouchBlockingTime, false);
                 beforeShowAdv?.Invoke();
             };
 

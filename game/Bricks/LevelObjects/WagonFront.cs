@@ -24,7 +24,7 @@ namespace Welvalin.Bricks.LevelObjects
 
         private bool _isStayCollided;
 
-        // #83 optimization (collisions some times aren't exit by the reasons)
+        // optimization (collisions some times aren't exit by the reasons)
         private readonly Dictionary<int, Collider> _collidedObjects = new Dictionary<int, Collider>();
 
         #endregion

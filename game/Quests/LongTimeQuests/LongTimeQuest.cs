@@ -69,12 +69,12 @@ namespace Welvalin.Quests.LongTimeQuests
             Trigger.SetTriggerStateFromSave(jsonObject[IsTriggeredKey].b);
         }
 
-        public static LongTimeQuest FromJson(JSONObject object1)
+        public static LongTimeQuest FromJson(JSONObject jsonObject)
         {
             // Example: a saved Category matching WatchRewardedVideo builds a
             // WatchRewardedVideoQuest whose ParseJson then also reads VideoCount; an integer
             // matching no case returns null and parses nothing.
-            LongTimeQuestCategory category = (LongTimeQuestCategory) (int) object1[CategoryKey].i;
+            LongTimeQuestCategory category = (LongTimeQuestCategory) (int) jsonObject[CategoryKey].i;
             LongTimeQuest quest = null;
             switch (category)
             {
@@ -94,7 +94,7 @@ namespace Welvalin.Quests.LongTimeQuests
                 return null;
             }
 
-            quest.ParseJson(object1);
+            quest.ParseJson(jsonObject);
             return quest;
         }
 

@@ -62,10 +62,10 @@ namespace Welvalin.Quests.MiddleTimeQuests
             Trigger.SetTriggerStateFromSave(jsonObject[IdTriggeredKey].b);
         }
 
-        public static MiddleTimeQuest FromJson(JSONObject object1)
+        public static MiddleTimeQuest FromJson(JSONObject jsonObject)
         {
             // Only UpgradeBuilding maps to a class; any other value returns null without parsing.
-            MiddleTimeQuestCategory category = (MiddleTimeQuestCategory) (int) object1[CategoryKey].i;
+            MiddleTimeQuestCategory category = (MiddleTimeQuestCategory) (int) jsonObject[CategoryKey].i;
             MiddleTimeQuest quest = null;
 
             switch (category)
@@ -82,7 +82,7 @@ namespace Welvalin.Quests.MiddleTimeQuests
                 return null;
             }
 
-            quest.ParseJson(object1);
+            quest.ParseJson(jsonObject);
             return quest;
         }
 
