@@ -154,11 +154,11 @@ namespace Welvalin.EndLevelPanel
                 _ballAnimation = Level.PrefabFactory.GetEndLevelPanelSimpleBall();
 
                 _curentAnimatedItem = _ballAnimation.gameObject;
-                var transform1 = _ballAnimation.transform;
-                transform1.SetParent(_ballContainer);
-                transform1.localScale = Vector3.one;
-                transform1.localPosition = Vector3.zero;
-                transform1.localRotation = Quaternion.Euler(Vector3.zero);
+                var ballTransform = _ballAnimation.transform;
+                ballTransform.SetParent(_ballContainer);
+                ballTransform.localScale = Vector3.one;
+                ballTransform.localPosition = Vector3.zero;
+                ballTransform.localRotation = Quaternion.Euler(Vector3.zero);
 
                 RuntimeManager.PlayOneShot(_ballFallingStartEvent);
 
@@ -202,11 +202,11 @@ namespace Welvalin.EndLevelPanel
                 _musicEv = RuntimeManager.CreateInstance(_failEvent);
                 _musicEv.start();
                 _curentAnimatedItem = Level.PrefabFactory.GetEndLevelPanelKing();
-                var transform1 = _curentAnimatedItem.transform;
-                transform1.SetParent(_kingContainer);
-                transform1.localScale = Vector3.one;
-                transform1.localPosition = Vector3.zero;
-                transform1.localRotation = Quaternion.Euler(Vector3.zero);
+                var itemTransform = _curentAnimatedItem.transform;
+                itemTransform.SetParent(_kingContainer);
+                itemTransform.localScale = Vector3.one;
+                itemTransform.localPosition = Vector3.zero;
+                itemTransform.localRotation = Quaternion.Euler(Vector3.zero);
             }
         }
 

@@ -139,9 +139,9 @@ namespace Welvalin.Map.InteractionObjects.UI
 
         private static string FormatSecondsToText(int seconds)
         {
-            float ftime = Mathf.FloorToInt(seconds / 60f);
-            int itime = seconds - (60 * (int)ftime);
-            return $"{ftime:00}:{itime:00}";
+            float minutes = Mathf.FloorToInt(seconds / 60f);
+            int remainingSeconds = seconds - (60 * (int)minutes);
+            return $"{minutes:00}:{remainingSeconds:00}";
         }
 
         private void OnExchangeStart()

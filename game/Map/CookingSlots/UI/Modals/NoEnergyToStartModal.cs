@@ -260,15 +260,15 @@ namespace Welvalin.Map.CookingSlots.UI.Modals
 
             if (Player.TakeResources(realPrice))
             {
-                var count2 = _cookingSlotModel.Settings.MaxAmount - count;
-                if (count2 <= 0)
+                var missingEnergy = _cookingSlotModel.Settings.MaxAmount - count;
+                if (missingEnergy <= 0)
                 {
                     return;
                 }
 
                 RuntimeManager.PlayOneShot(_energySpeedUpSound);
 
-                Player.IncreaseEnergyCount(EnergyIncreaseType.RecoverySpeedUp, count2);
+                Player.IncreaseEnergyCount(EnergyIncreaseType.RecoverySpeedUp, missingEnergy);
                 _cookingSlotModel.FinishCooking(true);
                 OpenStartLevelModalWithDelay();
             }

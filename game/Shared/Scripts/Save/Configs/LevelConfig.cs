@@ -79,9 +79,9 @@ namespace Welvalin.Shared.Scripts.Save.Configs
 
                 if (hideChildren)
                 {
-                    foreach (Transform transform1 in levelObj.transform)
+                    foreach (Transform child in levelObj.transform)
                     {
-                        transform1.hideFlags = HideFlags.HideInHierarchy;
+                        child.hideFlags = HideFlags.HideInHierarchy;
                     }
 
                     AddHorizontalGuidelineToGameObject(levelObj.gameObject);
@@ -109,9 +109,9 @@ namespace Welvalin.Shared.Scripts.Save.Configs
 
                 if (hideChildren && brickData.Tag != "KingBrick")
                 {
-                    foreach (Transform transform1 in newBrick.transform)
+                    foreach (Transform child in newBrick.transform)
                     {
-                        transform1.hideFlags = HideFlags.HideInHierarchy;
+                        child.hideFlags = HideFlags.HideInHierarchy;
                     }
 
                     AddHorizontalGuidelineToGameObject(newBrick.gameObject);
@@ -153,9 +153,9 @@ namespace Welvalin.Shared.Scripts.Save.Configs
 
                     if (hideChildren)
                     {
-                        foreach (Transform transform1 in newSection.transform)
+                        foreach (Transform child in newSection.transform)
                         {
-                            transform1.hideFlags = HideFlags.HideInHierarchy;
+                            child.hideFlags = HideFlags.HideInHierarchy;
                         }
                     }
                 }
