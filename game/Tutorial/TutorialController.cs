@@ -246,8 +246,7 @@ namespace Welvalin.Tutorial
         private static bool CheckLevelForCompleteness(int levelId)
         {
             var level = MapManager.GetHouseById(levelId).Level;
-            bool ret = level > 0;
-            return ret;
+            return level > 0;
         }
 
         public static bool IsLevelProgressOverfulfilled(TutorialInfo info)
