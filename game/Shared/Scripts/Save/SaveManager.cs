@@ -31,7 +31,6 @@ namespace Welvalin.Shared.Scripts.Save
         public SaveData SaveData { get; private set; }
 
         private const string SaveFileName = "Save.dat";
-        private static bool isLastFileSaveSucceeded;
         /// <summary>
         /// Built from the persistent data folder on every access, and it is the one path used to
         /// read, write, check and delete the save file.
@@ -73,7 +72,7 @@ namespace Welvalin.Shared.Scripts.Save
                 }
                 SaveData content = new SaveData(playerData, mapData, requestsData, Game.GameVersion.BundleVersion);
                 string textContent = content.ToString();
-                SaveDataToFile(textContent);
+                bool isFileSaved = SaveDataToFile(textContent);
                 // The cloud gets the plain text, while the local file gets the extra StringUtils
                 // serialization applied in SaveDataToFile.
                 if (MonoSingleton<CloudService>.Instance.IsKeyValueInitialized)
@@ -82,7 +81,7 @@ namespace Welvalin.Shared.Scripts.Save
                 }
                 // Runs only after the file write and the cloud step, so the legacy files are
                 // removed once the combined save has been written.
-                if (isLastFileSaveSucceeded)
+                if (isFileSaved)
                 {
                     this.RemoveOldSaveFiles();
                 }
@@ -94,20 +93,20 @@ namespace Welvalin.Shared.Scripts.Save
         }
         /// <summary>
         /// Replaces the whole file with the StringUtils-serialized text, and errors are logged
-        /// rather than thrown.
+        /// rather than thrown; tells whether the file was written.
         /// </summary>
-        public static void SaveDataToFile(string content)
+        public static bool SaveDataToFile(string content)
         {
             try
             {
                 content = StringUtils.SerializeToString(content);
                 System.IO.File.WriteAllText(SerializedSavePath, content);
-                isLastFileSaveSucceeded = true;
+                return true;
             }
             catch (Exception ex)
             {
-                isLastFileSaveSucceeded = false;
                 Debug.LogError("Error while saving data to file: " + ex.Message);
+                return false;
             }
         }
         public static bool IsSaveFileExists()
