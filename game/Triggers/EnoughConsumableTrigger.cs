@@ -42,9 +42,9 @@ namespace Welvalin.Triggers
         
         public override bool GetRealIsTiggered(bool triggerStateFromSave)
         {
-            var save = PlayerSaveController.Load();
             if (InteractionObject == null)
                 return triggerStateFromSave;
+            var save = PlayerSaveController.Load();
             InteractionObjectConsumable neededConsumableType = InteractionObject.Settings.RepairPrice.Consumable.Consumable;
             int neededCount = InteractionObject.Settings.RepairPrice.Consumable.Count;
 
@@ -54,7 +54,6 @@ namespace Welvalin.Triggers
                 return triggerStateFromSave;
             
             return triggerStateFromSave ||(
-                InteractionObject != null &&
                  neededCount <= consumable.Count);
         }
 

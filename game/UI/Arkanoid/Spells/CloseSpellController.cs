@@ -102,8 +102,6 @@ namespace Welvalin.UI.Arkanoid.Spells
                 return;
             }
 
-            LeanTouch.OnFingerDown -= OnFingerDown;
-
             CloseImmediate();
         }
 
