@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Welvalin.App.Cheats;
 using Welvalin.EventSystem;
 using Welvalin.EventSystem.Messages.LevelMessages;
 using Welvalin.Map.CookingSlots.Controllers;
@@ -360,6 +361,13 @@ namespace Tests
                 Tap(EpisodeScene.Panel<NoEnergyToStartModal>(), "_buyEnergyWithCoins");
                 Assert.Equal(max, Game.Player.GetEnergyCount());
                 Assert.Equal(coins - Game.Player.SecondsToCoins(2 * 1800), Game.Player.Coin);
+
+                MonoSingleton<CheatManager>.Instance.ResetEnergy();
+                Run(1);
+                Game.Player.EnergySave.StartedAt -= 1800 + 10;
+                Run(3);
+                Assert.Equal(1, Game.Player.GetEnergyCount());
+                Assert.True(Game.CurrentUnixTimestamp() - Game.Player.EnergySave.StartedAt >= 10);
             }
         }
 

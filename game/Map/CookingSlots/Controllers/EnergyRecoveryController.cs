@@ -41,7 +41,7 @@ namespace Welvalin.Map.CookingSlots.Controllers
 				EnergySlotModel.FinishCooking(false);
 				if (EnergySlotModel.StartedAt > 0)
 				{
-					EnergySlotModel.StartCooking();
+					EnergySlotModel.StartCooking(true);
 				}
 			}
 		}

@@ -52,7 +52,7 @@ namespace Welvalin.Map.CookingSlots.Models
 
 		public void StartCooking(bool withoutTimerUpdate = false)
 		{
-			if (withoutTimerUpdate)
+			if (!withoutTimerUpdate)
 			{
 				Player.EnergySave.StartedAt = Game.CurrentUnixTimestamp();
 			}
