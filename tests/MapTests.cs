@@ -368,6 +368,12 @@ namespace Tests
                 Run(3);
                 Assert.Equal(1, Game.Player.GetEnergyCount());
                 Assert.True(Game.CurrentUnixTimestamp() - Game.Player.EnergySave.StartedAt >= 10);
+
+                Object.Destroy(EpisodeScene.Find<EnergyRecoveryController>().gameObject);
+                Run(1);
+                Object.Destroy(EpisodeScene.Find<EnergyRecoverySlotView>().gameObject);
+                Run(1);
+                Assert.True(Game.Player.OnEnergySpeedUp.IsEmpty());
             }
         }
 

@@ -107,9 +107,6 @@ namespace Welvalin.Map.CookingSlots.Controllers
 
 		private void OnDisable()
 		{
-			if (EnergyRecoveryController == null)
-				return;
-			
 			Player.OnEnergySpeedUp -= OnEnergySpeedUp;
 		}
 
