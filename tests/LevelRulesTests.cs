@@ -51,6 +51,11 @@ namespace Tests
                 Kill(ball, healer);
                 Engine.Run(30);
                 Assert.Equal(2, unit1.Health);
+                var healerPart = healer.GetComponentInChildren<BrickHealer>(true);
+                healer.BrickConfig.HealRadius = 0.01f;
+                healerPart.Heal();
+                Engine.Run(30);
+                Assert.False(((Transform)Reflect.Get(healerPart, "_startHealEffectTransform")).gameObject.activeSelf);
                 MonoSingleton<Welvalin.App.Cheats.CheatManager>.Instance.DestroyAllBricks();
                 Assert.Equal(0, unit1.Health);
             }

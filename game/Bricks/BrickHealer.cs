@@ -16,11 +16,12 @@ namespace Welvalin.Bricks
 		
 		public void Heal()
 		{
-			_startHealEffectTransform.gameObject.SetActive(true);
 			var bricksInRadius = BricksInRadius();
 
 			if (bricksInRadius.Length == 0)
 				return;
+
+			_startHealEffectTransform.gameObject.SetActive(true);
 
 			for (var i = 0; i < bricksInRadius.Length; i++)
 			{
